@@ -1,0 +1,6 @@
+using SimpleJSON;
+
+public class Girl {
+    public int type;
+    public string name = string.Empty;
+}
