@@ -1,6 +1,6 @@
 using Assets.UI;
 using SimpleJSON;
-using SystemDelegate;
+using static SystemDelegate;
 using System;
 using System.Collections;
 using System.Collections.Generic;

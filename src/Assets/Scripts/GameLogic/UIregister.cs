@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using SystemDelegate;
+using static SystemDelegate;
 using SimpleJSON;
 
 public class UIregister : MonoBehaviour {

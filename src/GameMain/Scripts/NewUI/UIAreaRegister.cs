@@ -2,7 +2,7 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.Events;
 using SimpleJSON;
-using SystemDelegate;
+using static SystemDelegate;
 using BundleFramework;
 public class UIAreaRegister : MonoBehaviour 
 {

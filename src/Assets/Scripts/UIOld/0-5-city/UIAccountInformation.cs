@@ -1,5 +1,5 @@
 using UnityEngine;
-using SystemDelegate;
+using static SystemDelegate;
 using SimpleJSON;
 using BundleFramework;
 using UnityEngine.UI;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using SystemDelegate;
+using static SystemDelegate;
 
 public class UIAdventureItem : MonoBehaviour 
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using SystemDelegate;
+using static SystemDelegate;
 using EasyAR;
 
 public class UI3DCar : MonoBehaviour

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using SimpleJSON;
 using System;
-using SystemDelegate;
+using static SystemDelegate;
 
 using Date = System.DateTime;
 using BundleFramework;

@@ -1,4 +1,4 @@
-using SystemDelegate;
+using static SystemDelegate;
 using UnityEngine;
 using UnityEngine.UI;
 
