@@ -131,7 +131,7 @@ public class CarFrame : MonoBehaviour {
         mColorBg.SetActive(false);
     }
 
-    public void SetTouchInGameState(TouchInGameState touchInGameState, bool isEntityCar) {
+    public void SetTouchInGameState(TouchInGameState touchInGameState, bool isEntityCar = false) {
         if (mTouchState == touchInGameState) {
             return;
         }

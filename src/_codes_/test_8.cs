@@ -10,7 +10,7 @@ public class UICountDownCtr : MonoBehaviour
     Text mCountDownTex;
     int mTime;
 
-    public static UICountDownCtr Create(bool isMyFinish, int time, bool isLimitTimeModel)
+    public static UICountDownCtr Create(bool isMyFinish, int time, bool isLimitTimeModel = false)
     {
         GameObject obj;
         if (isLimitTimeModel) {

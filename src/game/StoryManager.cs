@@ -105,7 +105,7 @@ public class StoryManager
         return mStoryConfig.ContainsKey(GetPVEKey(storyId, level));
     }
 
-    public StoryConfig GetStoryConfig(int storyId,int level)
+    public StoryConfig GetStoryConfig(int storyId,int level = 0)
     {
         if (IsContainsChckpoint(storyId,level))
         {

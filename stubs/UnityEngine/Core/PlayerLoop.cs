@@ -490,13 +490,13 @@ namespace UnityEngine
                 Step();
         }
 
-        // Runs frames until the condition holds or the seconds of game time run out; true if it held.
+        // Runs frames until the condition holds or the seconds of real time run out; true if it held.
         public static bool WaitFor(Func<bool> condition, float seconds)
         {
-            float end = Time.time + seconds;
+            double end = realTime + seconds;
             while (!condition())
             {
-                if (Time.time >= end || sQuit)
+                if (realTime >= end || sQuit)
                     return false;
                 Step();
             }

@@ -31,8 +31,6 @@ namespace UnityEngine
 
         public Transform parent { get { return mParent; } set { SetParent(value, true); } }
 
-        public Transform root { get { return mParent == null ? this : mParent.root; } }
-
         public int childCount { get { return mChildren.Count; } }
 
         public int GetChildCount() { return mChildren.Count; }
@@ -98,28 +96,12 @@ namespace UnityEngine
             return t;
         }
 
-        public Transform FindChild(string path) { return Find(path); }
-
-        public int GetSiblingIndex() { return mParent == null ? 0 : mParent.mChildren.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (mParent == null)
                 return;
             mParent.mChildren.Remove(this);
             mParent.mChildren.Insert(Mathf.Clamp(index, 0, mParent.mChildren.Count), this);
-        }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (var t = this; t != null; t = t.mParent)
-                if (t == other)
-                    return true;
-            return false;
         }
 
         public Vector3 lossyScale
@@ -149,30 +131,23 @@ namespace UnityEngine
 
         public Vector3 right { get { return rotation * new Vector3(1, 0, 0); } }
 
-        public Vector3 TransformPoint(Vector3 point) { return position + rotation * Scale(lossyScale, point); }
+        internal Vector3 TransformPoint(Vector3 point) { return position + rotation * Scale(lossyScale, point); }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        internal Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = Inverse(rotation) * (point - position);
             Vector3 s = lossyScale;
             return new Vector3(s.x == 0 ? 0 : p.x / s.x, s.y == 0 ? 0 : p.y / s.y, s.z == 0 ? 0 : p.z / s.z);
         }
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
-            position += relativeTo == Space.Self ? rotation * translation : translation;
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self)
                 localRotation = Mul(localRotation, q);
             else
                 rotation = Mul(q, rotation);
         }
-
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 public class ActivityManager {
     
+    public const int ACT_OVER = 0, ACT_START = 1, ACT_END = 2;
     private static ActivityManager sInstance = null;
 
     private int mActIdNow;

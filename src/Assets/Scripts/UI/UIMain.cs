@@ -222,7 +222,7 @@ public class UIMain : MonoBehaviour
     {
         try
         {
-            UIActivityInfo.Create(mActId: ConfigManager.GetInstance().GetValueConfig()["pve_activeId"].AsInt);
+            UIActivityInfo.Create(ConfigManager.GetInstance().GetValueConfig()["pve_activeId"].AsInt);
         }
         catch
         {
@@ -443,13 +443,13 @@ public class UIMain : MonoBehaviour
     {
         if (SessionManager.GetInstance().GetAccount() != null)
         {
-            UIScanKeyNew.Create(UseACard: false);
+            UIScanKeyNew.Create(false);
         }
         else
         {
             UIPopupWarn.Create(ConfigManager.GetInstance().GetText("buy_car_Tips"), delegate
             {
-                UIregister.Create(bExit: false);
+                UIregister.Create(false);
             }, ConfigManager.GetInstance().GetText("buy_car_button"));
         }
     }
@@ -540,7 +540,7 @@ public class UIMain : MonoBehaviour
         json["skillInfo"] = string.Empty;
         StartCoroutine(DelayExecute(delegate
         {
-            UICarChoose.Create(json, 0, IsTry: false);
+            UICarChoose.Create(json, 0, false);
         }));
     }
 
@@ -551,13 +551,13 @@ public class UIMain : MonoBehaviour
         json["skillInfo"] = string.Empty;
         StartCoroutine(DelayExecute(delegate
         {
-            UICarChoose.Create(json, 0, IsTry: false);
+            UICarChoose.Create(json, 0, false);
         }));
     }
 
     public void Button_Name()
     {
-        mChangeName = UIUserName.Create(prompt: false, new UIUserName.Change(ChangeName));
+        mChangeName = UIUserName.Create(false, new UIUserName.Change(ChangeName));
     }
 
     public void Button_Cheat()

@@ -1,3 +1,4 @@
+using Protocol;
 using UnityEngine;
 using SimpleJSON;
 

@@ -147,7 +147,7 @@ public class UIActivityInfo : MonoBehaviour {
 		ImageResource.LoadCarSprite (image, carId, true, material_id);
 
 		Tools.SetImageToImage (mUIRank.transform.Find ("self/icon").GetComponent<Image>(), "UI/img/activity/rank_icon_" + mActConfig.GetGameType ());
-		string strGrade = dataUser == null ? ConfigManager.GetInstance().GetText("tip_ranking_fail") : dataUser ["point"];
+		string strGrade = dataUser == null ? ConfigManager.GetInstance().GetText("tip_ranking_fail") : (string)dataUser ["point"];
 		if (dataUser != null) {
 			if (mActConfig.GetGameType () == 2 || mActConfig.GetGameType () == 5) {//时间换算
 				int grade = int.Parse (strGrade);

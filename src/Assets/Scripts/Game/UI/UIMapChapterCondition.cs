@@ -1,3 +1,4 @@
+using Protocol;
 using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;

@@ -30,6 +30,7 @@ public class SemifinalInfo {
 
 
 public class SemifinalManager {
+    public enum ARENA_TYPE { SEMIFINAL = 1, FINAL = 2 }
     public int code { get; private set; }
     private static SemifinalManager sInstance;
     

@@ -1,3 +1,4 @@
+using Protocol;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;

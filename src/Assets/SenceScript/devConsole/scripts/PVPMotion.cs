@@ -40,7 +40,7 @@ public class PVPMotion
         return false;
     }
 
-    protected virtual void Process(CarInfo carInfo)
+    protected virtual void Process(CarInfo carInfo = null)
     {
         mCollideHandler.DoLogic(carInfo);   
     }

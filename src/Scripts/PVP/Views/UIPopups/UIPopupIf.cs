@@ -10,7 +10,7 @@ public class UIPopupIf : MonoBehaviour
     private Button mBtnOk;
     private Button mBtnBack;
 
-    public static UIPopupIf Create(string text, SystemDelegate.VoidDelegate confirmDel, SystemDelegate.VoidDelegate cancleDel)
+    public static UIPopupIf Create(string text, SystemDelegate.VoidDelegate confirmDel, SystemDelegate.VoidDelegate cancleDel = null)
     {
         GameObject ui = UIManager.GetInstance().CreateUI(GUI_PATH);
         UIPopupIf uiPopupWarn = ui.GetComponent<UIPopupIf>();

@@ -13,7 +13,7 @@ public class UISoloLoading : MonoBehaviour
 		CarFrame.GetInstance ().Show (false);
 	}
 
-	public static UISoloLoading Create(JSONNode node,int map)
+	public static UISoloLoading Create(JSONNode node,int map = 0)
 	{
 		GameObject matchPrefab = UIManager.GetInstance().CreateUI("UI/UISoloBuild/UISoloBuildingload");
 		UISoloLoading matchView = matchPrefab.GetComponent<UISoloLoading>();

@@ -10,6 +10,7 @@ public class UISoloOverRank : MonoBehaviour {
 		SoloGameType,
 		IsUserGroupId,
 		NotUserGroupId,
+		Other,
 	}
 	private Text mRankText;
 	private UISoloOverRankItem[] mRankItems;

@@ -7,7 +7,8 @@ public class PVPViewEvent
     {
         build,
         confirm,
-        removed
+        removed,
+        wait
     }
 
     public long opTime;
@@ -16,6 +17,7 @@ public class PVPViewEvent
     public SimpleJSON.JSONNode eventJson;
     public object extraData;
     public Status status;
+    public const Status statusEvent = Status.confirm;
 
     public PVPViewEvent(string eventName, long opTime, string carId)
     {
@@ -146,7 +148,7 @@ public class PVPSkillViewEvent : PVPViewEvent
     public string[] targetArray = new string[] { };
     public bool isForBoss;
     public PVPSkillViewEvent(string eventName, long opTime, string skillMark, int skillId, string carId, Vector3 oriPos,
-        string targetId, string[] targetArray = null, bool isForBoss = false)
+        string targetId = null, string[] targetArray = null, bool isForBoss = false)
         : base(eventName, opTime,carId)
     {
         this.skillMark = skillMark;

@@ -1,0 +1,6 @@
+public struct AIActionLogicStruct
+{
+    public AIActionType action;
+    public float turnSpeed;
+    public int stillTurn;
+}

@@ -1,0 +1,5 @@
+public enum AIActionType
+{
+    jump,
+    turn
+}

@@ -1,0 +1,6 @@
+public enum FTFState
+{
+	owenr,
+	member,
+	seek
+}

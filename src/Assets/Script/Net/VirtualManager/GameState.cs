@@ -1,0 +1,8 @@
+public enum GameState
+{
+    start,
+    waitReady,
+    cd,
+    run,
+    finish
+}

@@ -1,0 +1,5 @@
+public enum PVPPlayerState
+{
+    loop,
+    end
+}

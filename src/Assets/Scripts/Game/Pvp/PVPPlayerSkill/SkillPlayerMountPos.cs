@@ -1,0 +1,6 @@
+public enum SkillPlayerMountPos
+{
+    ui,
+    away远方,
+    car车
+}

@@ -1,0 +1,11 @@
+namespace Constant
+{
+    public enum SkillTarget
+    {
+        sMine,
+        sAllEnemys,
+        sRangeEnemys,
+        sTarget,
+        sArbitrary
+    }
+}

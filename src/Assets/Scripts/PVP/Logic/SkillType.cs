@@ -1,0 +1,7 @@
+namespace Constant
+{
+    public enum SkillType
+    {
+        sBuffSkill = 1
+    }
+}

@@ -1,0 +1,7 @@
+public enum BossState
+{
+    None,
+    Start,
+    Attack,
+    Dead
+}

@@ -1,0 +1,3 @@
+public enum ServerType {
+    ACCOUNT = 1
+}

@@ -1,0 +1,4 @@
+public enum AreaTypeParam
+{
+    空 = 0
+}

@@ -1,0 +1,4 @@
+public enum PVPCode
+{
+    Success = 0
+}

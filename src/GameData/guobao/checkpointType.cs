@@ -1,0 +1,13 @@
+namespace Protocol
+{
+    public enum checkpointType
+    {
+        dead,
+        limit,
+        distance,
+        gold,
+        BossBattle,
+        guide,
+        time
+    }
+}

@@ -1,0 +1,5 @@
+public enum DemoState
+{
+    sShooting,
+    sBoom
+}

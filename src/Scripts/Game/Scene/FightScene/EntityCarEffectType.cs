@@ -1,0 +1,6 @@
+public enum EntityCarEffectType
+{
+    frontLight,
+    rareLight,
+    lightSwitch
+}

@@ -1,0 +1,6 @@
+public enum LanguageType
+{
+    Ch,
+    Ko,
+    En
+}

@@ -1,0 +1,5 @@
+public enum PayChannel {
+	GO,
+	AliPay,
+	WXPay
+}

@@ -1,0 +1,5 @@
+public enum ShopType {
+	gold,
+	gem,
+	car
+}

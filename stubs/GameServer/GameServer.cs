@@ -1,0 +1,285 @@
+// A stand-in for the game's servers, written for this project so that the client's own code runs: it is
+// not the real server. HTTP on 127.0.0.1, speaking the protocol of the client's NetManager: a POST to
+// <any path>/<node> with a JSON object as the body, answered by a JSON object whose "ret" is 0 or the error
+// code the client handles. One process plays the gate (accounts, versions, area list, error log) and the
+// area (players, config tables); what the requests change is kept in memory.
+// Codes: 101 no player for the account, 102 account name taken, 103 wrong account name or password,
+// 104 unknown account, 105 account name or password not allowed, 106 unknown user or token,
+// 1201 not enough to pay, 1301 player name taken, 1337 player name length, 1366 player name characters,
+// 404 unknown node or table.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+public sealed class GameServer : IDisposable
+{
+    class Account { public string id, name, password; public bool guest; }
+
+    class User { public string userId, accountId, name, token; public int gold = 1000, gem = 100, nameCard = 1, editNameCount; }
+
+    static readonly System.Text.Json.JsonSerializerOptions sJsonOptions =
+        new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+    readonly HttpListener mListener = new HttpListener();
+    readonly string mConfigDir;
+    readonly int mPort;
+    readonly object mLock = new object();
+    readonly Dictionary<string, Account> mAccounts = new Dictionary<string, Account>();
+    readonly Dictionary<string, User> mUsers = new Dictionary<string, User>(); // by accountId
+    readonly List<JsonObject> mErrors = new List<JsonObject>();
+    int mNextId = 100000;
+
+    public int port { get { return mPort; } }
+
+    // The error reports received by error_add.
+    public IReadOnlyList<JsonObject> errors { get { lock (mLock) return mErrors.ToList(); } }
+
+    GameServer(int port, string configDir)
+    {
+        mPort = port;
+        mConfigDir = configDir;
+        mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+    }
+
+    public static GameServer Start(int port, string configDir)
+    {
+        var server = new GameServer(port, configDir ?? DefaultConfigDir());
+        server.mListener.Start();
+        Task.Run(server.Loop);
+        return server;
+    }
+
+    public void Dispose() { mListener.Close(); }
+
+    public static void Main(string[] args)
+    {
+        int port = 8000;
+        string config = null;
+        for (int i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--port") port = int.Parse(args[i + 1]);
+            if (args[i] == "--config") config = args[i + 1];
+        }
+        using (var server = Start(port, config))
+        {
+            Console.WriteLine("game server on 127.0.0.1:" + port + ", tables in " + server.mConfigDir);
+            Task.Delay(-1).Wait();
+        }
+    }
+
+    // src/Assets/Resources/Config of the repository that holds the working folder or this program.
+    static string DefaultConfigDir()
+    {
+        foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+            {
+                string path = Path.Combine(dir.FullName, "src", "Assets", "Resources", "Config");
+                if (Directory.Exists(path))
+                    return path;
+            }
+        return Path.Combine("src", "Assets", "Resources", "Config");
+    }
+
+    async Task Loop()
+    {
+        while (mListener.IsListening)
+        {
+            HttpListenerContext context;
+            try { context = await mListener.GetContextAsync(); }
+            catch (Exception) { return; }
+            _ = Task.Run(() => Serve(context));
+        }
+    }
+
+    void Serve(HttpListenerContext context)
+    {
+        JsonObject answer;
+        try
+        {
+            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            var request = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body) as JsonObject ?? new JsonObject();
+            string node = context.Request.Url.AbsolutePath.TrimEnd('/').Split('/').Last();
+            lock (mLock)
+                answer = Handle(node, request, "http://" + context.Request.Url.Authority);
+        }
+        catch (Exception e)
+        {
+            answer = Ret(400);
+            answer["info"] = e.Message;
+        }
+        byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString(sJsonOptions));
+        context.Response.ContentType = "application/json";
+        context.Response.ContentLength64 = bytes.Length;
+        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        context.Response.Close();
+    }
+
+    JsonObject Handle(string node, JsonObject q, string host)
+    {
+        switch (node)
+        {
+            case "get_ver_configs":
+                return new JsonObject { ["ret"] = 0, ["verFored"] = "0", ["addrFored"] = "", ["updateContent"] = "", ["verCtrl"] = new JsonArray() };
+            case "get_server_list":
+                return new JsonObject { ["ret"] = 0, ["server"] = host + "/area" };
+            case "account_guest_register":
+                return AccountAnswer(NewAccount("guest" + mNextId++, "", "", true));
+            case "check_guest_login":
+                return mAccounts.TryGetValue(Str(q, "accountId"), out var guest) ? AccountAnswer(guest) : Ret(104);
+            case "account_register":
+                return CheckAccountName(Str(q, "accountName"), Str(q, "password"))
+                    ?? AccountAnswer(NewAccount("acc" + mNextId++, Str(q, "accountName"), Str(q, "password"), false));
+            case "account_setting":
+                if (!mAccounts.TryGetValue(Str(q, "accountId"), out var bound)) return Ret(104);
+                var refused = CheckAccountName(Str(q, "accountName"), Str(q, "password"));
+                if (refused != null) return refused;
+                bound.name = Str(q, "accountName");
+                bound.password = Str(q, "password");
+                bound.guest = false;
+                return AccountAnswer(bound);
+            case "account_login":
+                var account = mAccounts.Values.FirstOrDefault(a => !a.guest && a.name == Str(q, "accountName"));
+                return account == null || account.password != Str(q, "password") ? Ret(103) : AccountAnswer(account);
+            case "error_add":
+                mErrors.Add(q);
+                return Ret(0);
+            case "load_md5":
+                var list = new JsonArray();
+                foreach (var file in Tables())
+                    list.Add(new JsonObject { ["name"] = Path.GetFileNameWithoutExtension(file), ["md5"] = Md5(file) });
+                return new JsonObject { ["ret"] = 0, ["content"] = list };
+            case "load_config":
+                var table = Tables().FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Str(q, "filename"));
+                if (table == null) return Ret(404);
+                return new JsonObject { ["ret"] = 0, ["name"] = Str(q, "filename"), ["md5"] = Md5(table), ["content"] = File.ReadAllText(table) };
+            case "ym_login":
+                return mUsers.TryGetValue(Str(q, "accountId"), out var user) ? LoginAnswer(user) : Ret(101);
+            case "ym_register":
+                return Register(q);
+            case "edit_userName":
+                return EditName(q);
+            case "polling_msg":
+                return new JsonObject { ["ret"] = 0, ["msgs"] = new JsonArray() };
+        }
+        return Ret(404);
+    }
+
+    JsonObject Register(JsonObject q)
+    {
+        string accountId = Str(q, "accountId");
+        if (accountId.Length == 0) return Ret(104);
+        if (mUsers.ContainsKey(accountId)) return Ret(1301);
+        string userId = (mNextId++).ToString();
+        string name = Str(q, "userName").Length > 0 ? Str(q, "userName") : "player" + userId;
+        var refused = CheckUserName(name);
+        if (refused != null) return refused;
+        var user = new User { userId = userId, accountId = accountId, name = name, token = Guid.NewGuid().ToString("N") };
+        mUsers[accountId] = user;
+        return LoginAnswer(user);
+    }
+
+    // The player's own name: nameCard if any, else the cost of game_config_values' editNameCost (gem/gold).
+    JsonObject EditName(JsonObject q)
+    {
+        var user = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        if (user == null) return Ret(106);
+        string name = Str(q, "userName");
+        var refused = CheckUserName(name);
+        if (refused != null) return refused;
+        var cost = new JsonObject();
+        if (user.nameCard > 0)
+            cost["nameCard"] = 1;
+        else
+            foreach (var item in EditNameCost())
+                cost[item.Key] = item.Value;
+        int gem = (int?)cost["gem"] ?? 0, gold = (int?)cost["gold"] ?? 0;
+        if (user.gem < gem || user.gold < gold) return Ret(1201);
+        user.gem -= gem;
+        user.gold -= gold;
+        user.nameCard -= (int?)cost["nameCard"] ?? 0;
+        user.name = name;
+        user.editNameCount++;
+        return new JsonObject { ["ret"] = 0, ["userName"] = name, ["count"] = user.editNameCount, ["cost"] = cost, ["gem"] = user.gem, ["gold"] = user.gold };
+    }
+
+    Dictionary<string, int> EditNameCost()
+    {
+        var cost = new Dictionary<string, int>();
+        string file = Path.Combine(mConfigDir, "game_config_values.json");
+        if (!File.Exists(file)) return cost;
+        var row = (JsonNode.Parse(File.ReadAllText(file)) as JsonArray)?.FirstOrDefault(r => (string)r?["key"] == "editNameCost");
+        var value = row?["value"];
+        var obj = value is JsonValue ? JsonNode.Parse(value.ToString()) as JsonObject : value as JsonObject;
+        if (obj != null)
+            foreach (var item in obj)
+                cost[item.Key] = int.Parse(item.Value.ToString());
+        return cost;
+    }
+
+    Account NewAccount(string id, string name, string password, bool guest)
+    {
+        var account = new Account { id = id, name = name, password = password, guest = guest };
+        mAccounts[id] = account;
+        return account;
+    }
+
+    // The rules of the client's UIregister: [0-9a-zA-Z_], 6 to 20 long; a password 6 to 16 long.
+    JsonObject CheckAccountName(string name, string password)
+    {
+        if (!Regex.IsMatch(name, "^[0-9a-zA-Z_]{6,20}$") || password.Length < 6 || password.Length > 16) return Ret(105);
+        return mAccounts.Values.Any(a => !a.guest && a.name == name) ? Ret(102) : null;
+    }
+
+    // The rules of the client's StrJudgeManager: Chinese characters (counting 2), letters and digits, 6 to 12.
+    JsonObject CheckUserName(string name)
+    {
+        int length = name.Length + name.Count(c => c >= '\u4E00' && c <= '\u9FA5');
+        if (length < 6 || length > 12) return Ret(1337);
+        if (!Regex.IsMatch(name, "^[\u4E00-\u9FA5a-zA-Z0-9]+$")) return Ret(1366);
+        return mUsers.Values.Any(u => u.name == name) ? Ret(1301) : null;
+    }
+
+    JsonObject AccountAnswer(Account a)
+    {
+        return new JsonObject { ["ret"] = 0, ["accountId"] = a.id, ["accountName"] = a.name, ["password"] = a.password, ["isGuest"] = a.guest ? 1 : 0 };
+    }
+
+    // What GameData.LoginData and the "on_login" listeners read.
+    JsonObject LoginAnswer(User u)
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        return new JsonObject
+        {
+            ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
+            ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = 0, ["glory"] = 0, ["editNameCount"] = u.editNameCount,
+            ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = 0,
+            ["girlType"] = "0", ["girls"] = new JsonArray(), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
+            ["content"] = new JsonObject { ["cars"] = new JsonArray(), ["propLockState"] = new JsonObject(), ["buildData"] = new JsonObject { ["props"] = new JsonArray() } },
+            ["story"] = new JsonObject(), ["strightCount"] = 0, ["msgTime"] = 0, ["msgs"] = new JsonArray(),
+            ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
+            ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,
+        };
+    }
+
+    IEnumerable<string> Tables()
+    {
+        return Directory.Exists(mConfigDir) ? Directory.GetFiles(mConfigDir, "*.json").OrderBy(f => f, StringComparer.Ordinal) : Enumerable.Empty<string>();
+    }
+
+    static string Md5(string file)
+    {
+        using (var md5 = MD5.Create())
+            return Convert.ToHexString(md5.ComputeHash(File.ReadAllBytes(file))).ToLowerInvariant();
+    }
+
+    static JsonObject Ret(int ret) { return new JsonObject { ["ret"] = ret }; }
+
+    static string Str(JsonObject q, string key) { return q[key]?.ToString() ?? ""; }
+}
