@@ -14,7 +14,7 @@ public static class Launcher
         string dataPath = args.Length > 1 && args[0] == "--data" ? args[1]
             : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "race-game");
         EnsureServer(new Uri(PlatformMetaData.Instance.url).Port);
-        Boot(dataPath);
+        Boot(dataPath, PlatformMetaData.Instance.url);
         EngineConsole.Run(Console.In, Console.Out);
     }
 
@@ -50,11 +50,12 @@ public static class Launcher
         }
     }
 
-    // The first scene's objects, in the order the start-up code finds them.
-    public static void Boot(string dataPath)
+    // The first scene's objects, in the order the start-up code finds them; url is the gate server's.
+    public static void Boot(string dataPath, string url)
     {
         Directory.CreateDirectory(dataPath);
         Application.persistentDataPath = dataPath;
+        PlatformMetaData.Instance.url = url;
         new GameObject("Purchase", typeof(Purchase));
         var ui = new GameObject("UIRoot");
         var camera = new GameObject("UICamera", typeof(Camera));

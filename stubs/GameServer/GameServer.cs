@@ -3,8 +3,8 @@
 // <any path>/<node> with a JSON object as the body, answered by a JSON object whose "ret" is 0 or the error
 // code the client handles. One process plays the gate (accounts, versions, area list, error log) and the
 // area (players, config tables); what the requests change is kept in memory.
-// Codes: 101 no player for the account, 102 account name taken, 103 wrong account name or password,
-// 104 unknown account, 105 account name or password not allowed, 106 unknown user or token,
+// Codes: 101 no player for the account, 102 account name taken,
+// 104 unknown account, 105 wrong or not allowed account name or password, 106 unknown user or token,
 // 1201 not enough to pay, 1301 player name taken, 1337 player name length, 1366 player name characters,
 // 404 unknown node or table.
 using System;
@@ -146,7 +146,7 @@ public sealed class GameServer : IDisposable
                 return AccountAnswer(bound);
             case "account_login":
                 var account = mAccounts.Values.FirstOrDefault(a => !a.guest && a.name == Str(q, "accountName"));
-                return account == null || account.password != Str(q, "password") ? Ret(103) : AccountAnswer(account);
+                return account == null || account.password != Str(q, "password") ? Ret(105) : AccountAnswer(account);
             case "error_add":
                 mErrors.Add(q);
                 return Ret(0);
@@ -165,6 +165,8 @@ public sealed class GameServer : IDisposable
                 return Register(q);
             case "edit_userName":
                 return EditName(q);
+            case "Activity_WebList":
+                return new JsonObject { ["ret"] = 0, ["data"] = new JsonArray() };
             case "polling_msg":
                 return new JsonObject { ["ret"] = 0, ["msgs"] = new JsonArray() };
         }

@@ -135,7 +135,8 @@ namespace SimpleJSON
             bool aNull = ReferenceEquals(a, null) || a.IsEmpty;
             bool bNull = b == null || (b is JSONNode n && n.IsEmpty);
             if (aNull || bNull) return aNull && bNull;
-            return b is string s ? a is JSONData && a.Value == s : ReferenceEquals(a, b); // node == "text" compares the text
+            if (b is string s) return a is JSONData && a.Value == s; // node == "text" compares the text
+            return a is JSONData && b is JSONData ? a.Value == ((JSONData)b).Value : ReferenceEquals(a, b); // so do two values
         }
 
         public static bool operator !=(JSONNode a, object b) { return !(a == b); }

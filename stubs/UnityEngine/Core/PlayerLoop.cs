@@ -397,6 +397,11 @@ namespace UnityEngine
             copy = v;
             if (v == null || v is string || v.GetType().IsValueType)
                 return true;
+            if (v is Events.UnityEventBase)
+            {
+                copy = ((Events.UnityEventBase)v).Clone(x => { Object mapped; return map.TryGetValue(x, out mapped) ? mapped : x; });
+                return true;
+            }
             var o = v as Object;
             if (!ReferenceEquals(o, null))
             {

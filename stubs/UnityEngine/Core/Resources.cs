@@ -154,6 +154,20 @@ namespace UnityEngine
             {
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                 var p = t.GetProperty(member, flags);
+                var e = p != null && p.CanRead ? p.GetValue(target) as Events.UnityEventBase : null;
+                if (e != null)
+                {
+                    // A call wired in the editor: "[child/path:]Component.Method", or an array of them.
+                    foreach (var call in value.ValueKind == JsonValueKind.Array ? value.EnumerateArray().ToArray() : new[] { value })
+                    {
+                        string s = call.GetString();
+                        int colon = s.IndexOf(':'), dot = s.LastIndexOf('.');
+                        var go = colon < 0 ? root : root.transform.Find(s.Substring(0, colon)).gameObject;
+                        var component = go.GetComponent(FindType(s.Substring(colon + 1, dot - colon - 1)));
+                        e.mPersistent.Add(new KeyValuePair<Component, string>(component, s.Substring(dot + 1)));
+                    }
+                    return;
+                }
                 if (p != null && p.CanWrite)
                 {
                     p.SetValue(target, Convert(value, p.PropertyType, root));

@@ -8,10 +8,27 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    // Not [Serializable]: each component builds its own events, so a clone never shares listeners.
+    // Not [Serializable]: each component builds its own events, so a clone never shares listeners. The calls
+    // wired in the editor (a prefab's "Button.onClick": "[child/path:]Component.Method") are serialized:
+    // Instantiate copies them with their targets moved into the clone, and they run before the listeners.
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> mListeners = new List<Delegate>();
+        internal readonly List<KeyValuePair<Component, string>> mPersistent = new List<KeyValuePair<Component, string>>();
+
+        internal UnityEventBase Clone(Func<Object, Object> remap)
+        {
+            var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
+            foreach (var call in mPersistent)
+                copy.mPersistent.Add(new KeyValuePair<Component, string>((Component)remap(call.Key), call.Value));
+            return copy;
+        }
+
+        internal void InvokePersistent(object arg)
+        {
+            foreach (var call in mPersistent.ToArray())
+                PlayerLoop.Call(call.Key, call.Value, arg);
+        }
 
         public void RemoveAllListeners() { mListeners.Clear(); }
     }
@@ -25,6 +42,7 @@ namespace UnityEngine.Events
         // Calls a snapshot of the listeners, so a listener may add or remove others.
         public void Invoke()
         {
+            InvokePersistent(null);
             foreach (UnityAction call in mListeners.ToArray())
                 call();
         }
@@ -38,6 +56,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (UnityAction<T0> call in mListeners.ToArray())
                 call(arg0);
         }

@@ -37,7 +37,7 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : UnityEvent { }
 
-        readonly ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick { get { return m_OnClick; } }
 
@@ -59,7 +59,7 @@ namespace UnityEngine.UI
 
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleGroup m_Group;
-        readonly ToggleEvent m_OnValueChanged = new ToggleEvent();
+        [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
 
         public ToggleEvent onValueChanged { get { return m_OnValueChanged; } }
 
@@ -99,8 +99,10 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] string m_Text = "";
-        readonly OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        readonly SubmitEvent m_OnEndEdit = new SubmitEvent();
+        // The Text that shows what was typed, as the screen reads it.
+        [SerializeField] Text m_TextComponent;
+        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } }
 
@@ -114,9 +116,18 @@ namespace UnityEngine.UI
                 value = value ?? "";
                 if (m_Text == value)
                     return;
-                m_Text = value;
+                SetText(value);
                 m_OnValueChanged.Invoke(value);
             }
+        }
+
+        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
+
+        void SetText(string value)
+        {
+            m_Text = value;
+            if (m_TextComponent != null)
+                m_TextComponent.text = value;
         }
 
         internal override string ConsoleState() { return "InputField \"" + m_Text + "\"" + Disabled; }
@@ -126,7 +137,7 @@ namespace UnityEngine.UI
         {
             return Tappable && Tap(() =>
             {
-                m_Text = text ?? "";
+                SetText(text ?? "");
                 m_OnValueChanged.Invoke(m_Text);
                 m_OnEndEdit.Invoke(m_Text);
             });

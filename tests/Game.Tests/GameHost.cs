@@ -1,0 +1,69 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Loader;
+
+// Starts the game in-process the way the launcher does, in an assembly load context of its own, so that a
+// new GameHost is a restart of the game with fresh statics; it is driven through the engine's console.
+public sealed class GameHost : IDisposable
+{
+    static readonly string[] sOwn = { "Assembly-CSharp", "UnityEngine", "Plugins", "Launcher" };
+    readonly Context mContext = new Context();
+    readonly MethodInfo mExecute;
+
+    class Context : AssemblyLoadContext
+    {
+        public Context() : base(true) { }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            return Array.IndexOf(sOwn, name.Name) < 0 ? null : LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+        }
+    }
+
+    public GameHost(string dataPath, int serverPort)
+    {
+        var engine = mContext.LoadFromAssemblyName(new AssemblyName("UnityEngine"));
+        engine.GetType("UnityEngine.Time").GetProperty("captureFramerate").SetValue(null, 60);
+        mExecute = engine.GetType("UnityEngine.EngineConsole").GetMethod("Execute");
+        mContext.LoadFromAssemblyName(new AssemblyName("Launcher")).GetType("Launcher").GetMethod("Boot")
+            .Invoke(null, new object[] { dataPath, "http://127.0.0.1:" + serverPort + "/race_car" });
+    }
+
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    public static string NewDataPath()
+    {
+        return Path.Combine(Path.GetTempPath(), "race-test-" + Guid.NewGuid().ToString("N"));
+    }
+
+    // A console command (show, click PATH, type PATH TEXT, key NAME, touch X Y, wait SECONDS); what it printed.
+    public string Run(string command)
+    {
+        var output = new StringWriter();
+        mExecute.Invoke(null, new object[] { command, output });
+        return output.ToString();
+    }
+
+    // Runs frames until `show` prints the text, for at most so many seconds of real time; the last `show`.
+    public string WaitFor(string text, double seconds = 20)
+    {
+        var clock = Stopwatch.StartNew();
+        string screen;
+        while (!(screen = Run("show")).Contains(text) && clock.Elapsed.TotalSeconds < seconds)
+            Run("wait 0.1");
+        return screen;
+    }
+
+    public void Dispose() { mContext.Unload(); }
+}
