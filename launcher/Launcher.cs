@@ -57,11 +57,12 @@ public static class Launcher
         Application.persistentDataPath = dataPath;
         PlatformMetaData.Instance.url = url;
         new GameObject("Purchase", typeof(Purchase));
-        var ui = new GameObject("UIRoot");
+        var ui = new GameObject("UIRoot", typeof(StoryDataManager));
         var camera = new GameObject("UICamera", typeof(Camera));
         camera.transform.SetParent(ui.transform);
         ui.AddComponent<UIManager>().cameraUI = camera.GetComponent<Camera>();
-        new GameObject("GameManager", typeof(NetManager), typeof(AudioManager), typeof(GamePlatform), typeof(ApplicationManager), typeof(LoginManager));
+        new GameObject("GameManager", typeof(NetManager), typeof(AudioManager), typeof(GamePlatform), typeof(ApplicationManager), typeof(LoginManager),
+            typeof(PVEManager), typeof(URLManager), typeof(HorseRaceManager), typeof(MsgPVPManager));
         UILogin.Create();
     }
 }
