@@ -48,7 +48,7 @@ public class Car {
 
     public bool HaveCarSkin(int material) {
         JSONArray skins = mCarJson["carMaterials"].AsArray;
-        if (skins == null) {
+        if (skins.Count == 0) {
             return material == materialId;
         }
         for (int i = 0; i < skins.Count; i++) {
@@ -61,7 +61,7 @@ public class Car {
 
     public void AddCarSkin(int carId, int material) {
         if (carId == this.carId && !HaveCarSkin(material)) {
-            if (mCarJson["carMaterials"].AsArray == null) {
+            if (mCarJson["carMaterials"].AsArray.Count == 0) {
                 mCarJson["carMaterials"].Add(new JSONData(materialId));
             }
             mCarJson["carMaterials"].Add(new JSONData(material));

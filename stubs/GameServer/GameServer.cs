@@ -22,7 +22,12 @@ public sealed class GameServer : IDisposable
 {
     class Account { public string id, name, password; public bool guest; }
 
-    class User { public string userId, accountId, name, token; public int gold = 1000, gem = 100, nameCard = 1, editNameCount; }
+    class User
+    {
+        public string userId, accountId, name, token, gameId = "";
+        public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state;
+        public JsonArray cars = new JsonArray();
+    }
 
     static readonly System.Text.Json.JsonSerializerOptions sJsonOptions =
         new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -169,6 +174,9 @@ public sealed class GameServer : IDisposable
                 return new JsonObject { ["ret"] = 0, ["data"] = new JsonArray() };
             case "polling_msg":
                 return new JsonObject { ["ret"] = 0, ["msgs"] = new JsonArray() };
+            case "ingame_check":
+                var player = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+                return player == null ? Ret(106) : new JsonObject { ["ret"] = 0, ["playerState"] = player.state, ["gameId"] = player.gameId };
         }
         return Ret(404);
     }
@@ -183,6 +191,8 @@ public sealed class GameServer : IDisposable
         var refused = CheckUserName(name);
         if (refused != null) return refused;
         var user = new User { userId = userId, accountId = accountId, name = name, token = Guid.NewGuid().ToString("N") };
+        foreach (var row in Rows("game_config_guest_init_data"))
+            user.cars.Add(NewCar(int.Parse(row["carId"].ToString())));
         mUsers[accountId] = user;
         return LoginAnswer(user);
     }
@@ -225,6 +235,23 @@ public sealed class GameServer : IDisposable
         return cost;
     }
 
+    // A car at level 1 in every attribute, named by the language table's car_name_<id>.
+    JsonObject NewCar(int carId)
+    {
+        var name = Rows("game_config_language").FirstOrDefault(r => (string)r["key"] == "car_name_" + carId);
+        var levels = new JsonObject();
+        foreach (var attribute in new[] { "hp", "sp", "re_sp", "g", "v", "a" })
+            levels[attribute] = 1;
+        return new JsonObject { ["carId"] = carId, ["carMaterial"] = 0, ["isEntity"] = 0, ["carLevel"] = levels,
+            ["ChineseName"] = (string)name?["chinese"], ["EnglishName"] = (string)name?["english"] };
+    }
+
+    IEnumerable<JsonNode> Rows(string table)
+    {
+        string file = Path.Combine(mConfigDir, table + ".json");
+        return File.Exists(file) ? (JsonNode.Parse(File.ReadAllText(file)) as JsonArray).Where(r => r != null) : Enumerable.Empty<JsonNode>();
+    }
+
     Account NewAccount(string id, string name, string password, bool guest)
     {
         var account = new Account { id = id, name = name, password = password, guest = guest };
@@ -261,9 +288,10 @@ public sealed class GameServer : IDisposable
         {
             ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
             ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = 0, ["glory"] = 0, ["editNameCount"] = u.editNameCount,
-            ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = 0,
-            ["girlType"] = "0", ["girls"] = new JsonArray(), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
-            ["content"] = new JsonObject { ["cars"] = new JsonArray(), ["propLockState"] = new JsonObject(), ["buildData"] = new JsonObject { ["props"] = new JsonArray() } },
+            ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state,
+            ["girlType"] = u.girlType.ToString(), ["girls"] = new JsonArray(new JsonObject { ["girlType"] = u.girlType }), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
+            ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = new JsonObject(),
+                ["buildData"] = new JsonObject { ["carId"] = u.cars.FirstOrDefault()?["carId"]?.ToString(), ["props"] = new JsonArray() } },
             ["story"] = new JsonObject(), ["strightCount"] = 0, ["msgTime"] = 0, ["msgs"] = new JsonArray(),
             ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
             ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,

@@ -20,6 +20,14 @@ public class StartTests : IDisposable
         mServer.Dispose();
     }
 
+    public static GameHost Start(string data, int port)
+    {
+        var game = new GameHost(data, port);
+        game.WaitFor("UIRoot/UILogin/Bundle");
+        game.Run("wait 0.1");
+        return game;
+    }
+
     GameHost Start()
     {
         var game = new GameHost(mData, mPort);
@@ -28,7 +36,8 @@ public class StartTests : IDisposable
         return game;
     }
 
-    static string Register(GameHost game, string accountName)
+    // Registers a new account; its first race (the guide race) follows, and its result screen.
+    public static string Register(GameHost game, string accountName)
     {
         game.Run("click UIRoot/UILogin/switch");
         game.Run("click UIRoot/UISignIn/registerNow");
@@ -78,6 +87,9 @@ public class StartTests : IDisposable
         using (var game = Start())
         {
             Register(game, "racer02");
+            game.WaitFor("UIRoot/UINGReward/Button_Ok", 60);
+            game.Run("click UIRoot/UINGReward/Button_Ok");
+            game.Run("click UIRoot/UIName/Button_Back");
             game.Run("click UIRoot/UIMain/Button_Name");
             game.Run("wait 1");
             game.Run("type UIRoot/UIName/InputField/input Speedy77");

@@ -82,8 +82,9 @@ namespace SimpleJSON
             else sb.Append("null");
         }
 
-        public virtual JSONArray AsArray { get { return mReal as JSONArray; } }
-        public virtual JSONClass AsObject { get { return mReal as JSONClass; } }
+        // As SimpleJSON's lazy creator: an empty node read as an array or object becomes an empty one.
+        public virtual JSONArray AsArray { get { return IsEmpty ? (JSONArray)Become(new JSONArray()) : mReal as JSONArray; } }
+        public virtual JSONClass AsObject { get { return IsEmpty ? (JSONClass)Become(new JSONClass()) : mReal as JSONClass; } }
 
         public int AsInt { get { return (int)AsLong; } }
         public float AsFloat { get { return (float)AsDouble; } }

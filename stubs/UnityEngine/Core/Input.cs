@@ -1,6 +1,6 @@
 // Stand-in for Unity (Input, Touch), written for this project from the scripts' calls. The console feeds it:
 // `touch X Y` is a tap at X,Y for one frame (touch and mouse button 0); `key left|right|up|down` tilts the
-// phone that way for one frame (Input.acceleration).
+// phone that way (Input.acceleration) until `key center` holds it level again.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -47,6 +47,7 @@ namespace UnityEngine
                 case "right": sAcceleration = new Vector3(1, 0, 0); return true;
                 case "up": sAcceleration = new Vector3(0, 1, 0); return true;
                 case "down": sAcceleration = new Vector3(0, -1, 0); return true;
+                case "center": sAcceleration = Vector3.zero; return true;
             }
             return false;
         }
@@ -54,7 +55,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             sTouches.Clear();
-            sAcceleration = Vector3.zero;
         }
     }
 }

@@ -29,11 +29,12 @@ namespace UnityEngine
         // Where the game keeps its files; the launcher sets it.
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "race-game");
 
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
         public static bool isEditor { get { return false; } }
 
-        public static bool isMobilePlatform { get { return false; } }
+        // The game runs as on a phone: the console's `key` tilts it (Input.acceleration).
+        public static bool isMobilePlatform { get { return true; } }
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.ChineseSimplified;
 

@@ -232,7 +232,7 @@ public class PVEManager : MonoBehaviour {
 		JSONNode carInfo = new JSONClass ();
 		int carId = GameData.GetInstance ().jsonBuildData ["carId"].AsInt;
 		json ["userId"] = GameData.GetInstance().userId;
-		json ["name"] = GameData.GetInstance ().userName;
+		json ["userName"] = GameData.GetInstance ().userName;
 		json ["carId"] = new JSONData(carId);
 		json ["carMaterial"] = new JSONData(CarManager.GetInstance().GetCarInfo(carId).materialId);
 		json ["skillId"] = GirlManager.GetInstance ().girlType.ToString ();

@@ -26,6 +26,12 @@ public class UINGReward : MonoBehaviour {
 		if (award.activeSelf) {
 			ConsumableManager.GetInstance ().SetRewardInfo (awards, award, 1);
 		}
+		JSONArray ranks = data["ranks"].AsArray;
+		string rankText = string.Empty;
+		for (int i = 0; i < ranks.Count; i++) {
+			rankText += ranks[i]["rank"].Value + ". " + ranks[i]["userName"].Value + "\n";
+		}
+		Gow.c (gameObject).Find<Text> ("ranks").text = rankText;
 		Gow.c (gameObject).Find<Button> ("Button_Ok").onClick.AddListener (Button_Ok);
 	}
 

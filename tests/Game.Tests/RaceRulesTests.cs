@@ -1,0 +1,106 @@
+using System.IO;
+using System.Linq;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+// The rules the race rests on, through the game's PVPManager and FrameHandler with their map and cars.
+[Collection("PlayerLoop")]
+public class RaceRulesTests
+{
+    readonly PVPManager mMgr = new PVPManager();
+
+    public RaceRulesTests()
+    {
+        PlayerLoop.Reset();
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "race-rules");
+        GameData.GetInstance().RefreshData(JSON.Parse("{\"userId\":\"p1\"}"));
+        PVPMgrProvider.Get().SetMgr(mMgr);
+        var net = new GameObject("net").AddComponent<PVENetWorkManager>();
+        net.Init();
+        mMgr.SetNetWorkManager(net);
+        var builder = new GameObject("pve").AddComponent<PVEManager>();
+        var message = new JSONClass();
+        message["ruleType"] = new JSONData(2);
+        message["seed"] = new JSONData(7);
+        message["map"] = new JSONData(0);
+        message["players"] = new JSONArray();
+        int[] levels = { 11, 6, 1 };
+        for (int i = 0; i < 3; i++)
+            message["players"].Add(builder.BuildNewCar(1, "p" + (i + 1), 1001, i, levels[i], 1, 1, 1, 1, levels[i], "car" + i, new JSONArray()));
+        mMgr.OnStartGame(message, "p1");
+        mMgr.OnRun(JSON.Parse("{\"events\":[],\"netTurn\":0}"));
+        Time.captureFramerate = 10;
+    }
+
+    CarInfo Car(string id) { return mMgr.GetFrameHandler().GetCarInfo(id); }
+
+    // Runs the race's turns for so many milliseconds of race time.
+    void Run(long ms)
+    {
+        var frames = mMgr.GetFrameHandler();
+        for (long end = frames.GetOpTime() + ms; frames.GetOpTime() < end;)
+        {
+            PlayerLoop.Step();
+            frames.DoFrame(end);
+        }
+    }
+
+    // The view events the race raises, as "event carId".
+    System.Collections.Generic.List<string> Listen(params string[] names)
+    {
+        var heard = new System.Collections.Generic.List<string>();
+        foreach (var name in names)
+            EventNotificationCenter.GetInstance().AddListener<PVPViewEvent>(name, e => heard.Add(e.eventName + " " + e.carId));
+        return heard;
+    }
+
+    [Fact]
+    public void CarsSideBySideCollideAndLoseControlForAWhile()
+    {
+        var heard = Listen("PVP_effect_collide");
+        Car("p2").position = Car("p1").position - new Vector3(30, 0, 0);
+        Run(100);
+
+        Assert.Contains("PVP_effect_collide p2", heard);
+        Assert.True(Car("p2").isUnControl);
+        Assert.True(Mathf.Abs(Car("p2").position.x - Car("p1").position.x) >= 60);
+        Run(mMgr.GetPvpRule().GetCollideLostTime() + 200);
+        Assert.False(Car("p2").isUnControl);
+    }
+
+    [Fact]
+    public void SkillHitsTheRivalsAndItsBuffEndsOnTime()
+    {
+        var heard = Listen("PVP_effect_buff_Cast", "PVP_effect_buff_end");
+        Run(1000);
+        var skill = mMgr.GetSkillFactory().CreateSkill("p1", Car("p1").position, ConfigManager.GetInstance().GetSkillConfig(12004), 0);
+        skill.OnStart();
+        Run(100);
+
+        Assert.Equal(new[] { "PVP_effect_buff_Cast p2", "PVP_effect_buff_Cast p3" }, heard.OrderBy(h => h));
+        Run(2500);
+        float slowed = Car("p2").SpeedY;
+        Assert.Equal(2, heard.Count);
+        Run(1000);
+        Assert.Contains("PVP_effect_buff_end p2", heard);
+        Assert.Contains("PVP_effect_buff_end p3", heard);
+        Run(3000);
+        Assert.True(slowed < 0.6f * Car("p2").SpeedY);
+    }
+
+    [Fact]
+    public void CarsAreRankedByDistanceAndByTheirArrival()
+    {
+        var heard = Listen("PVP_effect_finish_line");
+        Run(3000);
+        Assert.Equal(new[] { "p1", "p2", "p3" }, mMgr.GetFrameHandler().GetRankPlayers().Select(c => c.GetPlayerId()));
+        for (int i = 0; i < 400 && heard.Count < 3; i++)
+            Run(100);
+
+        Assert.Equal(3, heard.Count);
+        var ranks = mMgr.GetPVPResult().GetCarRanks();
+        Assert.Equal(heard, ranks.Select(c => "PVP_effect_finish_line " + c.GetPlayerId()));
+        Assert.True(ranks[0].finishTime < ranks[2].finishTime);
+    }
+}
