@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public class Component : Object
     {
         internal GameObject mGameObject;
@@ -16,8 +14,6 @@ namespace UnityEngine
         public Transform transform { get { return mGameObject.transform; } }
 
         public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
-
-        public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
 
         public bool CompareTag(string t) { return mGameObject.CompareTag(t); }
 
@@ -34,16 +30,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
 
         public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
-
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            mGameObject.SendMessage(method, value, options);
-        }
-
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            mGameObject.BroadcastMessage(method, value, options);
-        }
 
         // What the console's `show` prints for this component, or null; UI components say more.
         internal virtual string ConsoleState() { return null; }
@@ -99,17 +85,5 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { PlayerLoop.StopCoroutines(this, c => c.mMethod == methodName); }
 
         public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, c => true); }
-
-        public void Invoke(string methodName, float time) { PlayerLoop.Invoke(this, methodName, time, -1f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.Invoke(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
-
-        public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-
-        public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

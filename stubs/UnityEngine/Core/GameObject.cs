@@ -33,13 +33,11 @@ namespace UnityEngine
 
         public Transform transform { get { return mTransform; } }
 
-        public GameObject gameObject { get { return this; } }
-
         public string tag { get; set; } = "Untagged";
 
-        public int layer { get; set; }
-
         public bool CompareTag(string t) { return tag == t; }
+
+        public GameObject gameObject { get { return this; } }
 
         public bool activeSelf { get { return mActiveSelf; } }
 
@@ -124,21 +122,6 @@ namespace UnityEngine
                     return (T)(object)c;
             }
             return default(T);
-        }
-
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            foreach (var c in mComponents.OfType<MonoBehaviour>().ToArray())
-                received |= PlayerLoop.Call(c, method, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + method + " has no receiver on " + name);
-        }
-
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var c in GetComponentsInChildren<MonoBehaviour>())
-                PlayerLoop.Call(c, method, value);
         }
 
         // Finds an active object by name, or by a path from its root ("/Root/Child" or "Root/Child").

@@ -47,8 +47,6 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { PlayerLoop.DestroyNow(obj); }
 
-        public static void DontDestroyOnLoad(Object obj) { }
-
         public static T Instantiate<T>(T original) where T : Object { return (T)PlayerLoop.Clone(original, null, false); }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
@@ -93,8 +91,7 @@ namespace UnityEngine
         {
             var found = new List<Object>();
             foreach (var root in PlayerLoop.Roots())
-                foreach (var c in root.GetComponentsInChildren(type, false))
-                    found.Add(c);
+                found.AddRange(root.GetComponentsInChildren(type, false));
             return found.ToArray();
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop, written for this project: it brings components alive, runs their
-// messages, coroutines, Invoke calls and destroys, and advances Time, one frame per Step().
+// messages, coroutines and destroys, and advances Time, one frame per Step().
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ namespace UnityEngine
         static readonly List<GameObject> sRoots = new List<GameObject>();
         static readonly List<Behaviour> sBehaviours = new List<Behaviour>();
         static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
-        static readonly List<Invocation> sInvokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> sDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> sMethods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
         static readonly Stopwatch sClock = Stopwatch.StartNew();
@@ -24,15 +23,6 @@ namespace UnityEngine
         internal static bool sQuit;
         static readonly WaitForEndOfFrame sEndOfFrame = new WaitForEndOfFrame();
         static readonly object sNextFrame = new object();
-
-        class Invocation
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public float time, repeat;
-        }
-
-        public static bool quitRequested { get { return sQuit; } }
 
         internal static double realTime { get { return sClock.Elapsed.TotalSeconds; } }
 
@@ -231,40 +221,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            sInvokes.Add(new Invocation { owner = owner, method = method, time = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            sInvokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return sInvokes.Any(i => i.owner == (object)owner && i.method == method);
-        }
-
-        static void RunInvokes()
-        {
-            foreach (var i in sInvokes.ToArray())
-            {
-                if (i.owner.mDestroyed)
-                {
-                    sInvokes.Remove(i);
-                    continue;
-                }
-                if (Time.time < i.time)
-                    continue;
-                if (i.repeat > 0)
-                    i.time += i.repeat;
-                else
-                    sInvokes.Remove(i);
-                Call(i.owner, i.method, null);
-            }
-        }
-
         internal static void Destroy(Object obj, float delay)
         {
             if (!ReferenceEquals(obj, null))
@@ -348,7 +304,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject go, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(go.name, false) { tag = go.tag, layer = go.layer };
+            var copy = new GameObject(go.name, false) { tag = go.tag };
             copy.mActiveSelf = go.mActiveSelf;
             map[go] = copy;
             if (go.transform.GetType() != typeof(Transform))
@@ -443,7 +399,7 @@ namespace UnityEngine
             return false;
         }
 
-        // One frame: Start, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, destroys.
+        // One frame: Start, Update, coroutines, LateUpdate, end-of-frame coroutines, destroys.
         public static void Step()
         {
             foreach (var b in sBehaviours.ToArray())
@@ -458,7 +414,6 @@ namespace UnityEngine
                 if (b.mStarted && b.mOnEnabled && !b.mDestroyed)
                     Call(b, "Update", null);
             RunCoroutines(false);
-            RunInvokes();
             foreach (var b in sBehaviours.ToArray())
                 if (b.mStarted && b.mOnEnabled && !b.mDestroyed)
                     Call(b, "LateUpdate", null);
@@ -495,20 +450,7 @@ namespace UnityEngine
                 Step();
         }
 
-        // Runs frames until the condition holds or the seconds of real time run out; true if it held.
-        public static bool WaitFor(Func<bool> condition, float seconds)
-        {
-            double end = realTime + seconds;
-            while (!condition())
-            {
-                if (realTime >= end || sQuit)
-                    return false;
-                Step();
-            }
-            return true;
-        }
-
-        // Ends every object, coroutine and timer, so that a new game can start in the same process.
+        // Ends every object and coroutine, so that a new game can start in the same process.
         public static void Reset()
         {
             foreach (var root in sRoots.ToArray())
@@ -516,7 +458,6 @@ namespace UnityEngine
             sRoots.Clear();
             sBehaviours.Clear();
             sCoroutines.Clear();
-            sInvokes.Clear();
             sDestroys.Clear();
             sQuit = false;
         }
