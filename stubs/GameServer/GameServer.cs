@@ -27,6 +27,7 @@ public sealed class GameServer : IDisposable
         public string userId, accountId, name, token, gameId = "";
         public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state;
         public JsonArray cars = new JsonArray();
+        public JsonObject story = new JsonObject { ["0"] = new JsonObject { ["star"] = 0, ["level"] = 0 } };
     }
 
     static readonly System.Text.Json.JsonSerializerOptions sJsonOptions =
@@ -177,6 +178,8 @@ public sealed class GameServer : IDisposable
             case "ingame_check":
                 var player = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
                 return player == null ? Ret(106) : new JsonObject { ["ret"] = 0, ["playerState"] = player.state, ["gameId"] = player.gameId };
+            case "adventure_result":
+                return Adventure(q);
         }
         return Ret(404);
     }
@@ -195,6 +198,38 @@ public sealed class GameServer : IDisposable
             user.cars.Add(NewCar(int.Parse(row["carId"].ToString())));
         mUsers[accountId] = user;
         return LoginAnswer(user);
+    }
+
+    // A story race's stars: the checkpoint's unlockConditions {"1":a,"2":b,"3":c} against what its type counts, as the
+    // client's UIStarCondition does (dead: obstacles, limit: distance, distance: seconds, gold: distance, BossBattle: hp);
+    // a star or more pays the checkpoint's award and unlocks the next story.
+    JsonObject Adventure(JsonObject q)
+    {
+        var user = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        if (user == null) return Ret(106);
+        string mapId = Str(q, "mapId");
+        var row = Rows("game_config_pve_checkpoint").FirstOrDefault(r => r["id"].ToString() == mapId && (int)r["level"] == 0);
+        int type = int.TryParse(Str(q, "type"), out var t) ? t : -1;
+        if (row == null || user.story[mapId] == null || type < 0 || type > 4) return Ret(404);
+        var limits = JsonNode.Parse(Str(row.AsObject(), "unlockConditions") is var c && c.Length > 0 ? c : "{}").AsObject();
+        double.TryParse(Str(q, new[] { "destroyNum", "distance", "time", "distance", "hp" }[type]), out var value);
+        bool bigger = type == 1 || type == 4;
+        int star = Str(q, "isFinish") != "1" ? 0 : limits.Count(l => bigger ? value >= (double)l.Value : value <= (double)l.Value);
+        var award = new JsonObject();
+        var map = new JsonObject();
+        if (star > 0)
+        {
+            award = JsonNode.Parse(Str(row.AsObject(), "award")).AsObject();
+            user.gold += (int?)award["gold"] ?? 0;
+            user.gem += (int?)award["gem"] ?? 0;
+            string next = (int.Parse(mapId) + 1).ToString();
+            if (user.story[next] == null && Rows("game_config_pve_checkpoint").Any(r => r["id"].ToString() == next))
+                user.story[next] = new JsonObject { ["star"] = 0, ["level"] = 0 };
+            if (user.story[next] != null) map[next] = user.story[next].DeepClone();
+        }
+        int stars = Math.Max((int)user.story[mapId]["star"], star);
+        user.story[mapId]["star"] = stars;
+        return new JsonObject { ["ret"] = 0, ["star"] = star, ["stars"] = stars, ["award"] = award, ["map"] = map, ["gold"] = user.gold, ["gem"] = user.gem };
     }
 
     // The player's own name: nameCard if any, else the cost of game_config_values' editNameCost (gem/gold).
@@ -292,7 +327,7 @@ public sealed class GameServer : IDisposable
             ["girlType"] = u.girlType.ToString(), ["girls"] = new JsonArray(new JsonObject { ["girlType"] = u.girlType }), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
             ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = new JsonObject(),
                 ["buildData"] = new JsonObject { ["carId"] = u.cars.FirstOrDefault()?["carId"]?.ToString(), ["props"] = new JsonArray() } },
-            ["story"] = new JsonObject(), ["strightCount"] = 0, ["msgTime"] = 0, ["msgs"] = new JsonArray(),
+            ["story"] = u.story.DeepClone(), ["strightCount"] = 0, ["msgTime"] = 0, ["msgs"] = new JsonArray(),
             ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
             ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,
         };

@@ -65,5 +65,21 @@ public sealed class GameHost : IDisposable
         return screen;
     }
 
+    // A value of the running game: a static method or property of a game type, then a chain of members.
+    public object Eval(string type, params string[] chain)
+    {
+        var t = mContext.LoadFromAssemblyName(new AssemblyName("Assembly-CSharp")).GetType(type);
+        object o = null;
+        foreach (var name in chain)
+        {
+            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+            var m = t.GetMethod(name, all, null, Type.EmptyTypes, null);
+            var p = t.GetProperty(name, all);
+            o = m != null ? m.Invoke(o, null) : p != null ? p.GetValue(o) : t.GetField(name, all).GetValue(o);
+            t = o.GetType();
+        }
+        return o;
+    }
+
     public void Dispose() { mContext.Unload(); }
 }

@@ -26,6 +26,9 @@ public class RaceTests : IDisposable
         {
             StartTests.Register(game, "racer05");
             Assert.Contains("UIRoot/UIInGame/Rank/rankText", game.WaitFor("UIRoot/UIInGame/Rank/rankText"));
+            game.WaitFor("UIRoot/UIInGame/PropSkill  Button");
+            Assert.Equal("", game.Run("click UIRoot/UIInGame/PropSkill"));
+            Assert.Matches("message_txt  Text \"技能命中：电脑\\d,电脑\\d\"", game.WaitFor("技能命中"));
             string screen = game.WaitFor("UIRoot/UINGReward/ranks", 60);
 
             Assert.Matches("UIRoot/UINGReward/ranks  Text \"1\\. .+\\\\n2\\. .+\\\\n3\\. .+\\\\n\"", screen);
@@ -35,6 +38,59 @@ public class RaceTests : IDisposable
             screen = game.Run("show");
             Assert.Contains("UIRoot/UIMain/Button_Single  Button", screen);
             Assert.DoesNotContain("UIInGame", screen);
+        }
+    }
+
+    [Fact]
+    public void TiltingThePhoneSteersThePlayersCar()
+    {
+        using (var game = StartTests.Start(mData, mPort))
+        {
+            StartTests.Register(game, "racer06");
+            game.WaitFor("UIRoot/UIInGame/Rank/rankText");
+            game.Run("wait 4");
+            float x = X(game);
+            game.Run("key left");
+            game.Run("wait 1");
+            float left = X(game);
+            game.Run("key right");
+            game.Run("wait 2");
+            float right = X(game);
+            Assert.True(left < x - 50 && right > x + 50, x + " " + left + " " + right);
+        }
+    }
+
+    static float X(GameHost game)
+    {
+        return (float)game.Eval("PVPMgrProvider", "Get", "GetMgr", "GetMyCarInfo", "position", "x");
+    }
+
+    [Fact]
+    public void SingleRaceFromTheLobbyRunsToItsResultAndBack()
+    {
+        using (var game = StartTests.Start(mData, mPort))
+        {
+            StartTests.Register(game, "racer07");
+            game.WaitFor("UIRoot/UINGReward/Button_Ok", 60);
+            game.Run("click UIRoot/UINGReward/Button_Ok");
+            game.Run("click UIRoot/UIName/Button_Back");
+            game.Run("click UIRoot/UIMain/Button_Single");
+            Assert.Contains("mapItem(Clone)/name  Text \"城市赛道\"", game.Run("show"));
+            game.Run("click UIRoot/UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
+            game.WaitFor("UIRoot/UIBuildChoose/Button_Ok");
+            game.Run("click UIRoot/UIBuildChoose/Button_Ok");
+            Assert.Contains("UIRoot/UIInGame/Rank/rankText", game.WaitFor("UIRoot/UIInGame/Rank/rankText"));
+            string screen = game.WaitFor("UIRoot/UIOverLevelInfo/Button_Back", 60);
+
+            Assert.Contains("UIRoot/UIOverLevelInfo/info/target/value  Text \"9500m\"", screen);
+            game.Run("click UIRoot/UIOverLevelInfo/Button_Back");
+            game.WaitFor("UIRoot/UIMapChapterList/Button_Back");
+            game.Run("click UIRoot/UIMapChapterList/Button_Back");
+            game.Run("wait 0.5");
+            game.Run("click UIRoot/UIMapChoose/Button_Back");
+            screen = game.WaitFor("UIRoot/UIMain/Button_Single");
+            Assert.Contains("UIRoot/UIMain/Button_Single  Button", screen);
+            Assert.DoesNotContain("UIOverLevelInfo", screen);
         }
     }
 }

@@ -36,6 +36,19 @@ public class StartTests : IDisposable
         return game;
     }
 
+    // Logs the saved account in as a player does: the start button is locked until the version check is
+    // answered, so a tap that changes nothing is tapped again.
+    static string Login(GameHost game)
+    {
+        string screen = "";
+        for (int i = 0; i < 10 && !screen.Contains("UILoading") && !screen.Contains("UIMain"); i++)
+        {
+            game.Run("click UIRoot/UILogin/Button_SacnKey");
+            screen = game.WaitFor("UIRoot/UILoading", 3);
+        }
+        return game.WaitFor("UIRoot/UIMain/userName", 60);
+    }
+
     // Registers a new account; its first race (the guide race) follows, and its result screen.
     public static string Register(GameHost game, string accountName)
     {
@@ -99,9 +112,7 @@ public class StartTests : IDisposable
         using (var game = Start())
         {
             Assert.Contains("UIRoot/UILogin/account/Text  Text \"当前账号：racer02\"", game.Run("show"));
-            game.Run("click UIRoot/UILogin/Button_SacnKey");
-
-            Assert.Contains("UIRoot/UIMain/userName  Text \"Speedy77\"", game.WaitFor("UIRoot/UIMain/userName"));
+            Assert.Contains("UIRoot/UIMain/userName  Text \"Speedy77\"", Login(game));
         }
     }
 
@@ -137,8 +148,7 @@ public class StartTests : IDisposable
 
         using (var game = Start())
         {
-            game.Run("click UIRoot/UILogin/Button_SacnKey");
-            game.WaitFor("UIRoot/UIMain/userName");
+            Login(game);
         }
 
         Assert.Contains("快乐的", File.ReadAllText(Path.Combine(dir, "name_config.json")));

@@ -17,7 +17,10 @@ public class Tools
             Debug.LogError("Tools.createGameObject: no prefab " + path);
             return null;
         }
-        return GameObject.Instantiate(prefab);
+        // 以预制体名命名，调用者按名字查找（如 "UIRecord"）
+        GameObject go = GameObject.Instantiate(prefab);
+        go.name = prefab.name;
+        return go;
     }
 
     public static GameObject createGameObjectTr(string path, GameObject parent)
