@@ -80,9 +80,9 @@ public class RaceTests : IDisposable
             game.WaitFor("UIRoot/UIBuildChoose/Button_Ok");
             game.Run("click UIRoot/UIBuildChoose/Button_Ok");
             Assert.Contains("UIRoot/UIInGame/Rank/rankText", game.WaitFor("UIRoot/UIInGame/Rank/rankText"));
-            string screen = game.WaitFor("UIRoot/UIOverLevelInfo/Button_Back", 60);
+            string screen = game.WaitFor("UIRoot/UIOverLevelInfo/info/target/value  Text \"9500m\"", 60);
 
-            Assert.Contains("UIRoot/UIOverLevelInfo/info/target/value  Text \"9500m\"", screen);
+            Assert.Contains("UIRoot/UIOverLevelInfo/Button_Back  Button", screen);
             game.Run("click UIRoot/UIOverLevelInfo/Button_Back");
             game.WaitFor("UIRoot/UIMapChapterList/Button_Back");
             game.Run("click UIRoot/UIMapChapterList/Button_Back");
