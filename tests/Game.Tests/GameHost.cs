@@ -83,3 +83,55 @@ public sealed class GameHost : IDisposable
 
     public void Dispose() { mContext.Unload(); }
 }
+
+// A game server on a free loopback port and a data folder for the games a test starts, as the launcher does.
+public abstract class GameTests : IDisposable
+{
+    protected readonly int mPort = GameHost.FreePort();
+    protected readonly string mData = GameHost.NewDataPath();
+    protected readonly GameServer mServer;
+
+    protected GameTests()
+    {
+        mServer = GameServer.Start(mPort, Path.Combine(AppContext.BaseDirectory, "Resources", "Config"));
+    }
+
+    public void Dispose()
+    {
+        mServer.Dispose();
+    }
+
+    protected GameHost Start()
+    {
+        var game = new GameHost(mData, mPort);
+        game.WaitFor("UIRoot/UILogin/Bundle");
+        game.Run("wait 0.1");
+        return game;
+    }
+
+    // Logs the saved account in as a player does: the start button is locked until the version check is
+    // answered, so a tap that changes nothing is tapped again.
+    protected static string Login(GameHost game)
+    {
+        string screen = "";
+        for (int i = 0; i < 10 && !screen.Contains("UILoading") && !screen.Contains("UIMain"); i++)
+        {
+            game.Run("click UIRoot/UILogin/Button_SacnKey");
+            screen = game.WaitFor("UIRoot/UILoading", 3);
+        }
+        return game.WaitFor("UIRoot/UIMain/userName", 60);
+    }
+
+    // Registers a new account; its first race (the guide race) follows, and its result screen.
+    protected static string Register(GameHost game, string accountName)
+    {
+        game.Run("click UIRoot/UILogin/switch");
+        game.Run("click UIRoot/UISignIn/registerNow");
+        game.Run("type UIRoot/UIregister/input_name " + accountName);
+        game.Run("type UIRoot/UIregister/input_num secret1");
+        game.Run("type UIRoot/UIregister/input_num2 secret1");
+        game.Run("click UIRoot/UIregister/Button_OK");
+        return game.WaitFor("UIRoot/UIMain/userName");
+    }
+
+}

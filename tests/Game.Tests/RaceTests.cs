@@ -1,30 +1,14 @@
-using System;
-using System.IO;
 using Xunit;
 
 // The race as a player runs it from the launcher's console.
-public class RaceTests : IDisposable
+public class RaceTests : GameTests
 {
-    readonly int mPort = GameHost.FreePort();
-    readonly string mData = GameHost.NewDataPath();
-    readonly GameServer mServer;
-
-    public RaceTests()
-    {
-        mServer = GameServer.Start(mPort, Path.Combine(AppContext.BaseDirectory, "Resources", "Config"));
-    }
-
-    public void Dispose()
-    {
-        mServer.Dispose();
-    }
-
     [Fact]
     public void GuideRaceAfterRegisteringRunsToItsResultAndTheLobby()
     {
-        using (var game = StartTests.Start(mData, mPort))
+        using (var game = Start())
         {
-            StartTests.Register(game, "racer05");
+            Register(game, "racer05");
             Assert.Contains("UIRoot/UIInGame/Rank/rankText", game.WaitFor("UIRoot/UIInGame/Rank/rankText"));
             game.WaitFor("UIRoot/UIInGame/PropSkill  Button");
             Assert.Equal("", game.Run("click UIRoot/UIInGame/PropSkill"));
@@ -44,9 +28,9 @@ public class RaceTests : IDisposable
     [Fact]
     public void TiltingThePhoneSteersThePlayersCar()
     {
-        using (var game = StartTests.Start(mData, mPort))
+        using (var game = Start())
         {
-            StartTests.Register(game, "racer06");
+            Register(game, "racer06");
             game.WaitFor("UIRoot/UIInGame/Rank/rankText");
             game.Run("wait 4");
             float x = X(game);
@@ -68,9 +52,9 @@ public class RaceTests : IDisposable
     [Fact]
     public void SingleRaceFromTheLobbyRunsToItsResultAndBack()
     {
-        using (var game = StartTests.Start(mData, mPort))
+        using (var game = Start())
         {
-            StartTests.Register(game, "racer07");
+            Register(game, "racer07");
             game.WaitFor("UIRoot/UINGReward/Button_Ok", 60);
             game.Run("click UIRoot/UINGReward/Button_Ok");
             game.Run("click UIRoot/UIName/Button_Back");

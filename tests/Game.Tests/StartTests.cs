@@ -1,66 +1,10 @@
-using System;
 using System.IO;
 using Xunit;
 
 // The start as the launcher runs it: the login screen, registering, logging in again after a restart of the
 // game (not of the server), the lobby, its change-name box, and the branches they rest on.
-public class StartTests : IDisposable
+public class StartTests : GameTests
 {
-    readonly int mPort = GameHost.FreePort();
-    readonly string mData = GameHost.NewDataPath();
-    readonly GameServer mServer;
-
-    public StartTests()
-    {
-        mServer = GameServer.Start(mPort, Path.Combine(AppContext.BaseDirectory, "Resources", "Config"));
-    }
-
-    public void Dispose()
-    {
-        mServer.Dispose();
-    }
-
-    public static GameHost Start(string data, int port)
-    {
-        var game = new GameHost(data, port);
-        game.WaitFor("UIRoot/UILogin/Bundle");
-        game.Run("wait 0.1");
-        return game;
-    }
-
-    GameHost Start()
-    {
-        var game = new GameHost(mData, mPort);
-        game.WaitFor("UIRoot/UILogin/Bundle");
-        game.Run("wait 0.1");
-        return game;
-    }
-
-    // Logs the saved account in as a player does: the start button is locked until the version check is
-    // answered, so a tap that changes nothing is tapped again.
-    static string Login(GameHost game)
-    {
-        string screen = "";
-        for (int i = 0; i < 10 && !screen.Contains("UILoading") && !screen.Contains("UIMain"); i++)
-        {
-            game.Run("click UIRoot/UILogin/Button_SacnKey");
-            screen = game.WaitFor("UIRoot/UILoading", 3);
-        }
-        return game.WaitFor("UIRoot/UIMain/userName", 60);
-    }
-
-    // Registers a new account; its first race (the guide race) follows, and its result screen.
-    public static string Register(GameHost game, string accountName)
-    {
-        game.Run("click UIRoot/UILogin/switch");
-        game.Run("click UIRoot/UISignIn/registerNow");
-        game.Run("type UIRoot/UIregister/input_name " + accountName);
-        game.Run("type UIRoot/UIregister/input_num secret1");
-        game.Run("type UIRoot/UIregister/input_num2 secret1");
-        game.Run("click UIRoot/UIregister/Button_OK");
-        return game.WaitFor("UIRoot/UIMain/userName");
-    }
-
     [Fact]
     public void LoginScreenShowsVersionAndButtons()
     {
