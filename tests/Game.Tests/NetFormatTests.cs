@@ -2,24 +2,25 @@ using SimpleJSON;
 using Xunit;
 
 // The compact battle message format (TranslateBase, Tools/GameDataStruct, RobStrCompress_for_all).
+[Collection("PlayerLoop")]
 public class NetFormatTests
 {
     [Fact]
     public void RunEventMessagePacksAndReadsBack()
     {
-        var json = JSON.Parse("{\"cmd\":\"PVP.Event\",\"events\":[{\"turn\":\"12\",\"events\":[[\"1\",\"2\",\"3\"],[\"4\",\"5\",\"6\"]]}]," +
+        var json = JSON.Parse("{\"cmd\":\"PVP.run\",\"events\":[{\"turn\":\"12\",\"events\":[[\"1\",\"2\",\"3\"],[\"4\",\"5\",\"6\"]]}]," +
             "\"playerTrans\":{\"u1\":{\"uid\":\"u1\",\"turn\":\"12\",\"pos\":[\"1\",\"2\",\"3\"]}},\"netTurn\":\"7\",\"t\":\"100\",\"rt\":\"3\",\"d\":\"9\"}");
         string expected = json.ToString();
-        var transform = new RunEventRes();
+        var transform = NetMsgTransformManager.GetInstance().serverSendTransfrom;
 
-        string packed = transform.ToTransform(json);
-        var back = transform.ToJson(packed);
+        string packed = transform.TransfromToString(json);
+        var back = transform.TransfromToJson(packed);
 
-        Assert.StartsWith("PVP.Event:", packed);
+        Assert.StartsWith("PVP.run:", packed);
         Assert.True(packed.Length < expected.Length);
         Assert.Equal(JSON.Parse(expected)["events"].ToString(), back["events"].ToString());
         Assert.Equal("7", back["netTurn"].Value);
-        Assert.Equal("PVP.Event", back["cmd"].Value);
+        Assert.Equal("PVP.run", back["cmd"].Value);
         Assert.Equal(9, back["d"].AsInt);
     }
 
