@@ -62,7 +62,7 @@ public static class Launcher
         camera.transform.SetParent(ui.transform);
         ui.AddComponent<UIManager>().cameraUI = camera.GetComponent<Camera>();
         new GameObject("GameManager", typeof(NetManager), typeof(AudioManager), typeof(GamePlatform), typeof(ApplicationManager), typeof(LoginManager),
-            typeof(PVEManager), typeof(URLManager), typeof(HorseRaceManager), typeof(MsgPVPManager), typeof(PVENetWorkManager), typeof(PVPNetWorkManager));
+            typeof(PVEManager), typeof(URLManager), typeof(HorseRaceManager), typeof(MsgPVPManager), typeof(GroupInviteManager), typeof(PVENetWorkManager), typeof(PVPNetWorkManager));
         UILogin.Create();
     }
 }

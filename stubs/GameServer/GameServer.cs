@@ -3,10 +3,10 @@
 // <any path>/<node> with a JSON object as the body, answered by a JSON object whose "ret" is 0 or the error
 // code the client handles. One process plays the gate (accounts, versions, area list, error log) and the
 // area (players, config tables); what the requests change is kept in memory.
-// Codes: 101 no player for the account, 102 account name taken,
+// Codes: 101 no player for the account, 102 account name taken (or the account has a player already),
 // 104 unknown account, 105 wrong or not allowed account name or password, 106 unknown user or token,
-// 1201 not enough to pay, 1301 player name taken, 1337 player name length, 1366 player name characters,
-// 404 unknown node or table.
+// 1201 not enough to pay, 1301 player name characters, 1337 player name length, 1366 player name taken,
+// 404 unknown node or table. Each area's nodes are in a file of their own (a part of this class).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,11 +18,11 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
-public sealed class GameServer : IDisposable
+public sealed partial class GameServer : IDisposable
 {
     class Account { public string id, name, password; public bool guest; }
 
-    class User
+    partial class User
     {
         public string userId, accountId, name, token, gameId = "";
         public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state;
@@ -40,6 +40,8 @@ public sealed class GameServer : IDisposable
     readonly Dictionary<string, Account> mAccounts = new Dictionary<string, Account>();
     readonly Dictionary<string, User> mUsers = new Dictionary<string, User>(); // by accountId
     readonly List<JsonObject> mErrors = new List<JsonObject>();
+    // The nodes that the areas' files add: node name to its handler.
+    readonly Dictionary<string, Func<JsonObject, JsonObject>> mNodes = new Dictionary<string, Func<JsonObject, JsonObject>>();
     int mNextId = 100000;
 
     public int port { get { return mPort; } }
@@ -52,6 +54,7 @@ public sealed class GameServer : IDisposable
         mPort = port;
         mConfigDir = configDir;
         mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        AddMessageNodes();
     }
 
     public static GameServer Start(int port, string configDir)
@@ -113,7 +116,10 @@ public sealed class GameServer : IDisposable
             var request = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body) as JsonObject ?? new JsonObject();
             string node = context.Request.Url.AbsolutePath.TrimEnd('/').Split('/').Last();
             lock (mLock)
+            {
                 answer = Handle(node, request, "http://" + context.Request.Url.Authority);
+                HandOutMessages(request, answer);
+            }
         }
         catch (Exception e)
         {
@@ -129,6 +135,8 @@ public sealed class GameServer : IDisposable
 
     JsonObject Handle(string node, JsonObject q, string host)
     {
+        if (mNodes.TryGetValue(node, out var handler))
+            return handler(q);
         switch (node)
         {
             case "get_ver_configs":
@@ -173,10 +181,8 @@ public sealed class GameServer : IDisposable
                 return EditName(q);
             case "Activity_WebList":
                 return new JsonObject { ["ret"] = 0, ["data"] = new JsonArray() };
-            case "polling_msg":
-                return new JsonObject { ["ret"] = 0, ["msgs"] = new JsonArray() };
             case "ingame_check":
-                var player = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+                var player = Player(q);
                 return player == null ? Ret(106) : new JsonObject { ["ret"] = 0, ["playerState"] = player.state, ["gameId"] = player.gameId };
             case "adventure_result":
                 return Adventure(q);
@@ -188,7 +194,7 @@ public sealed class GameServer : IDisposable
     {
         string accountId = Str(q, "accountId");
         if (accountId.Length == 0) return Ret(104);
-        if (mUsers.ContainsKey(accountId)) return Ret(1301);
+        if (mUsers.ContainsKey(accountId)) return Ret(102);
         string userId = (mNextId++).ToString();
         string name = Str(q, "userName").Length > 0 ? Str(q, "userName") : "player" + userId;
         var refused = CheckUserName(name);
@@ -205,7 +211,7 @@ public sealed class GameServer : IDisposable
     // a star or more pays the checkpoint's award and unlocks the next story.
     JsonObject Adventure(JsonObject q)
     {
-        var user = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        var user = Player(q);
         if (user == null) return Ret(106);
         string mapId = Str(q, "mapId");
         var row = Rows("game_config_pve_checkpoint").FirstOrDefault(r => r["id"].ToString() == mapId && (int)r["level"] == 0);
@@ -235,7 +241,7 @@ public sealed class GameServer : IDisposable
     // The player's own name: nameCard if any, else the cost of game_config_values' editNameCost (gem/gold).
     JsonObject EditName(JsonObject q)
     {
-        var user = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        var user = Player(q);
         if (user == null) return Ret(106);
         string name = Str(q, "userName");
         var refused = CheckUserName(name);
@@ -281,6 +287,12 @@ public sealed class GameServer : IDisposable
             ["ChineseName"] = (string)name?["chinese"], ["EnglishName"] = (string)name?["english"] };
     }
 
+    // The logged-in player that sent the request (its userId and token), or null.
+    User Player(JsonObject q)
+    {
+        return mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+    }
+
     IEnumerable<JsonNode> Rows(string table)
     {
         string file = Path.Combine(mConfigDir, table + ".json");
@@ -306,8 +318,8 @@ public sealed class GameServer : IDisposable
     {
         int length = name.Length + name.Count(c => c >= '\u4E00' && c <= '\u9FA5');
         if (length < 6 || length > 12) return Ret(1337);
-        if (!Regex.IsMatch(name, "^[\u4E00-\u9FA5a-zA-Z0-9]+$")) return Ret(1366);
-        return mUsers.Values.Any(u => u.name == name) ? Ret(1301) : null;
+        if (!Regex.IsMatch(name, "^[\u4E00-\u9FA5a-zA-Z0-9]+$")) return Ret(1301);
+        return mUsers.Values.Any(u => u.name == name) ? Ret(1366) : null;
     }
 
     JsonObject AccountAnswer(Account a)
@@ -318,6 +330,7 @@ public sealed class GameServer : IDisposable
     // What GameData.LoginData and the "on_login" listeners read.
     JsonObject LoginAnswer(User u)
     {
+        GiveNotices(u);
         long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         return new JsonObject
         {
@@ -327,7 +340,7 @@ public sealed class GameServer : IDisposable
             ["girlType"] = u.girlType.ToString(), ["girls"] = new JsonArray(new JsonObject { ["girlType"] = u.girlType }), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
             ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = new JsonObject(),
                 ["buildData"] = new JsonObject { ["carId"] = u.cars.FirstOrDefault()?["carId"]?.ToString(), ["props"] = new JsonArray() } },
-            ["story"] = u.story.DeepClone(), ["strightCount"] = 0, ["msgTime"] = 0, ["msgs"] = new JsonArray(),
+            ["story"] = u.story.DeepClone(), ["strightCount"] = 0, ["msgTime"] = u.msgTime, ["msgs"] = new JsonArray(),
             ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
             ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,
         };

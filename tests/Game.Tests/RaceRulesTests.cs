@@ -69,6 +69,25 @@ public class RaceRulesTests
         Assert.False(Car("p2").isUnControl);
     }
 
+    // A car steered into the side of the road bounces off by the wall's restitution, and takes control and speed again.
+    [Fact]
+    public void CarDrivenIntoTheWallBouncesOffAndRegainsControl()
+    {
+        Run(1000);
+        float speed = Car("p1").SpeedY;
+        Car("p1").position = new Vector3(165, Car("p1").position.y, 0);
+        Car("p1").velocity = new Vector3(200, Car("p1").velocity.y, 0);
+        Car("p1").PostLogic();
+        Run(60);
+
+        Assert.True(Car("p1").isUnControl);
+        Run(mMgr.GetPvpRule().GetCollideLostTime() + 300);
+        Assert.False(Car("p1").isUnControl);
+        Assert.True(Car("p1").position.x < 160, Car("p1").position.ToString());
+        Run(2000);
+        Assert.True(Car("p1").SpeedY > 0.9f * speed, Car("p1").SpeedY + " " + speed);
+    }
+
     [Fact]
     public void SkillHitsTheRivalsAndItsBuffEndsOnTime()
     {

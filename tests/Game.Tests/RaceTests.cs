@@ -26,7 +26,7 @@ public class RaceTests : GameTests
     }
 
     [Fact]
-    public void TiltingThePhoneSteersThePlayersCar()
+    public void TiltingThePhoneSteersThePlayersCarIntoTheSideAndBackAndTheRaceEnds()
     {
         using (var game = Start())
         {
@@ -34,13 +34,20 @@ public class RaceTests : GameTests
             game.WaitFor("UIRoot/UIInGame/Rank/rankText");
             game.Run("wait 4");
             float x = X(game);
-            game.Run("key left");
-            game.Run("wait 1");
-            float left = X(game);
             game.Run("key right");
-            game.Run("wait 2");
+            for (int i = 0; i < 300 && X(game) < 165; i++)
+                game.Run("wait 0.1");
             float right = X(game);
-            Assert.True(left < x - 50 && right > x + 50, x + " " + left + " " + right);
+            game.Run("key left");
+            for (int i = 0; i < 300 && X(game) > right - 100; i++)
+                game.Run("wait 0.1");
+            float left = X(game);
+            game.Run("key center");
+            Assert.True(right >= 165 && left < right - 100, x + " " + right + " " + left);
+
+            string screen = game.WaitFor("UIRoot/UINGReward/ranks", 60);
+            Assert.Matches("UIRoot/UINGReward/ranks  Text \"1\\. .+\\\\n2\\. .+\\\\n3\\. .+\\\\n\"", screen);
+            Assert.Contains("player", screen);
         }
     }
 

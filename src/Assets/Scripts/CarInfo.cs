@@ -572,7 +572,7 @@ public class CarInfo
 
         Vector3 tempVel = FSHelper.FVector2ToVector3(mFSBody.LinearVelocity * 10f);
         float tempVelZ = mVelocity.z;
-        mVelocity.y = tempVel.y;
+        mVelocity = tempVel;
         mVelocity.z = tempVelZ;
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's screen and finger, written for this project: the player loop reads commands from a
-// text input between frames. show | click PATH | type PATH TEXT | key NAME | touch X Y | wait SECONDS | quit
+// text input between frames. show | click PATH | type PATH TEXT | drag PATH DX DY | key NAME | touch X Y | wait SECONDS | quit
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -54,6 +55,11 @@ namespace UnityEngine
                     if (words.Length < 3 || !Type(words[1], words[2]))
                         output.WriteLine("cannot type into " + (words.Length > 1 ? words[1] : ""));
                     break;
+                case "drag":
+                    var d = line.Trim().Split(' ');
+                    if (d.Length < 4 || !Drag(d[1], new Vector2(float.Parse(d[2], CultureInfo.InvariantCulture), float.Parse(d[3], CultureInfo.InvariantCulture))))
+                        output.WriteLine("cannot drag " + (d.Length > 1 ? d[1] : ""));
+                    break;
                 case "key":
                     if (words.Length < 2 || !Input.Key(words[1]))
                         output.WriteLine("no key " + (words.Length > 1 ? words[1] : ""));
@@ -70,7 +76,7 @@ namespace UnityEngine
                     Application.Quit();
                     break;
                 default:
-                    output.WriteLine("commands: show | click PATH | type PATH TEXT | key NAME | touch X Y | wait SECONDS | quit");
+                    output.WriteLine("commands: show | click PATH | type PATH TEXT | drag PATH DX DY | key NAME | touch X Y | wait SECONDS | quit");
                     break;
             }
             output.Flush();
@@ -88,7 +94,7 @@ namespace UnityEngine
         static void Show(Transform t, string path, StringBuilder text)
         {
             var states = t.gameObject.mComponents.Where(c => !(c is Behaviour) || ((Behaviour)c).enabled)
-                .Select(c => c.ConsoleState()).Where(s => s != null).ToArray();
+                .OrderBy(c => c is UI.Image).Select(c => c.ConsoleState()).Where(s => s != null).ToArray();
             if (states.Length > 0)
                 text.Append(path).Append("  ").AppendLine(string.Join("  ", states));
             foreach (var child in t.mChildren.ToArray())
@@ -103,6 +109,45 @@ namespace UnityEngine
             if (go == null)
                 return false;
             return go.GetComponents<Component>().Any(c => c.ConsoleClick());
+        }
+
+        // A finger's swipe on the active object at PATH, as the event system sends it: to the nearest object at or
+        // above it that handles drags, its begin-drag handlers, then the move over a few frames, then the end.
+        public static bool Drag(string path, Vector2 move)
+        {
+            var go = GameObject.Find(path);
+            Transform target = go == null ? null : go.transform;
+            while (target != null && target.GetComponent<IEventSystemHandler>() == null)
+                target = target.parent;
+            if (target == null)
+                return false;
+            const int steps = 5;
+            var data = new PointerEventData { delta = new Vector2(move.x / steps, move.y / steps) };
+            Send<IBeginDragHandler>(target, h => h.OnBeginDrag(data));
+            for (int i = 0; i < steps; i++)
+            {
+                Send<IDragHandler>(target, h => h.OnDrag(data));
+                PlayerLoop.Step();
+            }
+            Send<IEndDragHandler>(target, h => h.OnEndDrag(data));
+            PlayerLoop.Step();
+            return true;
+        }
+
+        // An event to each handler on the object; an exception is logged, as the event system does.
+        static void Send<T>(Transform target, Action<T> send)
+        {
+            foreach (var h in target.GetComponents<T>())
+            {
+                try
+                {
+                    send(h);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
 
         public static bool Type(string path, string text)

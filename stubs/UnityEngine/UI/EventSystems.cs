@@ -9,11 +9,17 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData { }
 
-    public class PointerEventData : BaseEventData { }
+    // A finger's event: delta is how far it moved since the last one (screen units).
+    public class PointerEventData : BaseEventData
+    {
+        public Vector2 delta { get; set; }
+    }
 
     public interface IEventSystemHandler { }
 
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 }

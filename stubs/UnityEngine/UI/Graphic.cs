@@ -63,6 +63,9 @@ namespace UnityEngine.UI
                 return s == null ? null : s.texture;
             }
         }
+
+        // Marks and icons are seen by `show`: an Image, and the name of the sprite it shows.
+        internal override string ConsoleState() { return overrideSprite == null ? "Image" : "Image \"" + overrideSprite.name + "\""; }
     }
 
     public class RawImage : MaskableGraphic { }
