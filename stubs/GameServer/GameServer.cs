@@ -55,7 +55,21 @@ public sealed partial class GameServer : IDisposable
         mConfigDir = configDir;
         mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         AddMessageNodes();
+        AddSocialNodes();
+        AddGarageNodes();
+        AddOnlineNodes();
+        AddStoryNodes();
+        AddScanNodes();
+        AddDevNodes();
     }
+
+    // Each area adds its nodes to mNodes in a file of its own.
+    partial void AddSocialNodes();
+    partial void AddGarageNodes();
+    partial void AddOnlineNodes();
+    partial void AddStoryNodes();
+    partial void AddScanNodes();
+    partial void AddDevNodes();
 
     public static GameServer Start(int port, string configDir)
     {

@@ -134,4 +134,13 @@ public abstract class GameTests : IDisposable
         return game.WaitFor("UIRoot/UIMain/userName");
     }
 
+    // Registers, runs the guide race to its end and returns to the lobby.
+    protected static string ToLobby(GameHost game, string accountName)
+    {
+        Register(game, accountName);
+        game.WaitFor("UIRoot/UINGReward/Button_Ok", 60);
+        game.Run("click UIRoot/UINGReward/Button_Ok");
+        game.Run("click UIRoot/UIName/Button_Back");
+        return game.WaitFor("UIRoot/UIMain/Button_Single");
+    }
 }

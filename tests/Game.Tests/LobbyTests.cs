@@ -4,15 +4,6 @@ using Xunit;
 // and the messages the server hands out (the operator's notice in the marquee).
 public class LobbyTests : GameTests
 {
-    // Registers, runs the guide race to its end and returns to the lobby.
-    static void ToLobby(GameHost game, string accountName)
-    {
-        Register(game, accountName);
-        game.WaitFor("UIRoot/UINGReward/Button_Ok", 60);
-        game.Run("click UIRoot/UINGReward/Button_Ok");
-        game.Run("click UIRoot/UIName/Button_Back");
-    }
-
     [Fact]
     public void GuidePagesTurnByDragAndCloseOnTheLastPage()
     {
