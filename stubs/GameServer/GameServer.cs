@@ -75,11 +75,12 @@ public sealed partial class GameServer : IDisposable
     {
         var server = new GameServer(port, configDir ?? DefaultConfigDir());
         server.mListener.Start();
+        server.StartBattle();
         Task.Run(server.Loop);
         return server;
     }
 
-    public void Dispose() { mListener.Close(); }
+    public void Dispose() { mListener.Close(); mBattle.Dispose(); }
 
     public static void Main(string[] args)
     {
@@ -349,8 +350,8 @@ public sealed partial class GameServer : IDisposable
         return new JsonObject
         {
             ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
-            ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = 0, ["glory"] = 0, ["editNameCount"] = u.editNameCount,
-            ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state,
+            ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = u.weekGold, ["glory"] = u.glory, ["editNameCount"] = u.editNameCount,
+            ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state, ["playerState"] = u.state, ["gameId"] = u.gameId,
             ["girlType"] = u.girlType.ToString(), ["girls"] = new JsonArray(new JsonObject { ["girlType"] = u.girlType }), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
             ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = new JsonObject(),
                 ["buildData"] = new JsonObject { ["carId"] = u.cars.FirstOrDefault()?["carId"]?.ToString(), ["props"] = new JsonArray() } },

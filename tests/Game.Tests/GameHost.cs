@@ -13,6 +13,7 @@ public sealed class GameHost : IDisposable
     static readonly string[] sOwn = { "Assembly-CSharp", "UnityEngine", "Plugins", "Launcher" };
     readonly Context mContext = new Context();
     readonly MethodInfo mExecute;
+    readonly Assembly mEngine;
 
     class Context : AssemblyLoadContext
     {
@@ -26,11 +27,17 @@ public sealed class GameHost : IDisposable
 
     public GameHost(string dataPath, int serverPort)
     {
-        var engine = mContext.LoadFromAssemblyName(new AssemblyName("UnityEngine"));
-        engine.GetType("UnityEngine.Time").GetProperty("captureFramerate").SetValue(null, 60);
-        mExecute = engine.GetType("UnityEngine.EngineConsole").GetMethod("Execute");
+        mEngine = mContext.LoadFromAssemblyName(new AssemblyName("UnityEngine"));
+        captureFramerate = 60;
+        mExecute = mEngine.GetType("UnityEngine.EngineConsole").GetMethod("Execute");
         mContext.LoadFromAssemblyName(new AssemblyName("Launcher")).GetType("Launcher").GetMethod("Boot")
             .Invoke(null, new object[] { dataPath, "http://127.0.0.1:" + serverPort + "/race_car" });
+    }
+
+    // The engine's Time.captureFramerate: 0 runs frames at the pace of the wall clock, which online races keep.
+    public int captureFramerate
+    {
+        set { mEngine.GetType("UnityEngine.Time").GetProperty("captureFramerate").SetValue(null, value); }
     }
 
     public static int FreePort()
@@ -81,7 +88,11 @@ public sealed class GameHost : IDisposable
         return o;
     }
 
-    public void Dispose() { mContext.Unload(); }
+    public void Dispose()
+    {
+        Run("quit");
+        mContext.Unload();
+    }
 }
 
 // A game server on a free loopback port and a data folder for the games a test starts, as the launcher does.
@@ -101,9 +112,9 @@ public abstract class GameTests : IDisposable
         mServer.Dispose();
     }
 
-    protected GameHost Start()
+    protected GameHost Start(string dataPath = null)
     {
-        var game = new GameHost(mData, mPort);
+        var game = new GameHost(dataPath ?? mData, mPort);
         game.WaitFor("UIRoot/UILogin/Bundle");
         game.Run("wait 0.1");
         return game;

@@ -35,6 +35,7 @@ namespace UnityEngine
                 else
                     PlayerLoop.Step();
             }
+            Application.Quit();
         }
 
         public static void Execute(string line, TextWriter output)

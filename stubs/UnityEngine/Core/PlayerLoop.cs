@@ -450,6 +450,16 @@ namespace UnityEngine
                 Step();
         }
 
+        // Application.Quit: OnApplicationQuit to every live behaviour, as Unity does before it quits; the loop ends.
+        internal static void Quit()
+        {
+            if (sQuit)
+                return;
+            sQuit = true;
+            foreach (var b in sBehaviours.Where(b => !b.mDestroyed).ToArray())
+                Call(b, "OnApplicationQuit", null);
+        }
+
         // Ends every object and coroutine, so that a new game can start in the same process.
         public static void Reset()
         {

@@ -48,7 +48,7 @@ namespace UnityEngine
 
         public static bool HasUserAuthorization(UserAuthorization mode) { return false; }
 
-        public static void Quit() { PlayerLoop.sQuit = true; }
+        public static void Quit() { PlayerLoop.Quit(); }
 
         internal static void Report(string condition, string stackTrace, LogType type)
         {

@@ -10,5 +10,5 @@ public enum GameType
     arcade = 6,
     t00 = 100,
     activity_1v4 = t00,
-    t0 = 1000
+    t0 = 500
 }

@@ -38,7 +38,7 @@ public class InGameUIManager
                 UIFaceToFaceOver.Create(json);
             };
         }
-        else if (gameType == GameType.arcade || gameType == GameType.pvp_2v2)
+        else if (gameType == GameType.arcade || gameType == GameType.pvp_2v2 || gameType == GameType.pvp_1v4)
         {
             return json =>
             {

@@ -1,0 +1,199 @@
+// The stand-in server's online races, a part of GameServer: matching (match, ingame_polling, cancle_match), the
+// races' rooms on the battle server (BattleServer.cs, on the HTTP port + 1, as the login answer's battlePort says)
+// and their results (game_over_polling), with the glory and gold that a result adds to the players.
+// Matching: the players waiting for one map are put in a room of ServerData's match.players when that many wait,
+// or when the first of them has waited match.seconds; robots from robot_config fill the room's empty places.
+// A result's ranks are the race's own (the first ReportResult); each real player gets match.glory[rank - 1]
+// glory (kept within game_config_values' gloryMin..gloryMax) and the race's gold as weekGold (up to weekGoldLimit),
+// which is added to their gold; a battle_result message tells them their bag.
+// Codes: 1201 in a race already (reconnect instead), 1202 the race has begun (no cancel), 1203 no result yet.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public sealed partial class GameServer
+{
+    partial class User
+    {
+        public int glory, weekGold;
+    }
+
+    // A race of the online modes: its room on the battle server and the players' entries.
+    sealed class Race
+    {
+        public string id;
+        public int map, gameType;
+        public JsonArray players;
+        public List<User> users;
+        public BattleServer.Room room;
+        public JsonObject result; // game_over_polling's result, once the race has one
+        public Func<Race, JsonArray, JsonObject> finish;
+    }
+
+    sealed class Waiting { public User user; public int map; public long since; }
+
+    BattleServer mBattle;
+    readonly List<Waiting> mWaiting = new List<Waiting>();
+    readonly Dictionary<string, Race> mRaces = new Dictionary<string, Race>();
+    readonly Random mRandom = new Random();
+
+    public BattleServer battle { get { return mBattle; } }
+
+    void StartBattle()
+    {
+        mBattle = new BattleServer(mPort + 1, Value("NetFrameTime"), Value("gameCDTime"), mLock);
+    }
+
+    partial void AddOnlineNodes()
+    {
+        mNodes["match"] = Match;
+        mNodes["ingame_polling"] = q =>
+        {
+            var user = Player(q);
+            if (user == null) return Ret(106);
+            MatchWaiting();
+            return Polling(user);
+        };
+        mNodes["cancle_match"] = q =>
+        {
+            var user = Player(q);
+            if (user == null) return Ret(106);
+            return mWaiting.RemoveAll(w => w.user == user) == 0 && user.state == 4 ? Ret(1202) : Ret(0);
+        };
+        mNodes["game_over_polling"] = q =>
+        {
+            if (Player(q) == null) return Ret(106);
+            if (!mRaces.TryGetValue(Str(q, "gameId"), out var race)) return Ret(404);
+            return race.result == null ? Ret(1203) : new JsonObject { ["ret"] = 0, ["result"] = race.result.DeepClone() };
+        };
+    }
+
+    JsonObject Match(JsonObject q)
+    {
+        var user = Player(q);
+        if (user == null) return Ret(106);
+        if (user.state == 4) return Ret(1201);
+        if (!int.TryParse(Str(q, "map"), out int map) || !Rows("game_config_map").Any(r => (int)r["id"] == map)) return Ret(404);
+        mWaiting.RemoveAll(w => w.user == user);
+        mWaiting.Add(new Waiting { user = user, map = map, since = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
+        MatchWaiting();
+        return Ret(0);
+    }
+
+    // Puts the waiting players of each map in rooms: a full room, or fewer (and robots) once the first has waited.
+    void MatchWaiting()
+    {
+        var match = mData["match"];
+        int size = (int)match["players"];
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        foreach (var group in mWaiting.GroupBy(w => w.map).ToList())
+        {
+            var waiting = group.OrderBy(w => w.since).ToList();
+            while (waiting.Count >= size || waiting.Count > 0 && now - waiting[0].since >= (int)match["seconds"] * 1000)
+            {
+                var users = waiting.Take(size).Select(w => w.user).ToList();
+                waiting.RemoveRange(0, users.Count);
+                mWaiting.RemoveAll(w => users.Contains(w.user));
+                OpenRace(group.Key, users, size, 0, new JsonObject { ["ruleType"] = 1 }, SoloResult);
+            }
+        }
+    }
+
+    // Opens a race on the battle server: its gameData is gameId, game_type, map, seed and the players (these users,
+    // then robots up to size), with the fields of rules (ruleType and any other of the race's rules); the players
+    // are in the race (playerState 4) until it has a result, which finish makes from the race's ranks.
+    Race OpenRace(int map, List<User> users, int size, int gameType, JsonObject rules, Func<Race, JsonArray, JsonObject> finish)
+    {
+        var race = new Race { id = "game" + mNextId++, map = map, gameType = gameType, users = users, finish = finish, players = new JsonArray() };
+        foreach (var u in users)
+        {
+            var car = u.cars.FirstOrDefault() ?? NewCar(1001);
+            race.players.Add(Entry(u.userId, u.name, car, u.girlType, new JsonArray(), true, race.players.Count));
+        }
+        var robots = Rows("robot_config").OrderBy(r => mRandom.Next()).ToList();
+        var names = Rows("name_config").SelectMany(a => Rows("name_config"), (a, b) => (string)a["surname"] + (string)b["name"]).OrderBy(n => mRandom.Next()).ToList();
+        for (int i = 0; race.players.Count < size && robots.Count > 0; i++)
+        {
+            var row = robots[i % robots.Count].AsObject();
+            var car = new JsonObject { ["carId"] = (int)row["carId"], ["carMaterial"] = 0, ["isEntity"] = 0, ["carLevel"] = new JsonObject() };
+            foreach (var attribute in new[] { "hp", "sp", "re_sp", "g", "v", "a" })
+                car["carLevel"][attribute] = (int)row[attribute];
+            race.players.Add(Entry("robot" + row["id"] + "_" + i, names[i % names.Count], car, (int)row["girlType"], JsonNode.Parse(Str(row, "props")).AsArray(), false, race.players.Count));
+        }
+        var gameData = rules.DeepClone().AsObject();
+        gameData["gameId"] = race.id;
+        gameData["game_type"] = gameType;
+        gameData["map"] = map;
+        gameData["seed"] = mRandom.Next();
+        gameData["players"] = race.players.DeepClone();
+        race.room = mBattle.Open(gameData, room =>
+        {
+            race.result = race.finish(race, room.result);
+            foreach (var u in users.Where(u => u.gameId == race.id))
+                u.state = 0;
+        }, room =>
+        {
+            foreach (var u in users.Where(u => u.gameId == race.id))
+                u.state = 0;
+        });
+        foreach (var u in users)
+        {
+            u.state = 4;
+            u.gameId = race.id;
+        }
+        mRaces[race.id] = race;
+        return race;
+    }
+
+    // A player of a race as gameData and the matching answers name it.
+    static JsonObject Entry(string userId, string name, JsonNode car, int girlType, JsonArray props, bool real, int index)
+    {
+        return new JsonObject
+        {
+            ["userId"] = userId, ["userName"] = name, ["carId"] = car["carId"]?.DeepClone(), ["carMaterial"] = car["carMaterial"]?.DeepClone(),
+            ["isEntity"] = car["isEntity"]?.DeepClone(), ["carLevel"] = car["carLevel"]?.DeepClone(), ["skillId"] = girlType, ["propSkills"] = props,
+            ["real"] = real ? 1 : 0, ["robot"] = real ? 0 : 1, ["groupId"] = index, ["first"] = null,
+        };
+    }
+
+    JsonObject Polling(User user)
+    {
+        if (user.state == 4 && mRaces.TryGetValue(user.gameId, out var race))
+            return new JsonObject
+            {
+                ["ret"] = 0, ["roomState"] = 2, ["gameId"] = race.id, ["map"] = race.map, ["players"] = race.players.DeepClone(),
+                ["server"] = new JsonObject { ["ip"] = "127.0.0.1", ["port"] = mPort + 1 },
+            };
+        return new JsonObject { ["ret"] = 0, ["roomState"] = mWaiting.Any(w => w.user == user) ? 1 : 0 };
+    }
+
+    // A solo race's result: its ranks, and each real player's glory and weekGold by rank (gloryResult).
+    JsonObject SoloResult(Race race, JsonArray ranks)
+    {
+        var glories = mData["match"]["glory"].AsArray();
+        int gloryMin = Value("gloryMin"), gloryMax = Value("gloryMax"), weekGoldLimit = Value("weekGoldLimit");
+        var gloryResult = new JsonObject();
+        foreach (var item in ranks.OfType<JsonObject>())
+        {
+            var user = race.users.FirstOrDefault(u => u.userId == Str(item, "userId"));
+            if (user == null || gloryResult.ContainsKey(user.userId)) continue;
+            int rank = int.TryParse(Str(item, "rank"), out var r) ? r : glories.Count;
+            int glory = Math.Clamp(user.glory + (int)glories[Math.Clamp(rank, 1, glories.Count) - 1], gloryMin, gloryMax) - user.glory;
+            int weekGold = Math.Clamp(double.TryParse(Str(item, "gold"), out var g) ? (int)g : 0, 0, Math.Max(0, weekGoldLimit - user.weekGold));
+            user.glory += glory;
+            user.weekGold += weekGold;
+            user.gold += weekGold;
+            gloryResult[user.userId] = new JsonObject { ["rank"] = rank, ["award"] = new JsonObject { ["glory"] = glory, ["weekGold"] = weekGold } };
+            Queue(user, "battle_result", new JsonObject { ["setBag"] = new JsonObject { ["gold"] = user.gold }, ["rank"] = rank, ["gameType"] = race.gameType, ["isUnShow"] = 0 });
+        }
+        return new JsonObject { ["ranks"] = ranks.DeepClone(), ["gloryResult"] = gloryResult, ["gameType"] = race.gameType };
+    }
+
+    // A number of game_config_values.
+    int Value(string key)
+    {
+        var value = Rows("game_config_values").FirstOrDefault(r => (string)r["key"] == key)?["value"];
+        return value == null ? 0 : int.Parse(value.ToString());
+    }
+}

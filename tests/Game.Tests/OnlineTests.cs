@@ -1,0 +1,263 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// Online races as players run them from the launcher's console (matching, the battle server, results), and the
+// battle server's turn rules that the race rests on. The race keeps the wall clock: its games run with
+// captureFramerate 0.
+public class OnlineTests : GameTests
+{
+    static void ToSoloMatch(GameHost game)
+    {
+        game.Run("click UIRoot/UIMain/Button_Game_Team");
+        game.Run("wait 0.6");
+        game.Run("click UIRoot/UICompetition/Button_Game_Single");
+        game.Run("wait 0.6");
+        game.Run("click UIRoot/UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
+        game.Run("click UIRoot/UIBuildChoose/Button_Ok");
+    }
+
+    // Runs both games by turns until `done` holds, for at most so many seconds.
+    static void RunBoth(GameHost a, GameHost b, Func<bool> done, double seconds)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < seconds)
+        {
+            a.Run("wait 0.05");
+            b.Run("wait 0.05");
+        }
+    }
+
+    // Where a game's race has a player's car.
+    static (float x, float y) Car(GameHost game, string userId)
+    {
+        foreach (var car in (IEnumerable)game.Eval("PVPMgrProvider", "Get", "GetMgr", "GetFrameHandler", "GetCarInfos"))
+            if ((string)car.GetType().GetMethod("GetPlayerId").Invoke(car, null) == userId)
+            {
+                object position = car.GetType().GetProperty("position").GetValue(car);
+                return ((float)position.GetType().GetField("x").GetValue(position), (float)position.GetType().GetField("y").GetValue(position));
+            }
+        throw new KeyNotFoundException(userId);
+    }
+
+    static string Text(string screen, string path)
+    {
+        return Regex.Match(screen, Regex.Escape(path) + "  Text \"([^\"]*)\"").Groups[1].Value;
+    }
+
+    [Fact]
+    public void TwoPlayersAndRobotsRaceEachOtherToTheResultAndGetTheirGlory()
+    {
+        using (var a = Start())
+        using (var b = Start(GameHost.NewDataPath()))
+        {
+            ToLobby(a, "racer21");
+            ToLobby(b, "racer22");
+            string idA = (string)a.Eval("GameData", "GetInstance", "userId"), idB = (string)b.Eval("GameData", "GetInstance", "userId");
+            a.captureFramerate = b.captureFramerate = 0;
+            ToSoloMatch(a);
+            ToSoloMatch(b);
+            Assert.Contains("UIRoot/UISoloBuilding/info/self/name  Text \"player" + idB + "\"", b.WaitFor("UISoloBuilding/info/self/name", 5));
+            RunBoth(a, b, () => a.Run("show").Contains("UIInGame/Rank") && b.Run("show").Contains("UIInGame/Rank"), 40);
+            RunBoth(a, b, () => Car(b, idA).y > 300, 20);
+
+            // A steers; B's race moves A's car aside, and A's race moves B's car on.
+            var seenA = Car(b, idA);
+            var seenB = Car(a, idB);
+            a.Run("key right");
+            RunBoth(a, b, () => Car(b, idA).x > seenA.x + 30, 10);
+            a.Run("key center");
+            Assert.True(Car(b, idA).x > seenA.x + 30 && Car(a, idB).y > seenB.y, seenA + " " + Car(b, idA) + " " + seenB + " " + Car(a, idB));
+
+            RunBoth(a, b, () => a.Run("show").Contains("UIOverInfo/rank") && b.Run("show").Contains("UIOverInfo/rank"), 60);
+            int rankA = int.Parse(Text(a.Run("show"), "UIRoot/UIOverInfo/rank/value")), rankB = int.Parse(Text(b.Run("show"), "UIRoot/UIOverInfo/rank/value"));
+            Assert.NotEqual(rankA, rankB);
+            var rankings = new List<string>();
+            foreach (var (game, rank) in new[] { (a, rankA), (b, rankB) })
+            {
+                game.Run("click UIRoot/UIOverInfo/Button_Ok");
+                string screen = game.Run("show");
+                Assert.Equal("第" + rank + "名", Text(screen, "UIRoot/UISoloOverRank/ranking/rankingword"));
+                rankings.Add(string.Join(",", Enumerable.Range(1, 4).Select(i => Text(screen, "UIRoot/UISoloOverRank/ranks/item" + i + "/name"))));
+                game.Run("click UIRoot/UISoloOverRank/Button_Ok");
+                int glory = new[] { 20, 10, 5, 0 }[rank - 1];
+                Assert.Contains("UIRoot/UIOverAward/award/num (2)  Text \"" + glory + "\"", game.Run("show"));
+                game.Run("click UIRoot/UIOverAward/Button_Ok");
+                Assert.Contains("UIRoot/UIMain/pvpinfo/gloryNum  Text \"" + glory + "\"", game.Run("show"));
+            }
+            Assert.Equal(rankings[0], rankings[1]);
+            Assert.Contains("player" + idA, rankings[0]);
+            Assert.Contains("player" + idB, rankings[0]);
+        }
+    }
+
+    [Fact]
+    public void PlayerWhoQuitsDuringARaceIsTakenBackToItAtLogin()
+    {
+        using (var game = Start())
+        {
+            ToLobby(game, "racer23");
+            game.captureFramerate = 0;
+            ToSoloMatch(game);
+            Assert.Contains("UIRoot/UIInGame/Rank/rankText", game.WaitFor("UIRoot/UIInGame/Rank/rankText", 40));
+        }
+        using (var game = Start())
+        {
+            game.captureFramerate = 0;
+            Login(game);
+            Assert.Contains("UIRoot/UIInGame/Rank/rankText", game.WaitFor("UIRoot/UIInGame/Rank/rankText", 30));
+            Assert.Matches("UIRoot/UIOverInfo/rank/value  Text \"[1-4]\"", game.WaitFor("UIRoot/UIOverInfo/rank/value", 60));
+        }
+    }
+
+    [Fact]
+    public void CancellingTheMatchLeavesTheQueue()
+    {
+        using (var game = Start())
+        {
+            ToLobby(game, "racer24");
+            game.captureFramerate = 0;
+            ToSoloMatch(game);
+            game.Run("wait 2.5");
+            game.Run("click UIRoot/UISoloBuilding/Button_OffBuild");
+            game.Run("wait 0.5");
+            Assert.DoesNotContain("UISoloBuilding", game.Run("show"));
+            game.Run("wait 6");
+            Assert.DoesNotContain("UIInGame", game.Run("show"));
+            game.Run("click UIRoot/UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
+            game.Run("click UIRoot/UIBuildChoose/Button_Ok");
+            game.Run("wait 0.5");
+            Assert.Contains("UIRoot/UISoloBuilding/Button_OffBuild", game.Run("show"));
+        }
+    }
+
+    // A player's connection to the battle server, speaking its lines.
+    sealed class Player : IDisposable
+    {
+        readonly TcpClient mClient = new TcpClient();
+        readonly StreamReader mReader;
+        readonly Stream mStream;
+        public readonly string id;
+
+        public Player(int port, string userId)
+        {
+            id = userId;
+            mClient.Connect("127.0.0.1", port);
+            mStream = mClient.GetStream();
+            mReader = new StreamReader(mStream, Encoding.UTF8);
+            mClient.ReceiveTimeout = 5000;
+        }
+
+        public void Send(string cmd, JsonObject msg = null)
+        {
+            msg = msg ?? new JsonObject();
+            msg["cmd"] = cmd;
+            msg["userId"] = id;
+            byte[] bytes = Encoding.UTF8.GetBytes(msg.ToJsonString() + "\r\n");
+            mStream.Write(bytes, 0, bytes.Length);
+        }
+
+        // The next message with this cmd (and whatever `match` asks).
+        public JsonObject Next(string cmd, Func<JsonObject, bool> match = null)
+        {
+            while (true)
+            {
+                var msg = JsonNode.Parse(mReader.ReadLine()).AsObject();
+                if ((string)msg["cmd"] == cmd && (match == null || match(msg)))
+                    return msg;
+            }
+        }
+
+        // The turns of PVP.run messages, until `until` holds for what was read: turn number to its events.
+        public SortedDictionary<int, string> Turns(Func<SortedDictionary<int, string>, bool> until)
+        {
+            var turns = new SortedDictionary<int, string>();
+            while (!until(turns) && turns.Count < 200)
+                foreach (var turn in Next("PVP.run")["events"].AsArray())
+                    turns[(int)turn["turn"]] = turn["events"].ToJsonString();
+            return turns;
+        }
+
+        public void Dispose() { mClient.Close(); }
+    }
+
+    void OpenRoom(List<JsonArray> results)
+    {
+        var players = new JsonArray(new JsonObject { ["userId"] = "p1", ["real"] = 1 }, new JsonObject { ["userId"] = "p2", ["real"] = 1 },
+            new JsonObject { ["userId"] = "r1", ["real"] = 0, ["robot"] = 1 });
+        mServer.battle.Open(new JsonObject { ["gameId"] = "rules", ["game_type"] = 0, ["ruleType"] = 1, ["map"] = 0, ["seed"] = 1, ["players"] = players },
+            room => results.Add(room.result), null);
+    }
+
+    [Fact]
+    public void EveryTurnCarriesEachPlayersOwnEventsToAllAndTheFirstReportIsTheResult()
+    {
+        var results = new List<JsonArray>();
+        OpenRoom(results);
+        using (var p1 = new Player(mPort + 1, "p1"))
+        using (var p2 = new Player(mPort + 1, "p2"))
+        {
+            p1.Send("PVP.GetGameData");
+            var data = p1.Next("PVP.GetGameData");
+            Assert.Equal(1, (int)data["state"]);
+            Assert.Equal("rules", (string)data["gameData"]["gameId"]);
+            p1.Send("PVP.BattleReady");
+            p2.Send("PVP.BattleReady");
+            Assert.True((long)p1.Next("PVP.countdown")["cd"] > 0);
+            p2.Next("PVP.countdown", m => (long)m["cd"] <= 0);
+
+            p1.Send("PVP.Event", new JsonObject { ["turn"] = 1, ["events"] = JsonNode.Parse("[[\"dir\",\"p1\",0.5],[\"dir\",\"p2\",-1],[\"jump\",\"r1\"]]") });
+            p2.Send("PVP.Event", new JsonObject { ["turn"] = 1, ["events"] = JsonNode.Parse("[[\"jump\",\"p2\"]]") });
+            var turns1 = p1.Turns(t => string.Concat(t.Values).Contains("[\"dir\",\"p1\",0.5]") && string.Concat(t.Values).Contains("[\"jump\",\"p2\"]"));
+            var turns2 = p2.Turns(t => t.Count >= turns1.Count);
+            Assert.Equal(Enumerable.Range(1, turns1.Count), turns1.Keys);
+            Assert.Equal(turns1.Values, turns2.Values.Take(turns1.Count));
+            string events = string.Concat(turns1.Values);
+            Assert.Contains("[\"dir\",\"p1\",0.5]", events);
+            Assert.Contains("[\"jump\",\"p2\"]", events);
+            Assert.DoesNotContain("-1", events);
+            Assert.DoesNotContain("r1", events);
+
+            p1.Send("PVP.ReportResult", new JsonObject { ["ranks"] = JsonNode.Parse("[{\"userId\":\"p1\",\"rank\":1},{\"userId\":\"p2\",\"rank\":2}]") });
+            Assert.Equal(0, (int)p1.Next("PVP.result")["force"]);
+            p2.Send("PVP.ReportResult", new JsonObject { ["ranks"] = JsonNode.Parse("[{\"userId\":\"p2\",\"rank\":1}]") });
+            p2.Next("PVP.result");
+            Assert.Equal("p1", (string)Assert.Single(results)[0]["userId"]);
+        }
+    }
+
+    [Fact]
+    public void ALateOrLosingPlayerIsSentTheTurnsItLost()
+    {
+        OpenRoom(new List<JsonArray>());
+        using (var p1 = new Player(mPort + 1, "p1"))
+        {
+            p1.Send("PVP.BattleReady");
+            p1.Next("PVP.countdown", m => (long)m["cd"] <= 0);
+            p1.Send("PVP.Event", new JsonObject { ["events"] = JsonNode.Parse("[[\"jump\",\"p1\"]]") });
+            var turns = p1.Turns(t => t.Count >= 20 && t.Values.Any(e => e.Contains("jump")));
+
+            p1.Send("PVP.Event", new JsonObject { ["lost"] = 1, ["netTurn"] = 5, ["events"] = null });
+            var resent = p1.Next("PVP.run", m => (int)m["events"][0]["turn"] == 6)["events"].AsArray();
+            Assert.Equal(turns.Where(t => t.Key > 5).Select(t => t.Value), resent.Take(turns.Count - 5).Select(t => t["events"].ToJsonString()));
+
+            using (var p2 = new Player(mPort + 1, "p2"))
+            {
+                p2.Send("PVP.GetGameData");
+                Assert.Equal(2, (int)p2.Next("PVP.GetGameData")["state"]);
+                p2.Send("PVP.BattleReady");
+                Assert.True((long)p2.Next("PVP.countdown")["cd"] <= 0);
+                var late = p2.Turns(t => t.Count >= turns.Count);
+                Assert.Equal(Enumerable.Range(1, late.Count), late.Keys);
+                Assert.Equal(turns.Values, late.Values.Take(turns.Count));
+            }
+        }
+    }
+}
