@@ -35,7 +35,7 @@ public sealed class BattleServer : IDisposable
     public sealed class Room
     {
         public readonly JsonObject gameData;
-        public readonly HashSet<string> realPlayers;
+        internal readonly HashSet<string> realPlayers;
         internal readonly Action<Room> onResult, onClose;
         internal readonly List<JsonArray> turns = new List<JsonArray>(); // turns[k - 1]: the events of turn k
         internal JsonArray pending = new JsonArray();
@@ -51,11 +51,9 @@ public sealed class BattleServer : IDisposable
             realPlayers = new HashSet<string>(data["players"].AsArray().Where(p => (int?)p["real"] != 0).Select(p => p["userId"].ToString()));
         }
 
-        public string id { get { return gameData["gameId"].ToString(); } }
         // The ranks of the first PVP.ReportResult, or null.
         public JsonArray result { get; internal set; }
         public bool closed { get; internal set; }
-        public int turnCount { get { return turns.Count; } }
     }
 
     sealed class Connection
@@ -163,7 +161,7 @@ public sealed class BattleServer : IDisposable
         if (c.room == null && userId != null)
         {
             c.userId = userId;
-            c.room = mRooms.LastOrDefault(r => !r.closed && r.realPlayers.Contains(userId));
+            c.room = mRooms.LastOrDefault(r => r.realPlayers.Contains(userId));
         }
         var room = c.room;
         switch (cmd)

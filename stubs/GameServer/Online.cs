@@ -6,6 +6,8 @@
 // A result's ranks are the race's own (the first ReportResult); each real player gets match.glory[rank - 1]
 // glory (kept within game_config_values' gloryMin..gloryMax) and the race's gold as weekGold (up to weekGoldLimit),
 // which is added to their gold; a battle_result message tells them their bag.
+// A player's state (playerState in ingame_check and the login answer, "s" in the answers here): 2 waiting for a
+// match, 4 in a race until its result, else 0.
 // Codes: 1201 in a race already (reconnect instead), 1202 the race has begun (no cancel), 1203 no result yet.
 using System;
 using System.Collections.Generic;
@@ -19,16 +21,14 @@ public sealed partial class GameServer
         public int glory, weekGold;
     }
 
-    // A race of the online modes: its room on the battle server and the players' entries.
+    // A race of the online modes: its players' entries and, once it has one, game_over_polling's result.
     sealed class Race
     {
         public string id;
         public int map, gameType;
         public JsonArray players;
         public List<User> users;
-        public BattleServer.Room room;
-        public JsonObject result; // game_over_polling's result, once the race has one
-        public Func<Race, JsonArray, JsonObject> finish;
+        public JsonObject result;
     }
 
     sealed class Waiting { public User user; public int map; public long since; }
@@ -59,13 +59,16 @@ public sealed partial class GameServer
         {
             var user = Player(q);
             if (user == null) return Ret(106);
-            return mWaiting.RemoveAll(w => w.user == user) == 0 && user.state == 4 ? Ret(1202) : Ret(0);
+            if (mWaiting.RemoveAll(w => w.user == user) == 0 && user.state == 4) return Ret(1202);
+            user.state = 0;
+            return State(user, Ret(0));
         };
         mNodes["game_over_polling"] = q =>
         {
-            if (Player(q) == null) return Ret(106);
+            var user = Player(q);
+            if (user == null) return Ret(106);
             if (!mRaces.TryGetValue(Str(q, "gameId"), out var race)) return Ret(404);
-            return race.result == null ? Ret(1203) : new JsonObject { ["ret"] = 0, ["result"] = race.result.DeepClone() };
+            return race.result == null ? Ret(1203) : State(user, new JsonObject { ["ret"] = 0, ["result"] = race.result.DeepClone() });
         };
     }
 
@@ -77,8 +80,9 @@ public sealed partial class GameServer
         if (!int.TryParse(Str(q, "map"), out int map) || !Rows("game_config_map").Any(r => (int)r["id"] == map)) return Ret(404);
         mWaiting.RemoveAll(w => w.user == user);
         mWaiting.Add(new Waiting { user = user, map = map, since = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
+        user.state = 2;
         MatchWaiting();
-        return Ret(0);
+        return State(user, Ret(0));
     }
 
     // Puts the waiting players of each map in rooms: a full room, or fewer (and robots) once the first has waited.
@@ -105,7 +109,7 @@ public sealed partial class GameServer
     // are in the race (playerState 4) until it has a result, which finish makes from the race's ranks.
     Race OpenRace(int map, List<User> users, int size, int gameType, JsonObject rules, Func<Race, JsonArray, JsonObject> finish)
     {
-        var race = new Race { id = "game" + mNextId++, map = map, gameType = gameType, users = users, finish = finish, players = new JsonArray() };
+        var race = new Race { id = "game" + mNextId++, map = map, gameType = gameType, users = users, players = new JsonArray() };
         foreach (var u in users)
         {
             var car = u.cars.FirstOrDefault() ?? NewCar(1001);
@@ -127,9 +131,9 @@ public sealed partial class GameServer
         gameData["map"] = map;
         gameData["seed"] = mRandom.Next();
         gameData["players"] = race.players.DeepClone();
-        race.room = mBattle.Open(gameData, room =>
+        mBattle.Open(gameData, room =>
         {
-            race.result = race.finish(race, room.result);
+            race.result = finish(race, room.result);
             foreach (var u in users.Where(u => u.gameId == race.id))
                 u.state = 0;
         }, room =>
@@ -160,12 +164,19 @@ public sealed partial class GameServer
     JsonObject Polling(User user)
     {
         if (user.state == 4 && mRaces.TryGetValue(user.gameId, out var race))
-            return new JsonObject
+            return State(user, new JsonObject
             {
                 ["ret"] = 0, ["roomState"] = 2, ["gameId"] = race.id, ["map"] = race.map, ["players"] = race.players.DeepClone(),
                 ["server"] = new JsonObject { ["ip"] = "127.0.0.1", ["port"] = mPort + 1 },
-            };
-        return new JsonObject { ["ret"] = 0, ["roomState"] = mWaiting.Any(w => w.user == user) ? 1 : 0 };
+            });
+        return State(user, new JsonObject { ["ret"] = 0, ["roomState"] = mWaiting.Any(w => w.user == user) ? 1 : 0 });
+    }
+
+    // An answer with the player's state "s" (GameData keeps it: 2 matching, 4 racing, 0 neither).
+    static JsonObject State(User user, JsonObject answer)
+    {
+        answer["s"] = user.state;
+        return answer;
     }
 
     // A solo race's result: its ranks, and each real player's glory and weekGold by rank (gloryResult).
