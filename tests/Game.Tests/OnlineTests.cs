@@ -24,6 +24,14 @@ public class OnlineTests : GameTests
         game.Run("click UIRoot/UIBuildChoose/Button_Ok");
     }
 
+    // A new player in the lobby who starts a solo online race, the race's clock being the wall clock.
+    static void NewPlayerMatches(GameHost game, string accountName)
+    {
+        ToLobby(game, accountName);
+        game.captureFramerate = 0;
+        ToSoloMatch(game);
+    }
+
     // Runs both games by turns until `done` holds, for at most so many seconds.
     static void RunBoth(GameHost a, GameHost b, Func<bool> done, double seconds)
     {
@@ -103,9 +111,7 @@ public class OnlineTests : GameTests
     {
         using (var game = Start())
         {
-            ToLobby(game, "racer23");
-            game.captureFramerate = 0;
-            ToSoloMatch(game);
+            NewPlayerMatches(game, "racer23");
             Assert.Contains("UIRoot/UIInGame/Rank/rankText", game.WaitFor("UIRoot/UIInGame/Rank/rankText", 40));
         }
         using (var game = Start())
@@ -122,9 +128,7 @@ public class OnlineTests : GameTests
     {
         using (var game = Start())
         {
-            ToLobby(game, "racer24");
-            game.captureFramerate = 0;
-            ToSoloMatch(game);
+            NewPlayerMatches(game, "racer24");
             game.Run("wait 2.5");
             game.Run("click UIRoot/UISoloBuilding/Button_OffBuild");
             game.Run("wait 0.5");
