@@ -1,6 +1,7 @@
 // Stand-in for the EasyAR SDK, written for this project from the scripts' calls; not the real library.
-// There is no camera here: the engine starts, finds the scene's AR cameras, and never recognizes a target,
-// so TargetFound and TextMessage are never raised.
+// The phone's camera sees nothing by itself: only a code that the console's `scan TEXT` holds up to it, which
+// each started CameraDevice tells by TextMessage, and each AR camera built by ARBuilder passes on as its own
+// TextMessage. No image target is ever recognized, so TargetFound is never raised.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,13 +19,60 @@ namespace EasyAR
         public Target Target { get; set; }
     }
 
-#pragma warning disable CS0067 // raised when a target is recognized, which never happens without a camera
+    // The phone's camera, filming from Start to Stop.
+    public class CameraDevice
+    {
+        bool mStarted;
+
+        public event Action<string> TextMessage;
+
+        public bool Start()
+        {
+            if (!mStarted)
+                EngineConsole.CodeShown += See;
+            mStarted = true;
+            return true;
+        }
+
+        public bool Stop()
+        {
+            EngineConsole.CodeShown -= See;
+            mStarted = false;
+            return true;
+        }
+
+        void See(string text)
+        {
+            if (TextMessage != null)
+                TextMessage(text);
+        }
+    }
+
     public class ARCameraBaseBehaviour : MonoBehaviour
     {
+        CameraDevice mDevice;
+
+#pragma warning disable CS0067 // raised when an image target is recognized, which never happens here
         public event Action<ARCameraBaseBehaviour, TargetAbstractBehaviour, Target> TargetFound;
-        public event Action<ARCameraBaseBehaviour, string> TextMessage;
-    }
 #pragma warning restore CS0067
+        public event Action<ARCameraBaseBehaviour, string> TextMessage;
+
+        // Films from the build until the camera's object is destroyed.
+        internal void StartFilming()
+        {
+            if (mDevice != null)
+                return;
+            mDevice = new CameraDevice();
+            mDevice.TextMessage += text => { if (TextMessage != null) TextMessage(this, text); };
+            mDevice.Start();
+        }
+
+        void OnDestroy()
+        {
+            if (mDevice != null)
+                mDevice.Stop();
+        }
+    }
 
     public static class Engine
     {
@@ -53,10 +101,12 @@ namespace EasyAR
             return true;
         }
 
-        // Collects the AR cameras of the scene; true when there is at least one to drive.
+        // Collects the AR cameras of the scene and starts them filming; true when there is at least one to drive.
         public bool EasyBuild()
         {
             ARCameraBehaviours = new List<ARCameraBaseBehaviour>(UnityEngine.Object.FindObjectsOfType<ARCameraBaseBehaviour>());
+            foreach (var camera in ARCameraBehaviours)
+                camera.StartFilming();
             return ARCameraBehaviours.Count > 0;
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's screen and finger, written for this project: the player loop reads commands from a
-// text input between frames. show | click PATH | type PATH TEXT | drag PATH DX DY | key NAME | touch X Y | wait SECONDS | quit
+// text input between frames. show | click PATH | type PATH TEXT | drag PATH DX DY | key NAME | touch X Y | scan TEXT |
+// wait SECONDS | quit
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -69,6 +70,10 @@ namespace UnityEngine
                     Input.Tap(float.Parse(xy[1], CultureInfo.InvariantCulture), float.Parse(xy[2], CultureInfo.InvariantCulture));
                     PlayerLoop.Step();
                     break;
+                case "scan":
+                    if (words.Length < 2 || !Scan(line.Trim().Substring(5)))
+                        output.WriteLine("no camera is filming");
+                    break;
                 case "wait":
                     PlayerLoop.Wait(words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f);
                     break;
@@ -76,7 +81,7 @@ namespace UnityEngine
                     Application.Quit();
                     break;
                 default:
-                    output.WriteLine("commands: show | click PATH | type PATH TEXT | drag PATH DX DY | key NAME | touch X Y | wait SECONDS | quit");
+                    output.WriteLine("commands: show | click PATH | type PATH TEXT | drag PATH DX DY | key NAME | touch X Y | scan TEXT | wait SECONDS | quit");
                     break;
             }
             output.Flush();
@@ -148,6 +153,29 @@ namespace UnityEngine
                     Debug.LogException(e);
                 }
             }
+        }
+
+        // The phone's camera: `scan TEXT` holds a code with that text up to it. Whatever films at that moment (the EasyAR
+        // stand-in's CameraDevice, while started) is told, once; an exception is logged, as the frame that sees it would.
+        public static event Action<string> CodeShown;
+
+        static bool Scan(string text)
+        {
+            if (CodeShown == null)
+                return false;
+            foreach (Action<string> see in CodeShown.GetInvocationList())
+            {
+                try
+                {
+                    see(text);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+            PlayerLoop.Step();
+            return true;
         }
 
         public static bool Type(string path, string text)

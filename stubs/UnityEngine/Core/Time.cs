@@ -46,7 +46,9 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 
-        public static bool HasUserAuthorization(UserAuthorization mode) { return false; }
+        // The phone has a camera (EasyAR's stand-in films through it) that the game may use, as Android grants the
+        // manifest's permissions; it has no microphone.
+        public static bool HasUserAuthorization(UserAuthorization mode) { return mode == UserAuthorization.WebCam; }
 
         public static void Quit() { PlayerLoop.sQuit = true; }
 

@@ -239,7 +239,7 @@ public class UIBuildSoloActivity : MonoBehaviour
         string activityAdress = "Activity_OutPlayerToRoom";
         SimpleJSON.JSONNode jsonParam = new SimpleJSON.JSONClass();
         jsonParam["userId"] = new JSONData(GameData.GetInstance().userId);
-        jsonParam["avtivity_room_id"] = (string)activityData["activity_id"];
+        jsonParam["avtivity_room_id"] = (string)activityData["roomId"];
         NetManager.GetInstance().Send(activityAdress, jsonParam, Get_OutPlayerToRoom);
     }
 
