@@ -47,9 +47,11 @@ public sealed partial class GameServer
         mNodes["car_unlock"] = q => Str(q, "key").Length > 0 || paidUnlock == null ? UnlockByKey(q) : paidUnlock(q);
         mNodes["getCarAward"] = CarKeyAward;
         mNodes["exchange_gift"] = ExchangeGift;
+        // A key logs in the account that activated it.
         mNodes["scan_login"] = q => mCarKeys.TryGetValue(Str(q, "key"), out var k) && k.usedBy != null
             ? new JsonObject { ["ret"] = 0, ["accountId"] = k.usedBy.accountId } : RetInfo(1000);
         mNodes["car_check"] = q => Player(q) is User u ? (OwnCar(u, Str(q, "carId")) != null ? Ret(0) : RetInfo(1000)) : Ret(106);
+        // A scanned car is picked by the garage's car_select where that area answers it.
         if (!mNodes.ContainsKey("car_select"))
             mNodes["car_select"] = SelectCar;
         mNodes["Activity_ScanRoom"] = ScanRoom;

@@ -71,7 +71,7 @@ namespace UnityEngine
                     PlayerLoop.Step();
                     break;
                 case "scan":
-                    if (words.Length < 2 || !Scan(line.Trim().Substring(5)))
+                    if (words.Length < 2 || !Scan(line.Trim().Substring(4).Trim()))
                         output.WriteLine("no camera is filming");
                     break;
                 case "wait":
