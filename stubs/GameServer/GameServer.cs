@@ -290,15 +290,15 @@ public sealed partial class GameServer : IDisposable
         return cost;
     }
 
-    // A car at level 1 in every attribute, named by the language table's car_name_<id>.
+    // A car at level 1 in every attribute with its default skin, named by the language table's car_name_<id>.
     JsonObject NewCar(int carId)
     {
         var name = Rows("game_config_language").FirstOrDefault(r => (string)r["key"] == "car_name_" + carId);
         var levels = new JsonObject();
         foreach (var attribute in new[] { "hp", "sp", "re_sp", "g", "v", "a" })
             levels[attribute] = 1;
-        return new JsonObject { ["carId"] = carId, ["carMaterial"] = 0, ["isEntity"] = 0, ["carLevel"] = levels,
-            ["ChineseName"] = (string)name?["chinese"], ["EnglishName"] = (string)name?["english"] };
+        return new JsonObject { ["carId"] = carId, ["carMaterial"] = 0, ["carMaterials"] = new JsonArray(0), ["isEntity"] = 0, ["carLevel"] = levels,
+            ["carName"] = (string)name?["chinese"], ["ChineseName"] = (string)name?["chinese"], ["EnglishName"] = (string)name?["english"] };
     }
 
     // The logged-in player that sent the request (its userId and token), or null.
@@ -350,10 +350,10 @@ public sealed partial class GameServer : IDisposable
         {
             ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
             ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = 0, ["glory"] = 0, ["editNameCount"] = u.editNameCount,
-            ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state,
-            ["girlType"] = u.girlType.ToString(), ["girls"] = new JsonArray(new JsonObject { ["girlType"] = u.girlType }), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
-            ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = new JsonObject(),
-                ["buildData"] = new JsonObject { ["carId"] = u.cars.FirstOrDefault()?["carId"]?.ToString(), ["props"] = new JsonArray() } },
+            ["firstCharge"] = u.payFee > 0 ? 1 : 0, ["payFee"] = u.payFee, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state,
+            ["girlType"] = u.girlType.ToString(), ["girls"] = GirlList(u), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
+            ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = PropLocks(u).DeepClone(),
+                ["buildData"] = BuildData(u) },
             ["story"] = u.story.DeepClone(), ["strightCount"] = 0, ["msgTime"] = u.msgTime, ["msgs"] = new JsonArray(),
             ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
             ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,

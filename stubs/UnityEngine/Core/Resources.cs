@@ -157,14 +157,17 @@ namespace UnityEngine
                 var e = p != null && p.CanRead ? p.GetValue(target) as Events.UnityEventBase : null;
                 if (e != null)
                 {
-                    // A call wired in the editor: "[child/path:]Component.Method", or an array of them.
+                    // A call wired in the editor: "[child/path:]Component.Method[(object/path)]", or an array of them.
                     foreach (var call in value.ValueKind == JsonValueKind.Array ? value.EnumerateArray().ToArray() : new[] { value })
                     {
                         string s = call.GetString();
+                        int open = s.EndsWith(")") ? s.IndexOf('(') : s.Length;
+                        var argument = open < s.Length ? root.transform.Find(s.Substring(open + 1, s.Length - open - 2)).gameObject : null;
+                        s = s.Substring(0, open);
                         int colon = s.IndexOf(':'), dot = s.LastIndexOf('.');
                         var go = colon < 0 ? root : root.transform.Find(s.Substring(0, colon)).gameObject;
                         var component = go.GetComponent(FindType(s.Substring(colon + 1, dot - colon - 1)));
-                        e.mPersistent.Add(new KeyValuePair<Component, string>(component, s.Substring(dot + 1)));
+                        e.mPersistent.Add(new Events.UnityEventBase.PersistentCall { target = component, method = s.Substring(dot + 1), argument = argument });
                     }
                     return;
                 }

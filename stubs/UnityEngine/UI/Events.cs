@@ -9,25 +9,29 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     // Not [Serializable]: each component builds its own events, so a clone never shares listeners. The calls
-    // wired in the editor (a prefab's "Button.onClick": "[child/path:]Component.Method") are serialized:
-    // Instantiate copies them with their targets moved into the clone, and they run before the listeners.
+    // wired in the editor (a prefab's "Button.onClick": "[child/path:]Component.Method[(object/path)]") are
+    // serialized: Instantiate copies them with their targets (and the object given as their argument) moved into
+    // the clone, and they run before the listeners.
     public abstract class UnityEventBase
     {
+        internal sealed class PersistentCall { internal Component target; internal string method; internal Object argument; }
+
         internal readonly List<Delegate> mListeners = new List<Delegate>();
-        internal readonly List<KeyValuePair<Component, string>> mPersistent = new List<KeyValuePair<Component, string>>();
+        internal readonly List<PersistentCall> mPersistent = new List<PersistentCall>();
 
         internal UnityEventBase Clone(Func<Object, Object> remap)
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
             foreach (var call in mPersistent)
-                copy.mPersistent.Add(new KeyValuePair<Component, string>((Component)remap(call.Key), call.Value));
+                copy.mPersistent.Add(new PersistentCall { target = (Component)remap(call.target), method = call.method,
+                    argument = ReferenceEquals(call.argument, null) ? null : remap(call.argument) });
             return copy;
         }
 
         internal void InvokePersistent(object arg)
         {
             foreach (var call in mPersistent.ToArray())
-                PlayerLoop.Call(call.Key, call.Value, arg);
+                PlayerLoop.Call(call.target, call.method, ReferenceEquals(call.argument, null) ? arg : call.argument);
         }
 
         public void RemoveAllListeners() { mListeners.Clear(); }

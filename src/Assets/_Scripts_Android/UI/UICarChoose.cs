@@ -183,7 +183,7 @@ public class UICarChoose : MonoBehaviour
                 mSelectIndex = curPage;
             }
             
-            mMaterials.Add(mMaterialId);
+            mMaterials.Add(carInformation == null ? mMaterialId : carInformation.materialId);
             curPage++;
         }
         mScrollPage.SetPageIndex(mSelectIndex);
@@ -451,7 +451,7 @@ public class UICarSkin : MonoBehaviour
         mCarAtrr = Gow.c(gameObject).Find<CarAttribute>("skillLevel");
 
         mCarSkinAdd = Gow.c(nameBar).Find("txt");
-        SetScrollPage(0);
+        SetScrollPage(material);
     }
 
     // 设置滚动条
