@@ -62,7 +62,7 @@ public sealed partial class GameServer
         return answer;
     }
 
-    JsonObject Car(User u, JsonObject q)
+    JsonObject OwnedCar(User u, JsonObject q)
     {
         return u.cars.FirstOrDefault(c => c["carId"].ToString() == Str(q, "carId"))?.AsObject();
     }
@@ -80,7 +80,7 @@ public sealed partial class GameServer
 
     JsonObject CarSelect(User u, JsonObject q)
     {
-        if (Car(u, q) == null) return Fail(1202);
+        if (OwnedCar(u, q) == null) return Fail(1202);
         u.carId = Str(q, "carId");
         return Ret(0);
     }
@@ -88,7 +88,7 @@ public sealed partial class GameServer
     // One attribute up by addLevel: the price is game_config_car's <attribute>_cost on the row of the level it reaches.
     JsonObject CarIntensify(User u, JsonObject q)
     {
-        var car = Car(u, q);
+        var car = OwnedCar(u, q);
         string attribute = Str(q, "carProp");
         if (car == null) return Fail(1202);
         if (!sCarAttributes.Contains(attribute)) return Fail(404);
@@ -111,7 +111,7 @@ public sealed partial class GameServer
 
     JsonObject CarSkinUnlock(User u, JsonObject q)
     {
-        var car = Car(u, q);
+        var car = OwnedCar(u, q);
         if (car == null) return Fail(1202);
         var skin = Rows("game_config_car_skin").FirstOrDefault(r => r["carId"].ToString() == Str(q, "carId") && r["carMaterial"].ToString() == Str(q, "carMaterial"));
         if (skin == null) return Fail(404);
@@ -125,7 +125,7 @@ public sealed partial class GameServer
 
     JsonObject CarChangeMaterial(User u, JsonObject q)
     {
-        var car = Car(u, q);
+        var car = OwnedCar(u, q);
         if (car == null || !car["carMaterials"].AsArray().Any(m => m.ToString() == Str(q, "carMaterial"))) return Fail(1202);
         car["carMaterial"] = int.Parse(Str(q, "carMaterial"));
         return new JsonObject { ["ret"] = 0, ["carMaterial"] = car["carMaterial"].DeepClone() };
@@ -135,7 +135,7 @@ public sealed partial class GameServer
     // then at game_config_values' editNameCost.
     JsonObject EditCarName(User u, JsonObject q)
     {
-        var car = Car(u, q);
+        var car = OwnedCar(u, q);
         if (car == null) return Fail(1202);
         string name = Str(q, "carName");
         var refused = CheckUserName(name);
