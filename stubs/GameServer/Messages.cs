@@ -59,5 +59,6 @@ public sealed partial class GameServer
         foreach (var m in user.msgs)
             msgs.Add(m.DeepClone());
         answer["msgs"] = msgs;
+        answer["r"] = SurplusMatches(user);
     }
 }

@@ -601,6 +601,12 @@ public class ConfigManager
             this.mBossConfig = bossConfig;
         }
 
+        JSONArray semifinals = BJUtility.LoadJsonConfig("game_config_semifinals").AsArray;
+        for (int i = 0; i < semifinals.Count; i++)
+        {
+            mSemifinalsMap[semifinals[i]["code"].AsInt] = semifinals[i];
+        }
+
         InitPVPRules();
 
         InitSkillPropRule();

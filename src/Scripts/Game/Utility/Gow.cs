@@ -2,7 +2,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 按名字查找子节点（深度优先，包括隐藏的节点）
+/// 按名字查找子节点（深度优先，包括隐藏的节点），找不到时看自己是不是
 /// </summary>
 public class Gow
 {
@@ -36,6 +36,8 @@ public class Gow
     public GameObject Find(string name)
     {
         Transform tr = Find(mGo.transform, name);
+        if (tr == null && mGo.name == name)
+            tr = mGo.transform;
         return tr == null ? null : tr.gameObject;
     }
 

@@ -88,7 +88,7 @@ public class UIMapChapterCondition : MonoBehaviour
         {
             GameObject condition = Gow.c(mCondition).Find("condition" + i);
             Gow.c(condition).Find("StarLight").SetActive(true);
-            Gow.c(condition).Find("btn_Receive").GetComponentInChildren<Text>().text = ConfigManager.GetInstance().GetText("receive");
+            Gow.c(condition).Find("btn_Receive").GetComponentInChildren<Text>(true).text = ConfigManager.GetInstance().GetText("receive");
             Gow.c(condition).Find("Receive").GetComponentInChildren<Text>().text = ConfigManager.GetInstance().GetText("pass_state_pass");
 
             if (mNoHaveReceive!=null&&mNoHaveReceive.Contains(i))

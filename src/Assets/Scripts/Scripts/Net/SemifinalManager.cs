@@ -30,7 +30,7 @@ public class SemifinalInfo {
 
 
 public class SemifinalManager {
-    public enum ARENA_TYPE { SEMIFINAL = 1, FINAL = 2 }
+    public enum ARENA_TYPE { FINAL = 1, SEMIFINAL = 2 }
     public int code { get; private set; }
     private static SemifinalManager sInstance;
     

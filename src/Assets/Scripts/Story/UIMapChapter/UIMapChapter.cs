@@ -190,9 +190,9 @@ public class UIMapChapter : MonoBehaviour
             {
                 continue;
             }
-            Gow.Get(nowObj).Find("finish").GetComponentInChildren<Animator>().SetBool("chose", false);
-            Gow.Get(nowObj).Find("unfinish").GetComponentInChildren<Animator>().SetBool("chose", false);
-            Gow.Get(nowObj).Find("boss").GetComponentInChildren<Animator>().SetBool("chose", false);
+            Gow.Get(nowObj).Find("finish").GetComponentInChildren<Animator>(true).SetBool("chose", false);
+            Gow.Get(nowObj).Find("unfinish").GetComponentInChildren<Animator>(true).SetBool("chose", false);
+            Gow.Get(nowObj).Find("boss").GetComponentInChildren<Animator>(true).SetBool("chose", false);
         }
 
         mStoryInfo = StoryManager.GetInstance().GetUserStoryInfo(mapId);

@@ -91,7 +91,7 @@ public class UIMapChapterList : MonoBehaviour
         {
             isCanChangePage = true;
             GetComponent<ScrollRect>().enabled = true;
-            GameObject.Destroy(mCondition);
+            GameObject.Destroy(mCondition.gameObject);
         } 
     }
     
