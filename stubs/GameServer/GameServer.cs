@@ -222,7 +222,8 @@ public sealed partial class GameServer : IDisposable
 
     // A story race's stars: the checkpoint's unlockConditions {"1":a,"2":b,"3":c} against what its type counts, as the
     // client's UIStarCondition does (dead: obstacles, limit: distance, distance: seconds, gold: distance, BossBattle: hp);
-    // a star or more pays the checkpoint's award and unlocks the next story.
+    // a race counts when finished (a boss race by its hp alone: it ends when the boss dies); a star or more pays the
+    // checkpoint's award and unlocks the next story.
     JsonObject Adventure(JsonObject q)
     {
         var user = Player(q);
@@ -234,7 +235,7 @@ public sealed partial class GameServer : IDisposable
         var limits = JsonNode.Parse(Str(row.AsObject(), "unlockConditions") is var c && c.Length > 0 ? c : "{}").AsObject();
         double.TryParse(Str(q, new[] { "destroyNum", "distance", "time", "distance", "hp" }[type]), out var value);
         bool bigger = type == 1 || type == 4;
-        int star = Str(q, "isFinish") != "1" ? 0 : limits.Count(l => bigger ? value >= (double)l.Value : value <= (double)l.Value);
+        int star = Str(q, "isFinish") != "1" && type != 4 ? 0 : limits.Count(l => bigger ? value >= (double)l.Value : value <= (double)l.Value);
         var award = new JsonObject();
         var map = new JsonObject();
         if (star > 0)

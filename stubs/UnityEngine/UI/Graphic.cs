@@ -65,7 +65,12 @@ namespace UnityEngine.UI
         }
 
         // Marks and icons are seen by `show`: an Image, and the name of the sprite it shows.
-        internal override string ConsoleState() { return overrideSprite == null ? "Image" : "Image \"" + overrideSprite.name + "\""; }
+        // A partly filled image (a bar) shows its fill.
+        internal override string ConsoleState()
+        {
+            string state = overrideSprite == null ? "Image" : "Image \"" + overrideSprite.name + "\"";
+            return m_FillAmount < 1f ? state + " fill " + m_FillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : state;
+        }
     }
 
     public class RawImage : MaskableGraphic { }
