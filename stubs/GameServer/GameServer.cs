@@ -193,8 +193,6 @@ public sealed partial class GameServer : IDisposable
                 return Register(q);
             case "edit_userName":
                 return EditName(q);
-            case "Activity_WebList":
-                return new JsonObject { ["ret"] = 0, ["data"] = new JsonArray() };
             case "ingame_check":
                 var player = Player(q);
                 return player == null ? Ret(106) : new JsonObject { ["ret"] = 0, ["playerState"] = player.state, ["gameId"] = player.gameId };

@@ -35,7 +35,7 @@ public sealed partial class GameServer
     partial void AddStoryNodes()
     {
         mNodes["receive_pve_award"] = ReceiveStarAward;
-        mNodes["Activity_WebList"] = q => Player(q) == null ? Ret(106) : new JsonObject { ["ret"] = 0, ["data"] = new JsonArray(Activities().Select(ActivityRow).ToArray()) };
+        mNodes["Activity_WebList"] = q => new JsonObject { ["ret"] = 0, ["data"] = new JsonArray(Activities().Select(ActivityRow).ToArray()) };
         mNodes["Activity_WebGetUserInfo"] = ActivityUserInfo;
         mNodes["Activity_WebGetRank"] = ActivityRank;
         mNodes["activity_match"] = ActivityMatch;
@@ -294,7 +294,8 @@ public sealed partial class GameServer
     }
 
     // The final's eight (ServerData tournament "final": players and each round's points); a round's winners meet in the
-    // next. An entry is [player, state, point]: state -1 not raced, 0 lost, 1 / 2 won as the upper / lower of its pair.
+    // next. An entry is [player, state, point]: state -1 not raced, 0 lost, 1 / 2 won as the upper / lower of its pair
+    // (the final's winner 1).
     JsonObject FinalBracket()
     {
         var final = Tournament()["final"] as JsonObject ?? new JsonObject();
@@ -312,7 +313,8 @@ public sealed partial class GameServer
             {
                 int point = points != null && i < points.Count ? (int)points[i] : 0;
                 int other = points != null && (i ^ 1) < points.Count ? (int)points[i ^ 1] : 0;
-                int state = points == null || i >= points.Count ? -1 : point > other || (point == other && i % 2 == 0) ? 1 + i % 2 : 0;
+                bool won = point > other || (point == other && i % 2 == 0);
+                int state = points == null || i >= points.Count ? -1 : !won ? 0 : name == "2to1" ? 1 : 1 + i % 2;
                 if (state > 0) winners.Add(round[i]);
                 entries.Add(new JsonArray(round[i], state, point));
             }
