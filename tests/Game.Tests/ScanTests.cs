@@ -165,7 +165,8 @@ public class ScanTests : GameTests
                 Assert.Contains("UIRoot/UIBuildSoloActivity/teamList/1/info/name  Text \"player", second.WaitFor("teamList/1/info/name  Text \"player"));
             }
             first.Run("click UIRoot/UIBuildSoloActivity/Button_Back");
-            first.Run("wait 0.5");
+            for (int i = 0; i < 100 && first.Run("show").Contains("UIBuildSoloActivity"); i++)
+                first.Run("wait 0.1");
             Assert.DoesNotContain("UIBuildSoloActivity", first.Run("show"));
         }
     }
