@@ -194,8 +194,6 @@ public sealed partial class GameServer : IDisposable
                 return Register(q);
             case "edit_userName":
                 return EditName(q);
-            case "Activity_WebList":
-                return new JsonObject { ["ret"] = 0, ["data"] = new JsonArray() };
             case "ingame_check":
                 var player = Player(q);
                 return player == null ? Ret(106) : new JsonObject { ["ret"] = 0, ["playerState"] = player.state, ["gameId"] = player.gameId };
@@ -223,7 +221,8 @@ public sealed partial class GameServer : IDisposable
 
     // A story race's stars: the checkpoint's unlockConditions {"1":a,"2":b,"3":c} against what its type counts, as the
     // client's UIStarCondition does (dead: obstacles, limit: distance, distance: seconds, gold: distance, BossBattle: hp);
-    // a star or more pays the checkpoint's award and unlocks the next story.
+    // a race counts when finished (a boss race by its hp alone: it ends when the boss dies); a star or more pays the
+    // checkpoint's award and unlocks the next story.
     JsonObject Adventure(JsonObject q)
     {
         var user = Player(q);
@@ -235,7 +234,7 @@ public sealed partial class GameServer : IDisposable
         var limits = JsonNode.Parse(Str(row.AsObject(), "unlockConditions") is var c && c.Length > 0 ? c : "{}").AsObject();
         double.TryParse(Str(q, new[] { "destroyNum", "distance", "time", "distance", "hp" }[type]), out var value);
         bool bigger = type == 1 || type == 4;
-        int star = Str(q, "isFinish") != "1" ? 0 : limits.Count(l => bigger ? value >= (double)l.Value : value <= (double)l.Value);
+        int star = Str(q, "isFinish") != "1" && type != 4 ? 0 : limits.Count(l => bigger ? value >= (double)l.Value : value <= (double)l.Value);
         var award = new JsonObject();
         var map = new JsonObject();
         if (star > 0)
@@ -291,15 +290,15 @@ public sealed partial class GameServer : IDisposable
         return cost;
     }
 
-    // A car at level 1 in every attribute, named by the language table's car_name_<id>.
+    // A car at level 1 in every attribute with its default skin, named by the language table's car_name_<id>.
     JsonObject NewCar(int carId)
     {
         var name = Rows("game_config_language").FirstOrDefault(r => (string)r["key"] == "car_name_" + carId);
         var levels = new JsonObject();
         foreach (var attribute in new[] { "hp", "sp", "re_sp", "g", "v", "a" })
             levels[attribute] = 1;
-        return new JsonObject { ["carId"] = carId, ["carMaterial"] = 0, ["isEntity"] = 0, ["carLevel"] = levels,
-            ["ChineseName"] = (string)name?["chinese"], ["EnglishName"] = (string)name?["english"] };
+        return new JsonObject { ["carId"] = carId, ["carMaterial"] = 0, ["carMaterials"] = new JsonArray(0), ["isEntity"] = 0, ["carLevel"] = levels,
+            ["carName"] = (string)name?["chinese"], ["ChineseName"] = (string)name?["chinese"], ["EnglishName"] = (string)name?["english"] };
     }
 
     // The logged-in player that sent the request (its userId and token), or null.
@@ -351,10 +350,10 @@ public sealed partial class GameServer : IDisposable
         {
             ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
             ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = u.weekGold, ["glory"] = u.glory, ["editNameCount"] = u.editNameCount,
-            ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state, ["playerState"] = u.state, ["gameId"] = u.gameId,
-            ["girlType"] = u.girlType.ToString(), ["girls"] = new JsonArray(new JsonObject { ["girlType"] = u.girlType }), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
-            ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = new JsonObject(),
-                ["buildData"] = new JsonObject { ["carId"] = u.cars.FirstOrDefault()?["carId"]?.ToString(), ["props"] = new JsonArray() } },
+            ["firstCharge"] = u.payFee > 0 ? 1 : 0, ["payFee"] = u.payFee, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state, ["playerState"] = u.state, ["gameId"] = u.gameId,
+            ["girlType"] = u.girlType.ToString(), ["girls"] = GirlList(u), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
+            ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = PropLocks(u).DeepClone(),
+                ["buildData"] = BuildData(u) },
             ["story"] = u.story.DeepClone(), ["strightCount"] = 0, ["msgTime"] = u.msgTime, ["msgs"] = new JsonArray(),
             ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
             ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,

@@ -104,16 +104,18 @@ public sealed partial class GameServer
         }
     }
 
-    // Opens a race on the battle server: its gameData is gameId, game_type, map, seed and the players (these users,
-    // then robots up to size), with the fields of rules (ruleType and any other of the race's rules); the players
-    // are in the race (playerState 4) until it has a result, which finish makes from the race's ranks.
+    // Opens a race on the battle server: its gameData is gameId, game_type, map, seed and the players (these users
+    // with the car and props of their buildData, then robots up to size), with the fields of rules (ruleType and any
+    // other of the race's rules); the players are in the race (playerState 4) until it has a result, which finish
+    // makes from the race's ranks.
     Race OpenRace(int map, List<User> users, int size, int gameType, JsonObject rules, Func<Race, JsonArray, JsonObject> finish)
     {
         var race = new Race { id = "game" + mNextId++, map = map, gameType = gameType, users = users, players = new JsonArray() };
         foreach (var u in users)
         {
-            var car = u.cars.FirstOrDefault() ?? NewCar(1001);
-            race.players.Add(Entry(u.userId, u.name, car, u.girlType, new JsonArray(), true, race.players.Count));
+            var build = BuildData(u);
+            var car = u.cars.First(c => c["carId"]?.ToString() == build["carId"]?.ToString());
+            race.players.Add(Entry(u.userId, u.name, car, u.girlType, build["props"].DeepClone().AsArray(), true, race.players.Count));
         }
         var robots = Rows("robot_config").OrderBy(r => mRandom.Next()).ToList();
         var names = Rows("name_config").SelectMany(a => Rows("name_config"), (a, b) => (string)a["surname"] + (string)b["name"]).OrderBy(n => mRandom.Next()).ToList();

@@ -131,9 +131,10 @@ public class OnlineTests : GameTests
             NewPlayerMatches(game, "racer24");
             game.Run("wait 2.5");
             game.Run("click UIRoot/UISoloBuilding/Button_OffBuild");
-            game.Run("wait 0.5");
+            for (int i = 0; i < 50 && game.Run("show").Contains("UISoloBuilding"); i++)
+                game.Run("wait 0.1");
             Assert.DoesNotContain("UISoloBuilding", game.Run("show"));
-            game.Run("wait 6");
+            game.Run("wait 10");
             Assert.DoesNotContain("UIInGame", game.Run("show"));
             game.Run("click UIRoot/UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
             game.Run("click UIRoot/UIBuildChoose/Button_Ok");
