@@ -351,10 +351,10 @@ public sealed partial class GameServer : IDisposable
             ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
             ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = u.weekGold, ["glory"] = u.glory, ["editNameCount"] = u.editNameCount,
             ["firstCharge"] = u.payFee > 0 ? 1 : 0, ["payFee"] = u.payFee, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state, ["playerState"] = u.state, ["gameId"] = u.gameId,
-            ["girlType"] = u.girlType.ToString(), ["girls"] = GirlList(u), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
+            ["girlType"] = u.girlType.ToString(), ["girls"] = GirlList(u), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard, ["ticket"] = u.ticket },
             ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = PropLocks(u).DeepClone(),
                 ["buildData"] = BuildData(u) },
-            ["story"] = u.story.DeepClone(), ["strightCount"] = 0, ["msgTime"] = u.msgTime, ["msgs"] = new JsonArray(),
+            ["story"] = u.story.DeepClone(), ["strightCount"] = u.ftfStraight, ["msgTime"] = u.msgTime, ["msgs"] = new JsonArray(),
             ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
             ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,
         };

@@ -48,6 +48,7 @@ public sealed partial class GameServer
     partial void AddOnlineNodes()
     {
         mNodes["match"] = Match;
+        AddFaceToFaceNodes();
         mNodes["ingame_polling"] = q =>
         {
             var user = Player(q);
@@ -112,11 +113,7 @@ public sealed partial class GameServer
     {
         var race = new Race { id = "game" + mNextId++, map = map, gameType = gameType, users = users, players = new JsonArray() };
         foreach (var u in users)
-        {
-            var build = BuildData(u);
-            var car = u.cars.First(c => c["carId"]?.ToString() == build["carId"]?.ToString());
-            race.players.Add(Entry(u.userId, u.name, car, u.girlType, build["props"].DeepClone().AsArray(), true, race.players.Count));
-        }
+            race.players.Add(RaceEntry(u, race.players.Count));
         var robots = Rows("robot_config").OrderBy(r => mRandom.Next()).ToList();
         var names = Rows("name_config").SelectMany(a => Rows("name_config"), (a, b) => (string)a["surname"] + (string)b["name"]).OrderBy(n => mRandom.Next()).ToList();
         for (int i = 0; race.players.Count < size && robots.Count > 0; i++)
@@ -150,6 +147,14 @@ public sealed partial class GameServer
         }
         mRaces[race.id] = race;
         return race;
+    }
+
+    // A real player with the car and props of their buildData.
+    JsonObject RaceEntry(User u, int index)
+    {
+        var build = BuildData(u);
+        var car = u.cars.First(c => c["carId"]?.ToString() == build["carId"]?.ToString());
+        return Entry(u.userId, u.name, car, u.girlType, build["props"].DeepClone().AsArray(), true, index);
     }
 
     // A player of a race as gameData and the matching answers name it.

@@ -239,7 +239,7 @@ public class UIFaceToFaceReady : MonoBehaviour
 			yield return StartCoroutine(NetManager.GetInstance().SendImpl(netCmd));
 			SimpleJSON.JSONNode json = netCmd.result;
 			int ret = json["ret"].AsInt;
-			RefreshMember(json);
+			if (ret == 0) RefreshMember(json);
 
 			if (ret > 0)
 			{

@@ -38,8 +38,8 @@ public class UITicket : MonoBehaviour
 
         use.gameObject.Find<Text>("word").text = ConfigManager.GetInstance().GetText("join");
         gameObject.Find("create").GetComponentInChildren<Text>().text = ConfigManager.GetInstance().GetText("need_ticket");
-        playerUI.gameObject.Find("ifText").GetComponentInChildren<Text>().text = ConfigManager.GetInstance().GetText("need_ticket");
-        if (fTFState == FTFState.owenr)
+        playerUI.gameObject.Find("ifText").GetComponentInChildren<Text>(true).text = ConfigManager.GetInstance().GetText("need_ticket");
+        if (fTFState == FTFState.seek)
         {
             playerUI.SetActive(true);
             ownerUI.SetActive(false);
