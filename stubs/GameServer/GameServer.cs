@@ -345,6 +345,7 @@ public sealed partial class GameServer : IDisposable
     JsonObject LoginAnswer(User u)
     {
         GiveNotices(u);
+        InviteToTournament(u);
         long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         return new JsonObject
         {
