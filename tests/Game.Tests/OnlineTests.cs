@@ -143,6 +143,101 @@ public class OnlineTests : GameTests
         }
     }
 
+    // From the lobby to the face-to-face screen, with the race's clock the wall clock.
+    static void ToFaceToFace(GameHost game)
+    {
+        game.captureFramerate = 0;
+        game.Run("click UIRoot/UIMain/Button_Game_Team");
+        game.Run("wait 0.6");
+        game.Run("click UIRoot/UICompetition/Button_Game_FacToFace");
+        game.Run("wait 0.6");
+    }
+
+    // A makes a room (buying the ticket first); B, finding it by the id on A's screen, buys a ticket and joins it.
+    static void MakeAndJoinARoom(GameHost a, GameHost b)
+    {
+        ToFaceToFace(a);
+        a.Run("click UIRoot/UIFTFRoom/CreatRoom/Button");
+        Assert.DoesNotContain("UIFTFTicket/join", a.Run("show"));
+        a.Run("click UIRoot/UIFTFTicket/Button_Buy");
+        string id = "";
+        for (int i = 0; i < 50 && id.Length == 0; i++, a.Run("wait 0.1"))
+            id = Regex.Match(a.Run("show"), "RoomID/num  Text \"(\\d+)\"").Groups[1].Value;
+        ToFaceToFace(b);
+        b.Run("click UIRoot/UIFTFRoom/SearchRoom/Button");
+        b.Run("type UIRoot/UIFTFTicket/join/input_num " + id);
+        b.Run("click UIRoot/UIFTFTicket/Button_Buy");
+        Assert.Contains("UIRoot/UIFTFscan/RoomID/num  Text \"" + id + "\"", b.WaitFor("UIFTFscan/Others/player3/name", 5));
+    }
+
+    [Fact]
+    public void AFaceToFaceRoomIsJoinedByItsIdAndRacedToItsRanks()
+    {
+        using (var a = Start())
+        using (var b = Start(GameHost.NewDataPath()))
+        {
+            ToLobby(a, "racer25");
+            ToLobby(b, "racer26");
+            MakeAndJoinARoom(a, b);
+            string nameA = (string)a.Eval("GameData", "GetInstance", "userName"), nameB = (string)b.Eval("GameData", "GetInstance", "userName");
+            Assert.Contains("UIRoot/UIFTFscan/Others/player3/name  Text \"" + nameB + "\"", a.WaitFor("UIFTFscan/Others/player3/name", 5));
+            a.Run("click UIRoot/UIFTFscan/Button_Ready");
+            b.Run("click UIRoot/UIFTFscan/Button_Ready");
+            RunBoth(a, b, () => a.Run("show").Contains("UIModelRandom") && b.Run("show").Contains("UIModelRandom"), 10);
+            RunBoth(a, b, () => a.Run("show").Contains("UIFTFOver/rankNum") && b.Run("show").Contains("UIFTFOver/rankNum"), 90);
+
+            // Both see the same ranks, each their own place; the winner's streak is 1 of 3, the other's award is refused.
+            string screenA = a.Run("show"), screenB = b.Run("show");
+            string first = Text(screenA, "UIRoot/UIFTFOver/1/name");
+            Assert.Equal(new[] { first, Text(screenA, "UIRoot/UIFTFOver/2/name") }, new[] { Text(screenB, "UIRoot/UIFTFOver/1/name"), Text(screenB, "UIRoot/UIFTFOver/2/name") });
+            Assert.Equal(new[] { nameA, nameB }.OrderBy(n => n), new[] { first, Text(screenA, "UIRoot/UIFTFOver/2/name") }.OrderBy(n => n));
+            var (winner, loser) = first == nameA ? (a, b) : (b, a);
+            Assert.Equal("第1名", Text(winner.Run("show"), "UIRoot/UIFTFOver/rankNum"));
+            Assert.Equal("第2名", Text(loser.Run("show"), "UIRoot/UIFTFOver/rankNum"));
+            winner.Run("click UIRoot/UIFTFOver/Button_Ok");
+            loser.Run("click UIRoot/UIFTFOver/Button_Ok");
+            Assert.Equal("1/3", Text(winner.WaitFor("UIFTFRoom/Progress  Text \"1", 5), "UIRoot/UIFTFRoom/Progress"));
+            loser.Run("click UIRoot/UIFTFRoom/ButtonAward");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"连胜次数不足\"", loser.WaitFor("UIPopupWarn", 5));
+        }
+    }
+
+    [Fact]
+    public void TheOwnerLeavingClosesTheRoomAndItsPlayersKeepTheirTickets()
+    {
+        using (var a = Start())
+        using (var b = Start(GameHost.NewDataPath()))
+        {
+            ToLobby(a, "racer27");
+            ToLobby(b, "racer28");
+            MakeAndJoinARoom(a, b);
+            a.Run("click UIRoot/UIFTFscan/Button_Back");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"房间不存在\"", b.WaitFor("UIPopupWarn", 5));
+            for (int i = 0; i < 50 && a.Run("show").Contains("UIFTFscan"); i++)
+                a.Run("wait 0.1");
+            Assert.DoesNotContain("UIFTFscan", a.Run("show"));
+            Assert.DoesNotContain("UIFTFscan", b.Run("show"));
+            b.Run("click UIRoot/UIFTFRoom/SearchRoom/Button");
+            Assert.Contains("UIRoot/UIFTFTicket/Button_Use/cost  Text \"1\"", b.Run("show"));
+        }
+    }
+
+    [Fact]
+    public void AnInvitationToTheTournamentsRaceHoursOpensItsScreens()
+    {
+        using (var game = Start())
+        {
+            ToLobby(game, "racer29");
+            string screen = game.WaitFor("UIRoot/UIPVPInviteHint/name", 5);
+            Assert.Contains("UIRoot/UIPVPInviteHint/txtword  Text \"邀请你组队竞速\"", screen);
+            Assert.Contains("UIRoot/UIPVPInviteHint/name  Text \"八强决赛\"", screen);
+            game.Run("click UIRoot/UIPVPInviteHint/Button_OK");
+            screen = game.WaitFor("UIRoot/UIBuildChoose/Button_Ok", 5);
+            Assert.Contains("UIRoot/EightcraftMain/Button_go", screen);
+            Assert.DoesNotContain("UIPVPInviteHint", screen);
+        }
+    }
+
     // A player's connection to the battle server, speaking its lines.
     sealed class Player : IDisposable
     {
