@@ -25,7 +25,7 @@ public sealed partial class GameServer : IDisposable
     partial class User
     {
         public string userId, accountId, name, token, gameId = "";
-        public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state;
+        public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state, glory, matchCount;
         public JsonArray cars = new JsonArray();
         public JsonObject story = new JsonObject { ["0"] = new JsonObject { ["star"] = 0, ["level"] = 0 } };
     }
@@ -304,7 +304,9 @@ public sealed partial class GameServer : IDisposable
     // The logged-in player that sent the request (its userId and token), or null.
     User Player(JsonObject q)
     {
-        return mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        var user = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        if (user != null) user.seen = DateTime.UtcNow;
+        return user;
     }
 
     IEnumerable<JsonNode> Rows(string table)
@@ -349,13 +351,13 @@ public sealed partial class GameServer : IDisposable
         return new JsonObject
         {
             ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
-            ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = 0, ["glory"] = 0, ["editNameCount"] = u.editNameCount,
-            ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state,
+            ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = 0, ["glory"] = u.glory, ["editNameCount"] = u.editNameCount,
+            ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = GiveMails(u), ["s"] = u.state,
             ["girlType"] = u.girlType.ToString(), ["girls"] = new JsonArray(new JsonObject { ["girlType"] = u.girlType }), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
             ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = new JsonObject(),
                 ["buildData"] = new JsonObject { ["carId"] = u.cars.FirstOrDefault()?["carId"]?.ToString(), ["props"] = new JsonArray() } },
             ["story"] = u.story.DeepClone(), ["strightCount"] = 0, ["msgTime"] = u.msgTime, ["msgs"] = new JsonArray(),
-            ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
+            ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = mData["seasonAward"].DeepClone() },
             ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,
         };
     }

@@ -9,7 +9,7 @@ public class FriendInfo {
     public string rank;
     public int carId;
     public int carMaterial;
-    public string carLevel;
+    public JSONNode carLevel;
     public string carName;
     public int girlType;
     public bool isBlack;
@@ -23,7 +23,7 @@ public class FriendInfo {
         rank = (string)json["rank"];
         carId = json["carId"].AsInt;
         carMaterial = json["carMaterial"].AsInt;
-        carLevel = (string)json["carLevel"];
+        carLevel = json["carLevel"];
         carName = (string)json["carName"];
         girlType = json["girlType"].AsInt;
         isBlack = json["isBlack"].AsInt == 1;

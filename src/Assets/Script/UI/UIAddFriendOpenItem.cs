@@ -57,7 +57,7 @@ public class UIAddFriendOpenItem : MonoBehaviour {
         int ret = data["ret"].AsInt;
         if (ret > 0)
         {
-            UIPopupWarn.Create(ConfigManager.GetInstance().GetText("friend_net_" + ret.ToString()));
+            UIPopupWarn.Create(ConfigManager.GetInstance().GetText("net_friend_" + ret.ToString()));
         }
         else if (ret == 0)
         {

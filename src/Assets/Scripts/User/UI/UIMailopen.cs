@@ -51,9 +51,9 @@ public class UIMailopen : MonoBehaviour {
 
 
 
-        gown.Find("Button_lingqu").GetComponentInChildren<Text>().text = ConfigManager.GetInstance().GetText("receive");
-        gown.Find("Button_del").GetComponentInChildren<Text>().text = ConfigManager.GetInstance().GetText("delete");
-        gown.Find("Button_close").GetComponentInChildren<Text>().text = ConfigManager.GetInstance().GetText("close");
+        gown.Find("Button_lingqu").GetComponentInChildren<Text>(true).text = ConfigManager.GetInstance().GetText("receive");
+        gown.Find("Button_del").GetComponentInChildren<Text>(true).text = ConfigManager.GetInstance().GetText("delete");
+        gown.Find("Button_close").GetComponentInChildren<Text>(true).text = ConfigManager.GetInstance().GetText("close");
         GameObject attachmentList = gown.Find("attachmentList");
         GameObject attachmentItem = gown.Find("attachmentItem");
         attachmentItem.SetActive(false);
