@@ -70,7 +70,7 @@ public sealed partial class GameServer
         mNodes["Activity_get_last"] = q => Mine(q, u =>
         {
             var last = (Handle("Activity_WebList", q, "")["data"] as JsonArray)?.LastOrDefault();
-            return new JsonObject { ["ret"] = 0, ["actId"] = (int?)last?["id"] ?? -1, ["actName"] = (string)last?["name"] ?? "" };
+            return new JsonObject { ["ret"] = 0, ["actId"] = int.TryParse(last?["id"]?.ToString(), out var id) ? id : -1, ["actName"] = last?["name"]?.ToString() ?? "" };
         });
 
         mNodes["get_friends"] = q => Mine(q, u =>

@@ -201,3 +201,169 @@ public class RankTests : SocialTests
         }
     }
 }
+
+public class FriendTests : SocialTests
+{
+    // The player finds the other by name and asks them to be friends.
+    static void Ask(GameHost game, string name)
+    {
+        Find(game, name);
+        game.Run("click UIRoot/UIFriendSelect/ItemList/" + name + "/Button_Add");
+        game.WaitFor("UIPopupInfo/infoText  Text \"操作成功\"");
+    }
+
+    // The player searches the other's name from the friends screen: the search's result.
+    static string Find(GameHost game, string name)
+    {
+        if (!game.Run("show").Contains("UIRoot/UIFriendInvite"))
+            game.Run("click UIRoot/UIMain/Button_Friend");
+        game.WaitFor("UIRoot/UIFriendInvite/addFriend");
+        game.Run("click UIRoot/UIFriendInvite/addFriend");
+        game.WaitFor("UIRoot/UIAddFriend/input");
+        game.Run("type UIRoot/UIAddFriend/input " + name);
+        game.Run("click UIRoot/UIAddFriend/Button_OK");
+        return game.WaitFor("UIRoot/UIFriendSelect/ItemList/" + name + "/Button_Add");
+    }
+
+    [Fact]
+    public void FriendRequestFromOneAccountIsAcceptedByTheOther()
+    {
+        string asker, other;
+        using (var a = NewPlayer("friend01", out asker))
+        using (var b = NewPlayer("friend02", out other))
+        {
+            Ask(a, other);
+
+            // The other player is told with their next answer: the popup and the marks on the friends button.
+            b.Run("click UIRoot/UIMain/Button_Friend");
+            string screen = b.WaitFor("UIRoot/UIani_FriendAdd/name");
+            Assert.Contains("UIRoot/UIani_FriendAdd/name  Text \"" + asker + "\"", screen);
+            Assert.Contains("UIRoot/UIMain/Button_Friend/tipFriend  Image", screen);
+            Assert.Contains("UIRoot/UIFriendInvite/Button_Friend/tip_friend  Image", b.WaitFor("tip_friend"));
+            b.Run("click UIRoot/UIani_FriendAdd/Button_No");
+            b.Run("click UIRoot/UIFriendInvite/Button_Friend");
+            screen = b.WaitFor("UIRoot/UIAddFriendOpen/InviteList/Item(Clone)/name");
+            Assert.Contains("UIRoot/UIAddFriendOpen/InviteList/Item(Clone)/name  Text \"" + asker + "\"", screen);
+            b.Run("click UIRoot/UIAddFriendOpen/InviteList/Item(Clone)/Button_OK");
+            b.WaitFor("UIPopupWarn/warnText  Text \"操作成功\"");
+            b.Run("click UIRoot/UIPopupWarn/Button_OK");
+            b.Run("click UIRoot/UIAddFriendOpen/Button_Back");
+            screen = b.WaitFor("UIRoot/UIFriendInvite/List/" + asker + "/Name");
+            Assert.Contains("UIRoot/UIFriendInvite/List/" + asker + "/New", screen);
+            Assert.Contains("UIRoot/UIFriendInvite/List/" + asker + "/free  Image", screen);
+            Assert.DoesNotContain("tip_friend", screen);
+
+            // The asker is told, and finds the other among friends; asking again is refused.
+            a.Run("click UIRoot/UIFriendInvite/return");
+            a.Run("click UIRoot/UIMain/Button_Friend");
+            screen = a.WaitFor("UIRoot/UIFriendInvite/List/" + other + "/Name");
+            Assert.Contains("UIRoot/UIPopupInfo/infoText  Text \"已添加" + other + "为好友\"", a.WaitFor("已添加"));
+            Assert.Contains("ItemList/" + other + "/Button_Add/word  Text \"好友\"", Find(a, other));
+            a.Run("click UIRoot/UIFriendSelect/ItemList/" + other + "/Button_Add");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"对方已是你的好友\"", a.WaitFor("UIPopupWarn"));
+        }
+    }
+
+    [Fact]
+    public void FriendsDetailsBlacklistAndDeleteAreKeptByTheServer()
+    {
+        string asker, other;
+        using (var a = NewPlayer("friend03", out asker))
+        using (var b = NewPlayer("friend04", out other))
+        {
+            Ask(a, other);
+
+            // Accepted from the popup while the request list is open: the list's row is then out of date.
+            b.Run("click UIRoot/UIMain/Button_Friend");
+            b.WaitFor("UIRoot/UIani_FriendAdd/Button_OK");
+            b.WaitFor("UIRoot/UIFriendInvite/Button_Friend");
+            b.Run("click UIRoot/UIFriendInvite/Button_Friend");
+            b.WaitFor("UIRoot/UIAddFriendOpen/InviteList/Item(Clone)/Button_OK");
+            b.Run("click UIRoot/UIani_FriendAdd/Button_OK");
+            b.WaitFor("UIPopupInfo/infoText  Text \"操作成功\"");
+            b.Run("click UIRoot/UIAddFriendOpen/InviteList/Item(Clone)/Button_OK");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"好友不存在\"", b.WaitFor("UIPopupWarn/warnText"));
+            b.Run("click UIRoot/UIPopupWarn/Button_OK");
+            b.Run("click UIRoot/UIAddFriendOpen/Button_Back");
+
+            // The friend's details: the car with its attributes from its levels.
+            string row = "UIRoot/UIFriendInvite/List/" + asker;
+            b.WaitFor(row + "/Button");
+            b.Run("click " + row + "/Button");
+            string screen = b.WaitFor("UIRoot/UIFriendDelete/friendname");
+            Assert.Contains("UIRoot/UIFriendDelete/friendname  Text \"" + asker + "\"", screen);
+            Assert.Contains("UIRoot/UIFriendDelete/carName  Text \"闪电\"", screen);
+            Assert.Contains("UIRoot/UIFriendDelete/skillLevel/car_attrt_hp/word  Text \"耐久\"", screen);
+            Assert.Contains("UIRoot/UIFriendDelete/skillLevel/car_attrt_hp/num  Text \"<color=#ffffffff>100/</color>200\"", screen);
+
+            b.Run("click UIRoot/UIFriendDelete/Button_Blacklist");
+            Assert.Contains("UIRoot/UIFriendDelete/Button_Blacklist  Button (disabled)", b.WaitFor("(disabled)"));
+            b.Run("click UIRoot/UIFriendDelete/Button_Back");
+            b.Run("wait 0.5");
+            screen = b.WaitFor(row + "/Black");
+            Assert.DoesNotContain(row + "/Invite", screen);
+
+            // The blacklist is the player's own: the other still sees a friend they may invite.
+            a.Run("click UIRoot/UIFriendInvite/return");
+            a.Run("click UIRoot/UIMain/Button_Friend");
+            screen = a.WaitFor("UIRoot/UIFriendInvite/List/" + other + "/Invite");
+            Assert.DoesNotContain("UIRoot/UIFriendInvite/List/" + other + "/Black", screen);
+
+            // Deleted by one, gone for both.
+            b.Run("click " + row + "/Button");
+            b.WaitFor("UIRoot/UIFriendDelete/Button_Delete");
+            b.Run("click UIRoot/UIFriendDelete/Button_Delete");
+            b.WaitFor("UIPopupInfo/infoText  Text \"操作成功\"");
+            a.Run("click UIRoot/UIFriendInvite/return");
+            a.Run("click UIRoot/UIMain/Button_Friend");
+            Assert.Contains("UIRoot/UIFriendInvite/nofriendtxt  Text \"没有好友\"", a.WaitFor("nofriendtxt"));
+        }
+    }
+
+    [Fact]
+    public void RequestsRefusedAllOrOneByOneLeaveNoFriendAndMayBeSentAgain()
+    {
+        string first, second, asked;
+        using (var a = NewPlayer("friend05", out first))
+        using (var c = NewPlayer("friend06", out second))
+        using (var b = NewPlayer("friend07", out asked))
+        {
+            const string open = "UIRoot/UIAddFriendOpen/InviteList/Item(Clone)";
+            Ask(a, asked);
+            Ask(c, asked);
+            b.Run("click UIRoot/UIMain/Button_Friend");
+            b.WaitFor("UIRoot/UIFriendInvite/Button_Friend");
+            b.Run("click UIRoot/UIFriendInvite/Button_Friend");
+            b.WaitFor(open + "/name  Text \"" + second + "\"");
+            b.Run("click UIRoot/UIAddFriendOpen/Button_AllNo");
+            b.WaitFor("UIPopupInfo/infoText  Text \"操作成功\"");
+            b.Run("wait 0.5");
+            Assert.DoesNotContain(open, b.Run("show"));
+            b.Run("click UIRoot/UIAddFriendOpen/Button_AllYes");
+            Assert.Contains("UIRoot/UIPopupInfo/infoText  Text \"没有可邀请的好友\"", b.WaitFor("没有可邀请的好友"));
+
+            Ask(c, asked);
+            Ask(a, asked);
+            b.Run("click UIRoot/UIAddFriendOpen/Button_Back");
+            b.Run("click UIRoot/UIFriendInvite/Button_Friend");
+            Assert.Contains(open + "/name  Text \"" + second + "\"", b.WaitFor(open + "/name  Text \"" + first + "\""));
+            b.Run("click " + open + "/Button_No");
+            b.WaitFor("UIPopupWarn/warnText  Text \"操作成功\"");
+            b.Run("click UIRoot/UIPopupWarn/Button_OK");
+            b.Run("wait 0.5");
+            Assert.DoesNotContain(open + "/name  Text \"" + second + "\"", b.Run("show"));
+            b.Run("click UIRoot/UIAddFriendOpen/Button_AllYes");
+            b.WaitFor("UIPopupInfo/infoText  Text \"操作成功\"");
+            b.Run("click UIRoot/UIAddFriendOpen/Button_Back");
+            // The friends list is shown again once the requests' popups are closed.
+            for (int i = 0; i < 4; i++)
+            {
+                b.Run("click UIRoot/UIani_FriendAdd/Button_No");
+                b.Run("wait 0.1");
+            }
+            string screen = b.WaitFor("UIRoot/UIFriendInvite/List/" + first + "/Name");
+            Assert.Contains("UIRoot/UIFriendInvite/List/" + first + "/Name", screen);
+            Assert.DoesNotContain("UIRoot/UIFriendInvite/List/" + second, screen);
+        }
+    }
+}
