@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Diagnostics;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -36,6 +37,15 @@ public abstract class SocialTests : GameTests
         return host;
     }
 
+    // Runs the game until no request waits for its answer (the wait screen is gone).
+    protected static void Answered(GameHost game)
+    {
+        var clock = Stopwatch.StartNew();
+        do
+            game.Run("wait 0.1");
+        while (game.Run("show").Contains("httpWait") && clock.Elapsed.TotalSeconds < 20);
+    }
+
     // A player's glory as the server keeps it, set here as race results would set it (a test's own call on the server).
     protected void SetGlory(string name, int glory)
     {
@@ -66,6 +76,7 @@ public class MailTests : SocialTests
             screen = game.WaitFor("UIRoot/UIMailopen/word/content");
             Assert.Contains("UIRoot/UIMailopen/head  Text \"赛季说明\"", screen);
             Assert.DoesNotContain("UIMailopen/Button_lingqu", screen);
+            Answered(game);
             game.Run("click UIRoot/UIMailopen/Button_close");
             game.WaitFor(Row + "/yidu");
             game.Run("click " + Row + "/enterMail");
@@ -83,7 +94,7 @@ public class MailTests : SocialTests
 
             // Both read now: collecting all finds nothing more, and the first is deleted.
             game.Run("click UIRoot/UIMailReceive/Button_close");
-            game.Run("wait 0.5");
+            Answered(game);
             game.Run("click UIRoot/UIMail/Button_lingqu");
             Assert.Contains("UIRoot/UIPopupInfo/infoText  Text \"没有奖励\"", game.WaitFor("UIPopupInfo"));
             game.Run("click " + Row + "/enterMail");
@@ -299,7 +310,6 @@ public class FriendTests : SocialTests
             b.Run("click UIRoot/UIFriendDelete/Button_Blacklist");
             Assert.Contains("UIRoot/UIFriendDelete/Button_Blacklist  Button (disabled)", b.WaitFor("(disabled)"));
             b.Run("click UIRoot/UIFriendDelete/Button_Back");
-            b.Run("wait 0.5");
             screen = b.WaitFor(row + "/Black");
             Assert.DoesNotContain(row + "/Invite", screen);
 
@@ -337,7 +347,7 @@ public class FriendTests : SocialTests
             b.WaitFor(open + "/name  Text \"" + second + "\"");
             b.Run("click UIRoot/UIAddFriendOpen/Button_AllNo");
             b.WaitFor("UIPopupInfo/infoText  Text \"操作成功\"");
-            b.Run("wait 0.5");
+            Answered(b);
             Assert.DoesNotContain(open, b.Run("show"));
             b.Run("click UIRoot/UIAddFriendOpen/Button_AllYes");
             Assert.Contains("UIRoot/UIPopupInfo/infoText  Text \"没有可邀请的好友\"", b.WaitFor("没有可邀请的好友"));
@@ -350,7 +360,7 @@ public class FriendTests : SocialTests
             b.Run("click " + open + "/Button_No");
             b.WaitFor("UIPopupWarn/warnText  Text \"操作成功\"");
             b.Run("click UIRoot/UIPopupWarn/Button_OK");
-            b.Run("wait 0.5");
+            Answered(b);
             Assert.DoesNotContain(open + "/name  Text \"" + second + "\"", b.Run("show"));
             b.Run("click UIRoot/UIAddFriendOpen/Button_AllYes");
             b.WaitFor("UIPopupInfo/infoText  Text \"操作成功\"");
