@@ -25,7 +25,7 @@ public sealed partial class GameServer : IDisposable
     partial class User
     {
         public string userId, accountId, name, token, gameId = "";
-        public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state;
+        public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state, glory, matchCount;
         public JsonArray cars = new JsonArray();
         public JsonObject story = new JsonObject { ["0"] = new JsonObject { ["star"] = 0, ["level"] = 0 } };
     }
@@ -304,7 +304,9 @@ public sealed partial class GameServer : IDisposable
     // The logged-in player that sent the request (its userId and token), or null.
     User Player(JsonObject q)
     {
-        return mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        var user = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        if (user != null) user.seen = DateTime.UtcNow;
+        return user;
     }
 
     IEnumerable<JsonNode> Rows(string table)
@@ -350,12 +352,12 @@ public sealed partial class GameServer : IDisposable
         {
             ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
             ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = u.weekGold, ["glory"] = u.glory, ["editNameCount"] = u.editNameCount,
-            ["firstCharge"] = u.payFee > 0 ? 1 : 0, ["payFee"] = u.payFee, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state, ["playerState"] = u.state, ["gameId"] = u.gameId,
+            ["firstCharge"] = u.payFee > 0 ? 1 : 0, ["payFee"] = u.payFee, ["secretStoreState"] = 0, ["new_mail_state"] = GiveMails(u), ["s"] = u.state, ["playerState"] = u.state, ["gameId"] = u.gameId,
             ["girlType"] = u.girlType.ToString(), ["girls"] = GirlList(u), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
             ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = PropLocks(u).DeepClone(),
                 ["buildData"] = BuildData(u) },
             ["story"] = u.story.DeepClone(), ["strightCount"] = 0, ["msgTime"] = u.msgTime, ["msgs"] = new JsonArray(),
-            ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
+            ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = mData["seasonAward"].DeepClone() },
             ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,
         };
     }

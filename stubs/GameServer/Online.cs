@@ -18,7 +18,7 @@ public sealed partial class GameServer
 {
     partial class User
     {
-        public int glory, weekGold;
+        public int weekGold;
     }
 
     // A race of the online modes: its players' entries and, once it has one, game_over_polling's result.
@@ -195,6 +195,7 @@ public sealed partial class GameServer
             int glory = Math.Clamp(user.glory + (int)glories[Math.Clamp(rank, 1, glories.Count) - 1], gloryMin, gloryMax) - user.glory;
             int weekGold = Math.Clamp(double.TryParse(Str(item, "gold"), out var g) ? (int)g : 0, 0, Math.Max(0, weekGoldLimit - user.weekGold));
             user.glory += glory;
+            user.matchCount++;
             user.weekGold += weekGold;
             user.gold += weekGold;
             gloryResult[user.userId] = new JsonObject { ["rank"] = rank, ["award"] = new JsonObject { ["glory"] = glory, ["weekGold"] = weekGold } };
