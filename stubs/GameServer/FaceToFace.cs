@@ -59,7 +59,7 @@ public sealed partial class GameServer
         mNodes["join_face_room"] = q => WithPlayer(q, u =>
         {
             if (!mFaceRooms.TryGetValue(int.TryParse(Str(q, "ftfId"), out var id) ? id : 0, out var room)) return Ret(1205);
-            if (room.players.Contains(u)) return State(u, new JsonObject { ["ret"] = 0, ["room"] = new JsonObject { ["ftfId"] = room.id } });
+            if (room.players.Contains(u)) return new JsonObject { ["ret"] = 0, ["room"] = new JsonObject { ["ftfId"] = room.id } };
             if (room.race != null || room.players.Count >= sFaceRoomSize) return Ret(1221);
             if (u.ticket < 1) return Ret(1231);
             LeaveFaceRoom(u);
@@ -69,7 +69,7 @@ public sealed partial class GameServer
         {
             var room = q["ftfId"] == null ? u.faceRoom : mFaceRooms.GetValueOrDefault(int.TryParse(Str(q, "ftfId"), out var id) ? id : 0);
             if (room == null || !room.players.Contains(u)) return Ret(1205);
-            var answer = room.race != null && u.gameId == room.race.id ? Polling(u) : State(u, Ret(0));
+            var answer = room.race != null && u.gameId == room.race.id ? Polling(u) : Ret(0);
             var players = new JsonArray();
             var states = new JsonObject();
             foreach (var p in room.players)
@@ -93,12 +93,12 @@ public sealed partial class GameServer
             if (room.race != null) return Ret(1221);
             if (Str(q, "isReady") == "1") room.ready.Add(u); else room.ready.Remove(u);
             if (room.players.Count < 2 || !room.players.All(room.ready.Contains))
-                return State(u, Ret(0));
+                return Ret(0);
             foreach (var p in room.players)
                 p.ticket--;
             room.race = OpenRace(room.map, room.players.ToList(), room.players.Count, sFaceToFaceType + room.rule,
                     new JsonObject { ["ruleType"] = 1, ["ftfRuleType"] = room.rule }, FaceResult);
-            return State(u, Ret(0));
+            return Ret(0);
         });
         mNodes["cancel_face_room"] = q => WithPlayer(q, u =>
         {
@@ -106,7 +106,7 @@ public sealed partial class GameServer
             if (room == null || Str(q, "ftfId") != room.id.ToString()) return Ret(1205);
             if (room.race != null) return Ret(1202);
             LeaveFaceRoom(u);
-            return State(u, Ret(0));
+            return Ret(0);
         });
         mNodes["get_straight_count"] = q => WithPlayer(q, u => new JsonObject { ["ret"] = 0, ["ftfstraight"] = u.ftfStraight });
         mNodes["award_straight_award"] = q => WithPlayer(q, u =>
@@ -126,7 +126,7 @@ public sealed partial class GameServer
         u.faceRoom = room;
         u.state = 2;
         room.players.Add(u);
-        return State(u, new JsonObject { ["ret"] = 0, ["room"] = new JsonObject { ["ftfId"] = room.id } });
+        return new JsonObject { ["ret"] = 0, ["room"] = new JsonObject { ["ftfId"] = room.id } };
     }
 
     // The player leaves the room that has not raced yet; the owner's leaving closes it.

@@ -47,7 +47,8 @@ public sealed partial class GameServer
         }
     }
 
-    // A successful answer to a logged-in player: what the request's mt confirms is dropped, the rest is added to "msgs".
+    // A successful answer to a logged-in player: what the request's mt confirms is dropped, the rest is added to "msgs";
+    // it tells the player's races left ("r") and state ("s", GameData's playState).
     void HandOutMessages(JsonObject q, JsonObject answer)
     {
         var user = Player(q);
@@ -60,5 +61,6 @@ public sealed partial class GameServer
             msgs.Add(m.DeepClone());
         answer["msgs"] = msgs;
         answer["r"] = SurplusMatches(user);
+        answer["s"] = user.state;
     }
 }

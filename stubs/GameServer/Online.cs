@@ -49,11 +49,13 @@ public sealed partial class GameServer
     {
         mNodes["match"] = Match;
         AddFaceToFaceNodes();
+        AddTeamNodes();
         mNodes["ingame_polling"] = q =>
         {
             var user = Player(q);
             if (user == null) return Ret(106);
             MatchWaiting();
+            MatchGroups();
             return Polling(user);
         };
         mNodes["cancle_match"] = q =>
@@ -108,12 +110,13 @@ public sealed partial class GameServer
     // Opens a race on the battle server: its gameData is gameId, game_type, map, seed and the players (these users
     // with the car and props of their buildData, then robots up to size), with the fields of rules (ruleType and any
     // other of the race's rules); the players are in the race (playerState 4) until it has a result, which finish
-    // makes from the race's ranks.
-    Race OpenRace(int map, List<User> users, int size, int gameType, JsonObject rules, Func<Race, JsonArray, JsonObject> finish)
+    // makes from the race's ranks. Each player's groupId is their own place, or in a race of two teams the team id
+    // that teams gives each user (robots join the team with fewer players).
+    Race OpenRace(int map, List<User> users, int size, int gameType, JsonObject rules, Func<Race, JsonArray, JsonObject> finish, List<int> teams = null)
     {
         var race = new Race { id = "game" + mNextId++, map = map, gameType = gameType, users = users, players = new JsonArray() };
         foreach (var u in users)
-            race.players.Add(RaceEntry(u, race.players.Count));
+            race.players.Add(RaceEntry(u, teams?[race.players.Count] ?? race.players.Count));
         var robots = Rows("robot_config").OrderBy(r => mRandom.Next()).ToList();
         var names = Rows("name_config").SelectMany(a => Rows("name_config"), (a, b) => (string)a["surname"] + (string)b["name"]).OrderBy(n => mRandom.Next()).ToList();
         for (int i = 0; race.players.Count < size && robots.Count > 0; i++)
@@ -122,7 +125,8 @@ public sealed partial class GameServer
             var car = new JsonObject { ["carId"] = (int)row["carId"], ["carMaterial"] = 0, ["isEntity"] = 0, ["carLevel"] = new JsonObject() };
             foreach (var attribute in new[] { "hp", "sp", "re_sp", "g", "v", "a" })
                 car["carLevel"][attribute] = (int)row[attribute];
-            race.players.Add(Entry("robot" + row["id"] + "_" + i, names[i % names.Count], car, (int)row["girlType"], JsonNode.Parse(Str(row, "props")).AsArray(), false, race.players.Count));
+            race.players.Add(Entry("robot" + row["id"] + "_" + i, names[i % names.Count], car, (int)row["girlType"], JsonNode.Parse(Str(row, "props")).AsArray(), false,
+                teams == null ? race.players.Count : teams.Distinct().Append(teams.Max() + 1).Take(2).OrderBy(t => race.players.Count(p => (int)p["groupId"] == t)).First()));
         }
         var gameData = rules.DeepClone().AsObject();
         gameData["gameId"] = race.id;
@@ -150,21 +154,21 @@ public sealed partial class GameServer
     }
 
     // A real player with the car and props of their buildData.
-    JsonObject RaceEntry(User u, int index)
+    JsonObject RaceEntry(User u, int groupId)
     {
         var build = BuildData(u);
         var car = u.cars.First(c => c["carId"]?.ToString() == build["carId"]?.ToString());
-        return Entry(u.userId, u.name, car, u.girlType, build["props"].DeepClone().AsArray(), true, index);
+        return Entry(u.userId, u.name, car, u.girlType, build["props"].DeepClone().AsArray(), true, groupId);
     }
 
     // A player of a race as gameData and the matching answers name it.
-    static JsonObject Entry(string userId, string name, JsonNode car, int girlType, JsonArray props, bool real, int index)
+    static JsonObject Entry(string userId, string name, JsonNode car, int girlType, JsonArray props, bool real, int groupId)
     {
         return new JsonObject
         {
             ["userId"] = userId, ["userName"] = name, ["carId"] = car["carId"]?.DeepClone(), ["carMaterial"] = car["carMaterial"]?.DeepClone(),
             ["isEntity"] = car["isEntity"]?.DeepClone(), ["carLevel"] = car["carLevel"]?.DeepClone(), ["skillId"] = girlType, ["propSkills"] = props,
-            ["real"] = real ? 1 : 0, ["robot"] = real ? 0 : 1, ["groupId"] = index, ["first"] = null,
+            ["real"] = real ? 1 : 0, ["robot"] = real ? 0 : 1, ["groupId"] = groupId, ["first"] = null,
         };
     }
 

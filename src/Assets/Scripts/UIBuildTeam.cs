@@ -217,6 +217,7 @@ public class UIBuildTeam : MonoBehaviour
     private void SetTeammate(bool haveTeammate,bool isReady = false)
     {
         mAddFriendBtn.gameObject.SetActive(!haveTeammate);
+        mKickBtn.gameObject.SetActive(haveTeammate && mIsLeader);
         Gow.c(mTeamInfo.gameObject).Find<Image>("info").gameObject.SetActive(haveTeammate);
         SetPlayerState(mTeamInfo, !mIsLeader, isReady);
     }
