@@ -238,6 +238,97 @@ public class OnlineTests : GameTests
         }
     }
 
+    // Taps a button once the screen shows it (screens open after their animation or answer).
+    static void Tap(GameHost game, string path)
+    {
+        game.WaitFor(path);
+        game.Run("click UIRoot/" + path);
+    }
+
+    // Two new players who are friends (A asked, B accepted); A makes a team and invites B, who joins from the invitation.
+    static (string a, string b) TeamOfTwoFriends(GameHost a, GameHost b, string accountA, string accountB)
+    {
+        ToLobby(a, accountA);
+        ToLobby(b, accountB);
+        string nameA = (string)a.Eval("GameData", "GetInstance", "userName"), nameB = (string)b.Eval("GameData", "GetInstance", "userName");
+        Tap(a, "UIMain/Button_Friend");
+        Tap(a, "UIFriendInvite/addFriend");
+        a.WaitFor("UIAddFriend/input");
+        a.Run("type UIRoot/UIAddFriend/input " + nameB);
+        a.Run("click UIRoot/UIAddFriend/Button_OK");
+        Tap(a, "UIFriendSelect/ItemList/" + nameB + "/Button_Add");
+        a.WaitFor("UIPopupInfo/infoText  Text \"操作成功\"");
+        a.Run("click UIRoot/UIFriendInvite/return");
+        Tap(b, "UIMain/Button_Friend");
+        Tap(b, "UIani_FriendAdd/Button_OK");
+        b.WaitFor("UIFriendInvite/List/" + nameA);
+        b.Run("click UIRoot/UIFriendInvite/return");
+
+        Tap(a, "UIMain/Button_Game_Team");
+        Tap(a, "UICompetition/Button_Game_Group");
+        Tap(a, "UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
+        Tap(a, "UIBuildChoose/Button_Ok");
+        Tap(a, "UITeamBuild2v2/teamList/1invite");
+        Tap(a, "UIFriendInvite/List/" + nameB + "/Invite");
+        a.WaitFor("Invite/null/time");
+        Tap(b, "UIMain/Button_Friend");
+        Assert.Contains("UIRoot/UIFriendHint/name  Text \"" + nameA + "\"", b.WaitFor("UIFriendHint/name"));
+        b.Run("click UIRoot/UIFriendHint/Button_OK");
+        Assert.Contains("UIRoot/UITeamBuild2v2/teamList/userName  Text \"" + nameA + "\"", b.WaitFor("UITeamBuild2v2/teamList/userName  Text \"p"));
+        Assert.Contains("UIRoot/UITeamBuild2v2/teamList/userName  Text \"" + nameB + "\"", a.WaitFor("UITeamBuild2v2/teamList/userName  Text \"p"));
+        return (nameA, nameB);
+    }
+
+    [Fact]
+    public void TwoFriendsRaceAsATeamToTheTeamAccount()
+    {
+        using (var a = Start())
+        using (var b = Start(GameHost.NewDataPath()))
+        {
+            var (nameA, nameB) = TeamOfTwoFriends(a, b, "racer30", "racer31");
+            a.captureFramerate = b.captureFramerate = 0;
+            a.Run("click UIRoot/UITeamBuild2v2/Button_Start");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"等待队员准备\"", a.Run("show"));
+            a.Run("click UIRoot/UIPopupWarn/Button_OK");
+            b.Run("click UIRoot/UITeamBuild2v2/Button_Start");
+            a.WaitFor("UITeamBuild2v2/teamList/ready", 5);
+            a.Run("click UIRoot/UITeamBuild2v2/Button_Start");
+            RunBoth(a, b, () => a.Run("show").Contains("UITeamBuilding2v2") && b.Run("show").Contains("UITeamBuilding2v2"), 10);
+            RunBoth(a, b, () => a.Run("show").Contains("UIOverInfo/rank") && b.Run("show").Contains("UIOverInfo/rank"), 120);
+
+            // Both see the same ranks, then their team (the two friends) against the robots' team, then their glory.
+            var accounts = new List<string>();
+            foreach (var game in new[] { a, b })
+            {
+                int rank = int.Parse(Text(game.Run("show"), "UIRoot/UIOverInfo/rank/value"));
+                game.Run("click UIRoot/UIOverInfo/Button_Ok");
+                Assert.Equal("第" + rank + "名", Text(game.Run("show"), "UIRoot/UISoloOverRank/ranking/rankingword"));
+                game.Run("click UIRoot/UISoloOverRank/Button_Ok");
+                string screen = game.Run("show");
+                accounts.Add(string.Join(",", new[] { "self/0", "self/1", "other/0", "other/1" }.Select(i => Text(screen, "UIRoot/UITeamAccount2v2/" + i + "/name"))));
+                Assert.Equal(new[] { nameA, nameB }.OrderBy(n => n), new[] { "0", "1" }.Select(i => Text(screen, "UIRoot/UITeamAccount2v2/self/" + i + "/name")).OrderBy(n => n));
+                game.Run("click UIRoot/UITeamAccount2v2/Button_Ok");
+                Assert.Contains("UIRoot/UIOverAward/award/num (2)  Text \"" + new[] { 20, 10, 5, 0 }[rank - 1] + "\"", game.Run("show"));
+            }
+            Assert.Equal(accounts[0], accounts[1]);
+        }
+    }
+
+    [Fact]
+    public void AKickedTeammateIsToldAndTheLeaderMayInviteAgain()
+    {
+        using (var a = Start())
+        using (var b = Start(GameHost.NewDataPath()))
+        {
+            TeamOfTwoFriends(a, b, "racer32", "racer33");
+            a.Run("click UIRoot/UITeamBuild2v2/kick");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"你被移出了队伍\"", b.WaitFor("UIPopupWarn/warnText", 5));
+            Assert.DoesNotContain("UITeamBuild2v2", b.Run("show"));
+            string screen = a.WaitFor("UITeamBuild2v2/teamList/1invite", 5);
+            Assert.DoesNotContain("UITeamBuild2v2/kick", screen);
+        }
+    }
+
     // A player's connection to the battle server, speaking its lines.
     sealed class Player : IDisposable
     {
