@@ -166,10 +166,12 @@ public class RankTests : SocialTests
             Assert.Contains(self + "/2  Image", screen);
             Assert.Contains(self + "/name  Text \"" + third + "\"", screen);
             Assert.Contains(self + "/glory  Text \"1500\"", screen);
-            // No activity yet: its tab has no name and stays on the glory list.
-            Assert.Contains("UIRoot/UIRanking/ButtonAct/name  Text \"\"", screen);
+            Assert.Contains("UIRoot/UIRanking/ButtonAct/name  Text \"城市争霸赛\"", screen);
             game.Run("click UIRoot/UIRanking/ButtonAct");
-            Assert.Contains(self + "/2  Image", game.Run("show"));
+            // The activity's own ranking, empty while nobody has raced it.
+            screen = game.WaitFor("UIRoot/UIRanking/ButtonAct1/name");
+            Assert.Contains("UIRoot/UIRanking/tip  Image", screen);
+            Assert.DoesNotContain("gloryRank", screen);
         }
     }
 
