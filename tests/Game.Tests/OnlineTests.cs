@@ -153,9 +153,12 @@ public class OnlineTests : GameTests
         game.Run("wait 0.6");
     }
 
-    // A makes a room (buying the ticket first); B, finding it by the id on A's screen, buys a ticket and joins it.
-    static void MakeAndJoinARoom(GameHost a, GameHost b)
+    // Two new players: A makes a room (buying the ticket first); B, finding it by the id on A's screen, buys a ticket
+    // and joins it.
+    static void MakeAndJoinARoom(GameHost a, GameHost b, string accountA, string accountB)
     {
+        ToLobby(a, accountA);
+        ToLobby(b, accountB);
         ToFaceToFace(a);
         a.Run("click UIRoot/UIFTFRoom/CreatRoom/Button");
         Assert.DoesNotContain("UIFTFTicket/join", a.Run("show"));
@@ -176,9 +179,7 @@ public class OnlineTests : GameTests
         using (var a = Start())
         using (var b = Start(GameHost.NewDataPath()))
         {
-            ToLobby(a, "racer25");
-            ToLobby(b, "racer26");
-            MakeAndJoinARoom(a, b);
+            MakeAndJoinARoom(a, b, "racer25", "racer26");
             string nameA = (string)a.Eval("GameData", "GetInstance", "userName"), nameB = (string)b.Eval("GameData", "GetInstance", "userName");
             Assert.Contains("UIRoot/UIFTFscan/Others/player3/name  Text \"" + nameB + "\"", a.WaitFor("UIFTFscan/Others/player3/name", 5));
             a.Run("click UIRoot/UIFTFscan/Button_Ready");
@@ -208,9 +209,7 @@ public class OnlineTests : GameTests
         using (var a = Start())
         using (var b = Start(GameHost.NewDataPath()))
         {
-            ToLobby(a, "racer27");
-            ToLobby(b, "racer28");
-            MakeAndJoinARoom(a, b);
+            MakeAndJoinARoom(a, b, "racer27", "racer28");
             a.Run("click UIRoot/UIFTFscan/Button_Back");
             Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"房间不存在\"", b.WaitFor("UIPopupWarn", 5));
             for (int i = 0; i < 50 && a.Run("show").Contains("UIFTFscan"); i++)
