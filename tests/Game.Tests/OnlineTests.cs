@@ -16,12 +16,10 @@ public class OnlineTests : GameTests
 {
     static void ToSoloMatch(GameHost game)
     {
-        game.Run("click UIRoot/UIMain/Button_Game_Team");
-        game.Run("wait 0.6");
-        game.Run("click UIRoot/UICompetition/Button_Game_Single");
-        game.Run("wait 0.6");
-        game.Run("click UIRoot/UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
-        game.Run("click UIRoot/UIBuildChoose/Button_Ok");
+        Tap(game, "UIMain/Button_Game_Team");
+        Tap(game, "UICompetition/Button_Game_Single");
+        Tap(game, "UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
+        Tap(game, "UIBuildChoose/Button_Ok");
     }
 
     // A new player in the lobby who starts a solo online race, the race's clock being the wall clock.
@@ -147,10 +145,9 @@ public class OnlineTests : GameTests
     static void ToFaceToFace(GameHost game)
     {
         game.captureFramerate = 0;
-        game.Run("click UIRoot/UIMain/Button_Game_Team");
-        game.Run("wait 0.6");
-        game.Run("click UIRoot/UICompetition/Button_Game_FacToFace");
-        game.Run("wait 0.6");
+        Tap(game, "UIMain/Button_Game_Team");
+        Tap(game, "UICompetition/Button_Game_FacToFace");
+        game.WaitFor("UIFTFRoom/SearchRoom/Button");
     }
 
     // Two new players: A makes a room (buying the ticket first); B, finding it by the id on A's screen, buys a ticket
