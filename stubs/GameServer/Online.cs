@@ -28,6 +28,7 @@ public sealed partial class GameServer
         public int map, gameType;
         public JsonArray players;
         public List<User> users;
+        public JsonObject gameData;
         public JsonObject result;
     }
 
@@ -107,17 +108,19 @@ public sealed partial class GameServer
     // Opens a race on the battle server: its gameData is gameId, game_type, map, seed and the players (these users
     // with the car and props of their buildData, then robots up to size), with the fields of rules (ruleType and any
     // other of the race's rules); the players are in the race (playerState 4) until it has a result, which finish
-    // makes from the race's ranks.
-    Race OpenRace(int map, List<User> users, int size, int gameType, JsonObject rules, Func<Race, JsonArray, JsonObject> finish)
+    // makes from the race's ranks. The race's id and its robots' robot_config rows may be given: by default the rows
+    // without a name (a named robot, the semifinal's, races under its name where a race asks for it).
+    Race OpenRace(int map, List<User> users, int size, int gameType, JsonObject rules, Func<Race, JsonArray, JsonObject> finish,
+        string id = null, IEnumerable<JsonNode> robotRows = null)
     {
-        var race = new Race { id = "game" + mNextId++, map = map, gameType = gameType, users = users, players = new JsonArray() };
+        var race = new Race { id = id ?? "game" + mNextId++, map = map, gameType = gameType, users = users, players = new JsonArray() };
         foreach (var u in users)
         {
             var build = BuildData(u);
             var car = u.cars.First(c => c["carId"]?.ToString() == build["carId"]?.ToString());
             race.players.Add(Entry(u.userId, u.name, car, u.girlType, build["props"].DeepClone().AsArray(), true, race.players.Count));
         }
-        var robots = Rows("robot_config").OrderBy(r => mRandom.Next()).ToList();
+        var robots = (robotRows ?? Rows("robot_config").Where(r => r["name"] == null)).OrderBy(r => mRandom.Next()).ToList();
         var names = Rows("name_config").SelectMany(a => Rows("name_config"), (a, b) => (string)a["surname"] + (string)b["name"]).OrderBy(n => mRandom.Next()).ToList();
         for (int i = 0; race.players.Count < size && robots.Count > 0; i++)
         {
@@ -125,7 +128,7 @@ public sealed partial class GameServer
             var car = new JsonObject { ["carId"] = (int)row["carId"], ["carMaterial"] = 0, ["isEntity"] = 0, ["carLevel"] = new JsonObject() };
             foreach (var attribute in new[] { "hp", "sp", "re_sp", "g", "v", "a" })
                 car["carLevel"][attribute] = (int)row[attribute];
-            race.players.Add(Entry("robot" + row["id"] + "_" + i, names[i % names.Count], car, (int)row["girlType"], JsonNode.Parse(Str(row, "props")).AsArray(), false, race.players.Count));
+            race.players.Add(Entry("robot" + row["id"] + "_" + i, (string)row["name"] ?? names[i % names.Count], car, (int)row["girlType"], JsonNode.Parse(Str(row, "props")).AsArray(), false, race.players.Count));
         }
         var gameData = rules.DeepClone().AsObject();
         gameData["gameId"] = race.id;
@@ -133,6 +136,7 @@ public sealed partial class GameServer
         gameData["map"] = map;
         gameData["seed"] = mRandom.Next();
         gameData["players"] = race.players.DeepClone();
+        race.gameData = gameData;
         mBattle.Open(gameData, room =>
         {
             race.result = finish(race, room.result);

@@ -4,6 +4,8 @@
 // call (AddCarKey, AddGiftCode) adds one. Codes: 1000 unknown key or code (or a key for another car, a car the player
 // does not have), 1005 used, 1007 the key's car is the player's already, 1205 no such room, 1221 the room is full; the
 // client shows some refusals by their "info", which carries the language table's text for the code.
+// A full on-site room races on the battle server (Online.cs) under the room's id, the gameId the client polls the
+// result with; the result empties the room.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -14,12 +16,11 @@ public sealed partial class GameServer
 
     class GiftCode { public JsonObject award; public bool used; }
 
-    // An on-site room, with its players in the order they joined.
-    class SiteRoom { public string id; public JsonObject activity; public List<User> players = new List<User>(); }
+    // An on-site room, with its players in the order they joined and, once full, their race.
+    class SiteRoom { public string id; public JsonObject activity; public List<User> players = new List<User>(); public Race race; }
 
     partial class User
     {
-        public int selectedCar;     // the car picked by car_select, 0 for none
         public JsonObject siteInfo; // what the player gave an on-site activity for its prize: activity, name, tel, grade
     }
 
@@ -51,9 +52,6 @@ public sealed partial class GameServer
         mNodes["scan_login"] = q => mCarKeys.TryGetValue(Str(q, "key"), out var k) && k.usedBy != null
             ? new JsonObject { ["ret"] = 0, ["accountId"] = k.usedBy.accountId } : RetInfo(1000);
         mNodes["car_check"] = q => Player(q) is User u ? (OwnCar(u, Str(q, "carId")) != null ? Ret(0) : RetInfo(1000)) : Ret(106);
-        // A scanned car is picked by the garage's car_select where that area answers it.
-        if (!mNodes.ContainsKey("car_select"))
-            mNodes["car_select"] = SelectCar;
         mNodes["Activity_ScanRoom"] = ScanRoom;
         mNodes["Activity_single_match"] = SiteMatch;
         mNodes["Activity_ingame_polling"] = SitePolling;
@@ -135,15 +133,6 @@ public sealed partial class GameServer
         u.nameCard += (int?)award["nameCard"] ?? 0;
     }
 
-    JsonObject SelectCar(JsonObject q)
-    {
-        var user = Player(q);
-        if (user == null) return Ret(106);
-        if (OwnCar(user, Str(q, "carId")) == null) return RetInfo(1000);
-        user.selectedCar = int.Parse(Str(q, "carId"));
-        return Ret(0);
-    }
-
     // The on-site room that a code "activity|room|room key" names, made when first named; null if none.
     SiteRoom SiteRoomOf(string code)
     {
@@ -185,30 +174,45 @@ public sealed partial class GameServer
         if (Full(room, user)) return RetInfo(1221);
         if (!room.players.Contains(user))
             room.players.Add(user);
+        if (room.race == null && room.players.Count == (int)room.activity["playerNum"])
+            room.race = OpenRace((int)room.activity["map_id"], room.players.ToList(), room.players.Count, 0,
+                new JsonObject { ["ruleType"] = room.activity["ruleType"].DeepClone(), ["roomId"] = room.id }, (race, ranks) =>
+                {
+                    room.players.Clear();
+                    room.race = null;
+                    return new JsonObject { ["ranks"] = ranks.DeepClone() };
+                }, room.id);
         return new JsonObject { ["ret"] = 0, ["data"] = RoomData(room, user) };
     }
 
-    // The room's players until it is full (ret 0); once full, ret 1 and the battle server that runs its race.
+    // The room's players until it is full (ret 0); once full, ret 1 with the race's gameData (which the client starts
+    // the race with) and the battle server that runs it.
     JsonObject SitePolling(JsonObject q)
     {
         var user = Player(q);
         if (user == null) return Ret(106);
         if (!mSiteRooms.TryGetValue(Str(q, "avtivity_room_id"), out var room) || !room.players.Contains(user)) return RetInfo(1205);
-        var answer = RoomData(room, user);
-        answer["ret"] = room.players.Count < (int)room.activity["playerNum"] ? 0 : 1;
-        if ((int)answer["ret"] == 1)
-            answer["server"] = new JsonObject { ["ip"] = "127.0.0.1", ["port"] = mPort + 1 };
+        if (room.race == null)
+        {
+            var waiting = RoomData(room, user);
+            waiting["ret"] = 0;
+            return waiting;
+        }
+        var answer = room.race.gameData.DeepClone().AsObject();
+        answer["ret"] = 1;
+        answer["map_id"] = room.activity["map_id"].DeepClone();
+        answer["server"] = new JsonObject { ["ip"] = "127.0.0.1", ["port"] = mPort + 1 };
         return answer;
     }
 
-    // The room as the player sees it: the player first, then the others.
-    static JsonObject RoomData(SiteRoom room, User me)
+    // The room as the player sees it: the player first, then the others, each with the car of its buildData.
+    JsonObject RoomData(SiteRoom room, User me)
     {
         var players = new JsonArray();
         foreach (var u in room.players.OrderBy(u => u != me))
         {
-            int carId = u.selectedCar > 0 ? u.selectedCar : int.Parse(u.cars[0]["carId"].ToString());
-            players.Add(new JsonObject { ["userId"] = u.userId, ["userName"] = u.name, ["carId"] = carId, ["carMaterial"] = 0, ["skillId"] = u.girlType });
+            var car = OwnCar(u, BuildData(u)["carId"].ToString());
+            players.Add(new JsonObject { ["userId"] = u.userId, ["userName"] = u.name, ["carId"] = car["carId"].DeepClone(), ["carMaterial"] = car["carMaterial"]?.DeepClone() ?? 0, ["skillId"] = u.girlType });
         }
         return new JsonObject { ["roomId"] = room.id, ["map_id"] = room.activity["map_id"].DeepClone(), ["players"] = players };
     }

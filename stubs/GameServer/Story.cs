@@ -6,7 +6,14 @@
 // tournament: the stage that game_config_values' 当前比赛活动id names, its times in game_config_semifinals, its racers
 // and final points in ServerData.json "tournament"; the support votes the players give the finalists, and a vote_over
 // message to each voter when the vote ends.
+// Online races (activity_match of an activity with isOnline, enter_semifinals_room): the waiting players are put in a
+// room on the battle server (Online.cs) that activity_ingame_polling hands out; an activity's room is playerNum
+// players, robots filling the places once the first has waited match.seconds; a semifinal's is two players and the
+// semifinal robots (robot_config 3001, 3002, as UISoloBuilding shows them), one player alone once no_player_time_out
+// has passed. The result is scored on the server: an activity's by its gameType into the player's best, a semifinal's
+// race points (allPoint) added to the player's points.
 // Codes: 1802 star reward received already, 1803 star not earned, 1205 no such room, 1402 no plays left,
+// 1201 in a race already, 1202 the race has begun (no cancel),
 // 1403 activity not running, 1551 the tournament's races are over, 1552 no races left or not race hours,
 // 1701 no votes left, 1702 not vote time, 1703 already voted for that player.
 using System;
@@ -29,6 +36,15 @@ public sealed partial class GameServer
 
     class ActPlay { public int num; public long best; public bool scored; public int carId, carMaterial; }
 
+    // A player waiting for an online activity's race (gameType 100 + its id) or a semifinal race (3).
+    sealed class EventWaiting { public User user; public int gameType; public long since; }
+
+    const int sSemifinalType = 3; // GameType.pvp_semifinals
+    // A semifinal room: UISoloBuilding's four places, the player, the one it waits for and the two robots.
+    const int sSemifinalPlaces = 4;
+    static readonly int[] sSemifinalRobots = { 3001, 3002 };
+    readonly List<EventWaiting> mEventWaiting = new List<EventWaiting>();
+
     Timer mVoteTimer;
     int mNextRoom = 1;
 
@@ -40,6 +56,8 @@ public sealed partial class GameServer
         mNodes["Activity_WebGetRank"] = ActivityRank;
         mNodes["activity_match"] = ActivityMatch;
         mNodes["ingame_report_rank"] = ReportActivityRank;
+        mNodes["activity_ingame_polling"] = EventPolling;
+        mNodes["activity_cancle_match"] = CancelEventMatch;
         mNodes["get_semifinals_situation"] = SemifinalSituation;
         mNodes["get_semifinals_rank"] = SemifinalRank;
         mNodes["enter_semifinals_room"] = EnterSemifinal;
@@ -177,7 +195,11 @@ public sealed partial class GameServer
         if (ActState(a) != 1) return Ret(1403);
         var play = Play(user, a);
         if ((int)a["maxNum"] > 0 && play.num >= (int)a["maxNum"]) return Ret(1402);
+        bool online = (int)a["isOnline"] > 0;
+        if (online && user.state == 4) return Ret(1201);
         play.num++;
+        if (online)
+            return Wait(user, 100 + (int)a["id"]);
         user.actRoom = "act" + a["id"] + "_" + mNextRoom++;
         user.actRoomId = (int)a["id"];
         return new JsonObject { ["ret"] = 0, ["roomId"] = user.actRoom };
@@ -196,6 +218,13 @@ public sealed partial class GameServer
         var items = ranks.Count > 0 && ranks[0] is JsonArray inner ? inner : ranks;
         var self = items.OfType<JsonObject>().FirstOrDefault(r => Str(r, "userId") == user.userId);
         if (a == null || self == null) return Ret(404);
+        var play = Score(user, a, self);
+        return new JsonObject { ["ret"] = 0, ["point"] = play.best, ["rank"] = ActRanking(a).IndexOf(user) + 1 };
+    }
+
+    // The player's rank item of an activity race scored by the activity's gameType: a better score is the player's best.
+    ActPlay Score(User user, JsonObject a, JsonObject self)
+    {
         int type = (int)a["gameType"];
         string key = new[] { "initGold", "distance", "time", "distance", "actScore", "singleCircleTime" }[type];
         double.TryParse(Str(self, key), NumberStyles.Float, CultureInfo.InvariantCulture, out double value);
@@ -210,12 +239,105 @@ public sealed partial class GameServer
             }
             play.scored = true;
         }
-        return new JsonObject { ["ret"] = 0, ["point"] = play.best, ["rank"] = ActRanking(a).IndexOf(user) + 1 };
+        return play;
+    }
+
+    // ---- online activity and semifinal races ----
+
+    // The player waits for a race of that gameType.
+    JsonObject Wait(User user, int gameType)
+    {
+        mEventWaiting.RemoveAll(w => w.user == user);
+        mEventWaiting.Add(new EventWaiting { user = user, gameType = gameType, since = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
+        user.state = 2;
+        MatchEvents();
+        return State(user, Ret(0));
+    }
+
+    // Opens the rooms of the waiting players that are full, or that the first has waited long enough for.
+    void MatchEvents()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        foreach (var group in mEventWaiting.GroupBy(w => w.gameType).ToList())
+        {
+            bool semi = group.Key == sSemifinalType;
+            var a = Activities().FirstOrDefault(x => 100 + (int)x["id"] == group.Key);
+            var robots = semi ? Rows("robot_config").Where(r => sSemifinalRobots.Contains((int)r["id"])).ToList() : null;
+            int players = semi ? sSemifinalPlaces - robots.Count : (int)a["playerNum"];
+            int wait = semi ? Value("no_player_time_out") : (int)mData["match"]["seconds"];
+            var waiting = group.OrderBy(w => w.since).ToList();
+            while (waiting.Count >= players || waiting.Count > 0 && now - waiting[0].since >= wait * 1000L)
+            {
+                var users = waiting.Take(players).Select(w => w.user).ToList();
+                waiting.RemoveRange(0, users.Count);
+                mEventWaiting.RemoveAll(w => users.Contains(w.user));
+                if (semi) // on map 0, the one UIEightcraftInfo shows
+                    OpenRace(0, users, users.Count + robots.Count, sSemifinalType, new JsonObject { ["ruleType"] = Stage().ruleType }, SemifinalResult, null, robots);
+                else
+                    OpenRace((int)a["mapId"][0], users, players, group.Key, new JsonObject { ["ruleType"] = (int)a["ruleType"] }, ActivityResult);
+            }
+        }
+    }
+
+    // As ingame_polling, each player with its state (playerState; a robot -1, which UISoloBuilding leaves in its place).
+    JsonObject EventPolling(JsonObject q)
+    {
+        var user = Player(q);
+        if (user == null) return Ret(106);
+        MatchEvents();
+        var answer = Polling(user);
+        foreach (var p in (answer["players"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+            p["userState"] = mUsers.Values.FirstOrDefault(u => u.userId == Str(p, "userId"))?.state ?? -1;
+        if (mEventWaiting.Any(w => w.user == user))
+            answer["roomState"] = 1;
+        return answer;
+    }
+
+    // Leaving before the race: the play (or the semifinal race) is not taken.
+    JsonObject CancelEventMatch(JsonObject q)
+    {
+        var user = Player(q);
+        if (user == null) return Ret(106);
+        var waiting = mEventWaiting.FirstOrDefault(w => w.user == user);
+        if (waiting == null && user.state == 4) return Ret(1202);
+        if (waiting != null && waiting.gameType == sSemifinalType)
+            user.semiMatches--;
+        else if (waiting != null)
+            user.acts[waiting.gameType - 100].num--;
+        mEventWaiting.Remove(waiting);
+        user.state = 0;
+        return State(user, Ret(0));
+    }
+
+    // An online activity race's result (gameType 100 + its id, as UIActivityOver reads it): each player's rank item
+    // scored as ingame_report_rank scores it.
+    JsonObject ActivityResult(Race race, JsonArray ranks)
+    {
+        var a = Activities().First(x => 100 + (int)x["id"] == race.gameType);
+        foreach (var user in race.users)
+        {
+            var self = ranks.OfType<JsonObject>().FirstOrDefault(r => Str(r, "userId") == user.userId);
+            if (self != null)
+                Score(user, a, self);
+        }
+        return new JsonObject { ["ranks"] = ranks.DeepClone(), ["gameType"] = race.gameType };
+    }
+
+    // A semifinal race's result: each player's race points added to the player's semifinal points.
+    JsonObject SemifinalResult(Race race, JsonArray ranks)
+    {
+        foreach (var user in race.users)
+        {
+            var self = ranks.OfType<JsonObject>().FirstOrDefault(r => Str(r, "userId") == user.userId);
+            if (self != null && double.TryParse(Str(self, "allPoint"), NumberStyles.Float, CultureInfo.InvariantCulture, out double point))
+                user.semiPoint += (int)point;
+        }
+        return new JsonObject { ["ranks"] = ranks.DeepClone(), ["gameType"] = race.gameType };
     }
 
     // ---- the Eightcraft tournament ----
 
-    class TournamentStage { public int code; public long start, over, voteStart, voteEnd; public int voteNum; }
+    class TournamentStage { public int code, ruleType; public long start, over, voteStart, voteEnd; public int voteNum; }
 
     // The stage that the values table names (当前比赛活动id) and its times in game_config_semifinals, or null.
     TournamentStage Stage()
@@ -224,7 +346,7 @@ public sealed partial class GameServer
         int code = value == null ? -1 : int.Parse(value["value"].ToString());
         var row = Rows("game_config_semifinals").FirstOrDefault(r => (int)r["code"] == code);
         if (row == null) return null;
-        return new TournamentStage { code = code, start = Seconds((string)row["startTime"]), over = Seconds((string)row["overTime"]),
+        return new TournamentStage { code = code, ruleType = (int)row["ruleType"], start = Seconds((string)row["startTime"]), over = Seconds((string)row["overTime"]),
             voteStart = Seconds((string)row["voteStart"]), voteEnd = Seconds((string)row["voteEnd"]), voteNum = (int)row["voteNum"] };
     }
 
@@ -277,7 +399,7 @@ public sealed partial class GameServer
     }
 
     // A tournament race: within the stage's time and race hours ("h1,h2;h3,h4") while the player has races left; it
-    // takes one. The race itself is the battle server's room.
+    // takes one, and the player waits for the race (MatchEvents).
     JsonObject EnterSemifinal(JsonObject q)
     {
         var user = Player(q);
@@ -289,8 +411,9 @@ public sealed partial class GameServer
         bool open = ((string)Tournament()["gameTime"] ?? "").Split(';').Where(h => h.Contains(','))
             .Any(h => hour >= int.Parse(h.Split(',')[0]) && hour < int.Parse(h.Split(',')[1]));
         if (!open || SurplusMatches(user) <= 0) return Ret(1552);
+        if (user.state == 4) return Ret(1201);
         user.semiMatches++;
-        return new JsonObject { ["ret"] = 0, ["roomId"] = "semi" + stage.code + "_" + mNextRoom++ };
+        return Wait(user, sSemifinalType);
     }
 
     // The final's eight (ServerData tournament "final": players and each round's points); a round's winners meet in the

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -168,6 +169,41 @@ public class ScanTests : GameTests
             for (int i = 0; i < 100 && first.Run("show").Contains("UIBuildSoloActivity"); i++)
                 first.Run("wait 0.1");
             Assert.DoesNotContain("UIBuildSoloActivity", first.Run("show"));
+        }
+    }
+
+    // Three players who scanned the room's code race each other on the battle server; the race's result asks each for
+    // a name and phone for the prize (with the race's points), and it empties the room.
+    [Fact]
+    public void AFullOnSiteRoomRacesAndItsResultEmptiesTheRoom()
+    {
+        var games = new[] { Start(), Start(GameHost.NewDataPath()), Start(GameHost.NewDataPath()) };
+        try
+        {
+            for (int i = 0; i < games.Length; i++)
+            {
+                ToLobby(games[i], "scanner" + (8 + i));
+                games[i].captureFramerate = 0;
+                JoinRoom(games[i], "1|1|R7Q2");
+            }
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!games.All(g => g.Run("show").Contains("UIRoot/UIActivityUserInfo/Button_OK")) && clock.Elapsed.TotalSeconds < 120)
+                foreach (var game in games)
+                    game.Run("wait 0.05");
+            Assert.All(games, g => Assert.Contains("UIRoot/UIActivityUserInfo/input_tel", g.Run("show")));
+
+            games[0].Run("type UIRoot/UIActivityUserInfo/input_name 张小明");
+            games[0].Run("type UIRoot/UIActivityUserInfo/input_tel 13800000000");
+            games[0].Run("click UIRoot/UIActivityUserInfo/Button_OK");
+            Assert.Contains("UIRoot/UIMain/Button_Scan", games[0].WaitFor("UIRoot/UIMain/Button_Scan"));
+            JoinRoom(games[0], "1|1|R7Q2");
+            games[0].Run("wait 5");
+            Assert.Contains("UIRoot/UIBuildSoloActivity/teamList/1/info/name  Text \"\"", games[0].Run("show"));
+        }
+        finally
+        {
+            foreach (var game in games)
+                game.Dispose();
         }
     }
 

@@ -159,13 +159,57 @@ public class ActivityTests : GameTests
         using (var game = Start())
         {
             Login(game);
+            game.WaitFor("UIRoot/UIMain/Button_Challenge/ActivityNewIcon");
+            game.Run("click UIRoot/UIMain/Button_Challenge");
+            Assert.Contains("UIRoot/UIActivityInfo/infoUI/maxNum  Text \"2\"", game.WaitFor("UIActivityInfo/infoUI/maxNum"));
+        }
+    }
+
+    // A new player in the lobby, the race's clock being the wall clock (which online races keep); the player's name.
+    internal static string OnlinePlayer(GameHost game, string accountName)
+    {
+        string name = Regex.Match(ToLobby(game, accountName), "UIRoot/UIMain/userName  Text \"(\\w+)\"").Groups[1].Value;
+        game.captureFramerate = 0;
+        return name;
+    }
+
+    // From UIBuildChoose, the online race to its result UIActivityOver, whose row of the player has its mark and the
+    // rank shown; its screen, and the player's grade there. The result closes.
+    internal static string RaceToActivityOver(GameHost game, string name, out string grade)
+    {
+        game.WaitFor("UIRoot/UIBuildChoose/Button_Ok");
+        game.Run("click UIRoot/UIBuildChoose/Button_Ok");
+        string screen = game.WaitFor("UIRoot/UIActivityOver/Button_Ok", 150);
+        Assert.Contains("UIRoot/UIActivityOver/icon  Image \"UI/img/activity/icon_disAct\"", screen);
+        var self = Regex.Match(screen, "UIActivityOver/(\\d)/name  Text \"" + name + "\"\\n.*/grade  Text \"(\\d+)\"\\n.*selfbg");
+        Assert.True(self.Success, screen);
+        Assert.Contains("UIRoot/UIActivityOver/rankNum  Text \"" + self.Groups[1].Value + "\"", screen);
+        game.Run("click UIRoot/UIActivityOver/Button_Ok");
+        grade = self.Groups[2].Value;
+        return screen;
+    }
+
+    // The online activity from the list: matched with robots, raced on the battle server, its result and the
+    // player's distance scored and ranked by the server.
+    [Fact]
+    public void AnOnlineActivityRaceIsScoredAndRanked()
+    {
+        using (var game = Start())
+        {
+            string name = OnlinePlayer(game, "story16");
             game.Run("click UIRoot/UIMain/Button_Shop");
             game.WaitFor("UIRoot/EightcraftMain/Button_Old");
             game.Run("click UIRoot/EightcraftMain/Button_Old");
-            string screen = game.WaitFor("UIActivityList/Content/item_activity(Clone)/1/name");
-            Assert.Contains("item_activity(Clone)/1/name  Text \"城市争霸赛\"", screen);
+            Assert.Contains("item_activity(Clone)/1/name  Text \"城市争霸赛\"", game.WaitFor("UIActivityList/Content/item_activity(Clone)/1/name"));
             game.Run("click UIRoot/UIActivityList/Content/item_activity(Clone)");
-            Assert.Contains("UIRoot/UIActivityInfo/infoUI/maxNum  Text \"2\"", game.WaitFor("UIActivityInfo/infoUI/maxNum"));
+            game.WaitFor("activity_info  Text \"与其他玩家同场比赛");
+            game.Run("click UIRoot/UIActivityInfo/Button_ready");
+            Assert.Contains("UIRoot/UIActivityOver/5/name", RaceToActivityOver(game, name, out string grade));
+
+            game.Run("click UIRoot/UIActivityInfo/Button_Rank");
+            string screen = game.WaitFor("rankList/other_rank_item0/grade");
+            Assert.Contains("rankList/other_rank_item0/name  Text \"" + name + "\"", screen);
+            Assert.Contains("rankList/other_rank_item0/grade  Text \"" + grade + "\"", screen);
         }
     }
 }
@@ -175,6 +219,32 @@ public class ActivityTests : GameTests
 // the vote_over message that shows the vote's result.
 public class EightcraftTests : GameTests
 {
+    // A semifinal race with the semifinal robots (no other player comes within no_player_time_out): its result, and
+    // the race's points added to the player's semifinal points, one race fewer left.
+    [Fact]
+    public void ASemifinalRaceAddsItsPointsToThePlayers()
+    {
+        using (var game = Start())
+        {
+            string name = ActivityTests.OnlinePlayer(game, "story17");
+            game.Run("click UIRoot/UIMain/Button_Shop");
+            game.WaitFor("UIRoot/EightcraftMain/Button_go");
+            game.Run("click UIRoot/EightcraftMain/Button_go");
+            game.WaitFor("UIRoot/EightcraftInfo/Button_ready");
+            game.Run("click UIRoot/EightcraftInfo/Button_ready");
+            string screen = ActivityTests.RaceToActivityOver(game, name, out _);
+            Assert.Contains("/name  Text \"复赛车手A\"", screen);
+            Assert.Contains("/name  Text \"复赛车手B\"", screen);
+
+            game.Run("click UIRoot/EightcraftMain/Button_go");
+            Assert.Contains("UIRoot/EightcraftInfo/maxNum  Text \"2\"", game.WaitFor("UIRoot/EightcraftInfo/maxNum"));
+            game.Run("click UIRoot/EightcraftInfo/Button_Rank");
+            screen = game.WaitFor("arc_self_rank_item/grade");
+            Assert.Matches("arc_self_rank_item/grade  Text \"[1-9]\\d+\"", screen);
+            Assert.Contains("arc_self_rank_item/num4  Text \"9\"", screen);
+        }
+    }
+
     [Fact]
     public void ASemifinalIsEnteredAVoteCountedAndItsResultShownWhenTheVoteEnds()
     {

@@ -109,6 +109,12 @@ public class UIBuildSoloActivity : MonoBehaviour
         GameObject PVPModel = Tools.createGameObject(sPrePvpPath);
         UISoloLoading.Create(data, GameData.GetInstance().jsonCurActRoomData["map_id"].AsInt);
         PVPCtrlManager.GetInstance().OnStartGame(PVPNetWorkManager.GetInstance(), data, null);
+        PVPCtrlManager.GetInstance().onResultDel += json =>
+        {
+            foreach (JSONNode rank in json["result"]["ranks"].Childs)
+                if (rank["userId"].Value == GameData.GetInstance().userId)
+                    UIActivityUserInfo.Create(rank);
+        };
         Destroy(gameObject);
     }
 
