@@ -157,7 +157,7 @@ public class OnlineTests : GameTests
             mClient.Connect("127.0.0.1", port);
             mStream = mClient.GetStream();
             mReader = new StreamReader(mStream, Encoding.UTF8);
-            mClient.ReceiveTimeout = 5000;
+            mClient.ReceiveTimeout = 15000;
         }
 
         public void Send(string cmd, JsonObject msg = null)

@@ -166,7 +166,7 @@ public class RankTests : SocialTests
             Assert.Contains(self + "/2  Image", screen);
             Assert.Contains(self + "/name  Text \"" + third + "\"", screen);
             Assert.Contains(self + "/glory  Text \"1500\"", screen);
-            Assert.Contains("UIRoot/UIRanking/ButtonAct/name  Text \"城市争霸赛\"", screen);
+            Assert.Contains("UIRoot/UIRanking/ButtonAct/name  Text \"城市计时赛\"", screen);
             game.Run("click UIRoot/UIRanking/ButtonAct");
             // The activity's own ranking, empty while nobody has raced it.
             screen = game.WaitFor("UIRoot/UIRanking/ButtonAct1/name");
