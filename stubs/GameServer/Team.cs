@@ -163,7 +163,7 @@ public sealed partial class GameServer
                     foreach (var p in group.players)
                         p.group = null;
                 }
-                OpenRace(map.Key, users, 2 * sTeamSize, sTeamType, new JsonObject { ["ruleType"] = 1 }, TeamResult, teams);
+                OpenRace(map.Key, users, 2 * sTeamSize, sTeamType, new JsonObject { ["ruleType"] = 1 }, TeamResult, teams: teams);
             }
         }
     }
