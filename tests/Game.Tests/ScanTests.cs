@@ -15,14 +15,13 @@ public class ScanTests : GameTests
         {
             ToLobby(game, "scanner1");
             game.Run("click UIRoot/UIMain/Button_Scan");
-            game.Run("wait 0.1");
-            game.Run("scan " + Key);
+            Scan(game, Key);
             Assert.Contains("UIRoot/UIPopupIf/ifText  Text \"序列号无效\"", game.WaitFor("UIPopupIf"));
 
             mServer.AddCarKey(Key, 1002);
             game.Run("click UIRoot/UIPopupIf/Button_OK");
             game.Run("wait 2.1");
-            game.Run("scan " + Key);
+            Scan(game, Key);
             Assert.Contains("UIRoot/UIScanAdd1002/textword  Text \"免疫眩晕\"", game.WaitFor("UIRoot/UIScanAdd1002/Button_Ok"));
             game.Run("click UIRoot/UIScanAdd1002/Button_Ok");
             string screen = game.WaitFor("激活成功");
@@ -32,8 +31,7 @@ public class ScanTests : GameTests
 
             game.Run("click UIRoot/UIPopupWarn/Button_Back");
             game.Run("click UIRoot/UIMain/Button_Scan");
-            game.Run("wait 0.1");
-            game.Run("scan " + Key);
+            Scan(game, Key);
             Assert.Contains("UIRoot/UIPopupIf/ifText  Text \"序列号已被使用\"", game.WaitFor("UIPopupIf"));
         }
     }
@@ -46,8 +44,7 @@ public class ScanTests : GameTests
             ToLobby(game, "scanner2");
             mServer.AddCarKey("RACE1001KEY001", 1001);
             game.Run("click UIRoot/UIMain/Button_Scan");
-            game.Run("wait 0.1");
-            game.Run("scan RACE1001KEY001");
+            Scan(game, "RACE1001KEY001");
             string screen = game.WaitFor("UIRoot/UIScanAward/Button_Ok");
             Assert.Contains("UIRoot/UIScanAward/gold/gold_num  Text \"1000\"", screen);
             Assert.Contains("UIRoot/UIScanAward/gem/gem_num  Text \"20\"", screen);
@@ -104,13 +101,12 @@ public class ScanTests : GameTests
         {
             game.Run("click UIRoot/UILogin/switch");
             game.Run("click UIRoot/UISignIn/scan_key");
-            game.Run("wait 0.1");
-            Assert.DoesNotContain("UIRoot/UIScanKey/button", game.Run("show"));
-            game.Run("scan RACE1001KEY001");
+            Assert.DoesNotContain("UIRoot/UIScanKey/button", game.WaitFor("UIRoot/UIScanKey"));
+            Scan(game, "RACE1001KEY001");
             Assert.Contains("UIRoot/UIPopupIf/ifText  Text \"序列号无效\"", game.WaitFor("UIPopupIf"));
             game.Run("click UIRoot/UIPopupIf/Button_OK");
             game.Run("wait 2.1");
-            game.Run("scan " + Key);
+            Scan(game, Key);
             Assert.Contains("UIRoot/UIMain/userName  Text \"" + name + "\"", game.WaitFor("UIRoot/UIMain/userName", 60));
         }
     }
@@ -125,13 +121,12 @@ public class ScanTests : GameTests
             game.Run("click UIRoot/UIMain/Button_Single");
             game.Run("click UIRoot/UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
             game.Run("click UIRoot/UIBuildChoose/Button_Scan");
-            game.Run("wait 0.1");
-            game.Run("scan 1003");
+            Scan(game, "1003");
             Assert.Contains("UIRoot/UIPopupIf/ifText  Text \"序列号无效\"", game.WaitFor("UIPopupIf"));
             game.Run("click UIRoot/UIPopupIf/Button_OK");
             Assert.Matches("\"carId\" *: *\"1001\"", game.Eval("GameData", "GetInstance", "jsonBuildData").ToString());
 
-            game.Run("scan 1002");
+            Scan(game, "1002");
             string screen = game.WaitFor("UIRoot/UIPopupIf/ifText  Text \"游戏中\"");
             Assert.Contains("UIRoot/UIPopupIf/ifText  Text \"游戏中\"", screen);
             Assert.Matches("\"carId\" *: *\"1002\"", game.Eval("GameData", "GetInstance", "jsonBuildData").ToString());
@@ -154,8 +149,7 @@ public class ScanTests : GameTests
                 second.Run("wait 0.1");
                 string name = Regex.Match(ToLobby(second, "scanner7"), "UIRoot/UIMain/userName  Text \"(\\w+)\"").Groups[1].Value;
                 second.Run("click UIRoot/UIMain/Button_Scan");
-                second.Run("wait 0.1");
-                second.Run("scan 1|1|WRONG");
+                Scan(second, "1|1|WRONG");
                 Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"房间不存在\"", second.WaitFor("UIPopupWarn"));
                 second.Run("click UIRoot/UIPopupWarn/Button_OK");
                 second.Run("click UIRoot/UIScanKey/Button_Back");
@@ -207,11 +201,17 @@ public class ScanTests : GameTests
         }
     }
 
+    // Holds the code up to the camera once a scan screen films it (the screen opens a frame or more after its button).
+    static void Scan(GameHost game, string code)
+    {
+        for (int i = 0; i < 100 && game.Run("scan " + code).Contains("no camera is filming"); i++)
+            game.Run("wait 0.1");
+    }
+
     static void JoinRoom(GameHost game, string code)
     {
         game.Run("click UIRoot/UIMain/Button_Scan");
-        game.Run("wait 0.1");
-        game.Run("scan " + code);
+        Scan(game, code);
         string screen = game.WaitFor("UIRoot/UIActivityLocaleInfo/Button_ready");
         Assert.Contains("UIRoot/UIActivityLocaleInfo/name  Text \"线下赛车嘉年华\"", screen);
         game.Run("click UIRoot/UIActivityLocaleInfo/Button_ready");
