@@ -11,10 +11,11 @@ public static class Launcher
 {
     public static void Main(string[] args)
     {
-        string dataPath = args.Length > 1 && args[0] == "--data" ? args[1]
+        int data = Array.IndexOf(args, "--data"), scene = Array.IndexOf(args, "--scene");
+        string dataPath = data >= 0 && data + 1 < args.Length ? args[data + 1]
             : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "race-game");
         EnsureServer(new Uri(PlatformMetaData.Instance.url).Port);
-        Boot(dataPath, PlatformMetaData.Instance.url);
+        Boot(dataPath, PlatformMetaData.Instance.url, scene >= 0 && scene + 1 < args.Length ? args[scene + 1] : null, Array.IndexOf(args, "--debug") >= 0);
         EngineConsole.Run(Console.In, Console.Out);
     }
 
@@ -50,19 +51,27 @@ public static class Launcher
         }
     }
 
-    // The first scene's objects, in the order the start-up code finds them; url is the gate server's.
-    public static void Boot(string dataPath, string url)
+    // The first scene's objects, in the order the start-up code finds them, or with a scene's name the objects of
+    // that test scene (Scenes.cs) instead of the login screen; url is the gate server's; debug sets isDebugMode.
+    public static void Boot(string dataPath, string url, string scene, bool debug)
     {
         Directory.CreateDirectory(dataPath);
         Application.persistentDataPath = dataPath;
         PlatformMetaData.Instance.url = url;
+        PlatformMetaData.Instance.isDebugMode |= debug;
         new GameObject("Purchase", typeof(Purchase));
         var ui = new GameObject("UIRoot", typeof(StoryDataManager));
         var camera = new GameObject("UICamera", typeof(Camera));
         camera.transform.SetParent(ui.transform);
         ui.AddComponent<UIManager>().cameraUI = camera.GetComponent<Camera>();
+        var fps = new GameObject("ShowFps", typeof(UnityEngine.UI.Text));
+        fps.transform.SetParent(ui.transform);
+        fps.AddComponent<ShowFps>().label = fps.GetComponent<UnityEngine.UI.Text>();
         new GameObject("GameManager", typeof(NetManager), typeof(AudioManager), typeof(GamePlatform), typeof(ApplicationManager), typeof(LoginManager),
             typeof(PVEManager), typeof(URLManager), typeof(HorseRaceManager), typeof(MsgPVPManager), typeof(GroupInviteManager), typeof(PVENetWorkManager), typeof(PVPNetWorkManager));
-        UILogin.Create();
+        if (scene == null)
+            UILogin.Create();
+        else
+            Scenes.Create(scene);
     }
 }

@@ -25,7 +25,7 @@ public sealed partial class GameServer : IDisposable
     partial class User
     {
         public string userId, accountId, name, token, gameId = "";
-        public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state;
+        public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state, glory;
         public JsonArray cars = new JsonArray();
         public JsonObject story = new JsonObject { ["0"] = new JsonObject { ["star"] = 0, ["level"] = 0 } };
     }
@@ -349,7 +349,7 @@ public sealed partial class GameServer : IDisposable
         return new JsonObject
         {
             ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
-            ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = 0, ["glory"] = 0, ["editNameCount"] = u.editNameCount,
+            ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = 0, ["glory"] = u.glory, ["editNameCount"] = u.editNameCount,
             ["firstCharge"] = 0, ["payFee"] = 0, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state,
             ["girlType"] = u.girlType.ToString(), ["girls"] = new JsonArray(new JsonObject { ["girlType"] = u.girlType }), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
             ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = new JsonObject(),

@@ -110,7 +110,7 @@ public class TestBattle : MonoBehaviour
     private void OnResult(SimpleJSON.JSONNode data)
     {
         mLastBattleLog = PVPMgrProvider.Get().GetMgr().CreateBattleLog();
-        UIOverInfo.Creat(data, true, OnReplay);
+        UIOverInfo.Creat(new SimpleJSON.JSONClass { { "result", data } }, true, OnReplay);
     }
 
 

@@ -208,6 +208,10 @@ public class UIOverInfo:MonoBehaviour
         {
             UISoloOverRank.Creat(mjson, mGameReusltJson);
         }
+        else if (UIButtonManager.GetInstance().FinishUI != null)
+        {
+            UIButtonManager.GetInstance().FinishUI();
+        }
 
         Destroy(gameObject);
 
