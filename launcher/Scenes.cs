@@ -19,8 +19,14 @@ public static class Scenes
             case "TestReplay":
                 TestReplay();
                 break;
+            case "SkillEditor":
+                SkillEditor();
+                break;
+            case "SkillEffect":
+                SkillEffect();
+                break;
             default:
-                throw new ArgumentException("no scene " + name + " (TestBattle, TestReplay)");
+                throw new ArgumentException("no scene " + name + " (TestBattle, TestReplay, SkillEditor, SkillEffect)");
         }
     }
 
@@ -55,11 +61,59 @@ public static class Scenes
         go.SetActive(true);
     }
 
+    // A skill of the skill table (its id typed in skillId) played by my car on the cars ahead (isMe on) or by one
+    // of them on mine; the cars ahead drive on.
+    static void SkillEditor()
+    {
+        var go = new GameObject("SkillEditor");
+        go.SetActive(false);
+        var editor = go.AddComponent<SkillEditorManager>();
+        editor.mSkillInput = Child(go, "skillId", typeof(InputField)).GetComponent<InputField>();
+        editor.mIsMeToggle = Child(go, "isMe", typeof(Toggle)).GetComponent<Toggle>();
+        editor.mIsMeToggle.isOn = true;
+        editor.mStartBtn = Button(go, "Button_Start", null).GetComponent<Button>();
+        editor.mFinishBtn = Button(go, "Button_Finish", null).GetComponent<Button>();
+        editor.goldFlySpeed = 50;
+        var player = Tools.createGameObjectTr("Car/player", new GameObject("myCar"));
+        player.name = "Player";
+        var enemys = new GameObject("enemys");
+        for (int i = 0; i < 3; i++)
+        {
+            var car = Tools.createGameObjectTr("Car/car_1001", enemys);
+            car.name = "car" + i;
+            car.transform.position = new Vector3(i * 8 - 8, 0, 60 + i * 60);
+            car.AddComponent<SkillEditorCarController>().车辆是否运动 = true;
+        }
+        new GameObject("golds");
+        go.SetActive(true);
+    }
+
+    // A skill's effect placed in the scene, played by Button_Start towards the mark ahead and ended by Button_End.
+    static void SkillEffect()
+    {
+        var go = new GameObject("SkillEffect");
+        var editor = go.AddComponent<SkillEditorController>();
+        Tools.createGameObject("Car/Effect/effect_skill_play_12312");
+        editor.markObj = new GameObject("mark");
+        editor.markObj.transform.position = new Vector3(0, 0, 100);
+        editor.shotTime = 1.5f;
+        editor.自我演示 = true;
+        Button(go, "Button_Start", editor.OnClickStart);
+        Button(go, "Button_End", editor.OnClickEnd);
+    }
+
+    static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+
     static GameObject Button(GameObject parent, string name, UnityAction onClick)
     {
-        var go = new GameObject(name, typeof(Image), typeof(Button));
-        go.transform.SetParent(parent.transform);
-        go.GetComponent<Button>().onClick.AddListener(onClick);
+        var go = Child(parent, name, typeof(Image), typeof(Button));
+        if (onClick != null)
+            go.GetComponent<Button>().onClick.AddListener(onClick);
         return go;
     }
 }

@@ -1,5 +1,6 @@
 // Part of this project's stand-in for Unity, written from the scripts' calls: Animator, Animation, AnimationClip.
-// Nothing moves: they keep their state, and a state "plays" for its clip's length (a placeholder's is 1 s).
+// Nothing moves: they keep their state, and a state "plays" for its clip's length (a placeholder's is 1 s);
+// `show` prints the legacy Animation's clip while it plays.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -152,5 +153,7 @@ namespace UnityEngine
         }
 
         void OnDisable() { Stop(); }
+
+        internal override string ConsoleState() { return isPlaying ? "Animation \"" + mPlaying.name + "\"" : null; }
     }
 }
