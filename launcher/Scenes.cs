@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -25,8 +26,20 @@ public static class Scenes
             case "SkillEffect":
                 SkillEffect();
                 break;
+            case "TestBattleWithNet":
+                TestBattleWithNet(0);
+                break;
+            case "PVPStressTesting":
+                TestBattleWithNet(3);
+                break;
+            case "Test":
+                Test();
+                break;
+            case "GameLogicTest":
+                new GameObject("GameLogicTest", typeof(GameLogicTest));
+                break;
             default:
-                throw new ArgumentException("no scene " + name + " (TestBattle, TestReplay, SkillEditor, SkillEffect)");
+                throw new ArgumentException("no scene " + name + " (TestBattle, TestReplay, TestBattleWithNet, PVPStressTesting, Test, GameLogicTest, SkillEditor, SkillEffect)");
         }
     }
 
@@ -58,6 +71,36 @@ public static class Scenes
         replay.replayLogPath = log.FullName;
         replay.frameLogPath = log.Directory.GetFiles("battle_frame_log_*.json").OrderBy(f => f.LastWriteTimeUtc).Last().FullName;
         replay.playerId = log.Directory.Name;
+        go.SetActive(true);
+    }
+
+    // A race against the battle server (TestBattleWithNet's 127.0.0.1:9901), with so many more connections of the
+    // stress test racing beside it.
+    static void TestBattleWithNet(int stressCount)
+    {
+        UIManager.GetInstance().CreateUI("UI/CarFrame");
+        var go = new GameObject("TestBattleWithNet");
+        var test = go.AddComponent<TestBattleWithNet>();
+        test.readyBtn = Button(go, "readyBtn", test.OnBtnReady);
+        test.readyBtn.SetActive(false);
+        test.禁止倒计时结束游戏 = true;
+        if (stressCount > 0)
+        {
+            test.stressTesting = go.AddComponent<PVPStressTesting>();
+            test.stressTesting.connectCount = stressCount;
+        }
+    }
+
+    // The battle socket's smoke test: its buttons send platform.guest and room.enter, its texts show the answers.
+    static void Test()
+    {
+        var go = new GameObject("Test");
+        go.SetActive(false);
+        var test = go.AddComponent<Test>();
+        foreach (var text in new[] { "mUsrID", "mRoomID" })
+            typeof(Test).GetField(text, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(test, Child(go, text, typeof(Text)).GetComponent<Text>());
+        Button(go, "Button_Login", test.OnClicklogin);
+        Button(go, "Button_Enter", test.OnclickEnterRoom);
         go.SetActive(true);
     }
 

@@ -1,7 +1,8 @@
 // The stand-in server's nodes for the makers' debug tools, a part of GameServer. set_cheat (UICheat) is refused as
 // a live server refuses it (404, a node it does not serve: gems are bought) unless a test's own call allowed cheats;
 // save_log (TestSaveLogger) keeps an uploaded replay or frame log as logDir/<userName>/<fileName>.json, where the
-// makers fetch it for TestReplay.
+// makers fetch it for TestReplay. The operator's testers (ServerData.json) have players from the start, for the
+// load test GameLogicTest, which logs their accounts in by ym_login.
 using System;
 using System.IO;
 using System.Text.Json.Nodes;
@@ -18,6 +19,8 @@ public sealed partial class GameServer
 
     partial void AddDevNodes()
     {
+        foreach (var tester in mData["testers"]?.AsArray() ?? new JsonArray())
+            Register(new JsonObject { ["accountId"] = tester.ToString(), ["userName"] = tester.ToString() });
         mNodes["set_cheat"] = q =>
         {
             var user = Player(q);

@@ -13,6 +13,7 @@ public sealed class GameHost : IDisposable
     static readonly string[] sOwn = { "Assembly-CSharp", "UnityEngine", "Plugins", "Launcher" };
     readonly Context mContext = new Context();
     readonly MethodInfo mExecute;
+    readonly Type mTime;
 
     class Context : AssemblyLoadContext
     {
@@ -24,14 +25,19 @@ public sealed class GameHost : IDisposable
         }
     }
 
-    public GameHost(string dataPath, int serverPort)
+    // scene: a test scene's name (the launcher's --scene), or null for the login screen; debug: the launcher's --debug.
+    public GameHost(string dataPath, int serverPort, string scene = null, bool debug = false)
     {
-        var engine = mContext.LoadFromAssemblyName(new AssemblyName("UnityEngine"));
-        engine.GetType("UnityEngine.Time").GetProperty("captureFramerate").SetValue(null, 60);
+        mTime = mContext.LoadFromAssemblyName(new AssemblyName("UnityEngine")).GetType("UnityEngine.Time");
+        mTime.GetProperty("captureFramerate").SetValue(null, 60);
+        var engine = mTime.Assembly;
         mExecute = engine.GetType("UnityEngine.EngineConsole").GetMethod("Execute");
         mContext.LoadFromAssemblyName(new AssemblyName("Launcher")).GetType("Launcher").GetMethod("Boot")
-            .Invoke(null, new object[] { dataPath, "http://127.0.0.1:" + serverPort + "/race_car" });
+            .Invoke(null, new object[] { dataPath, "http://127.0.0.1:" + serverPort + "/race_car", scene, debug });
     }
+
+    // Frames at the pace of real time, for the parts whose clocks mix game time and real time (PVPVirtualNetManager).
+    public void RealTime() { mTime.GetProperty("captureFramerate").SetValue(null, 0); }
 
     public static int FreePort()
     {
