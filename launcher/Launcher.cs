@@ -1,6 +1,7 @@
 // The start: in Unity the first scene holds the objects that start the game; here they are created in code,
 // the stand-in game server is started when none answers on PlatformMetaData's url, and the stand-in engine's
 // player loop runs with its console (show, click PATH, type PATH TEXT, key NAME, touch X Y, wait SECONDS, quit).
+// Options: --data DIR (persistentDataPath), --scene NAME (a makers' test scene, Scenes.cs), --debug (isDebugMode).
 using System;
 using System.Diagnostics;
 using System.IO;

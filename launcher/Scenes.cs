@@ -43,7 +43,8 @@ public static class Scenes
         }
     }
 
-    // A local race against the game's fake battle server; the ready button shows once it has logged in.
+    // A local race against the game's fake battle server; the ready button shows once it has logged in. The race's
+    // end waits for every car (禁止倒计时结束游戏), as the story races do.
     static void TestBattle()
     {
         UIManager.GetInstance().CreateUI("UI/CarFrame");
