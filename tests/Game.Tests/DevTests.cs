@@ -6,7 +6,9 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 // The makers' tools as the launcher starts them: the debug mode (--debug, the asset's isDebugMode) and the test
-// scenes (--scene NAME).
+// scenes (--scene NAME). They run alone: their races run in real time, for long, and beside other tests' games they
+// failed at random (lists of the engine found corrupt, a crashed test host).
+[Collection("DevTests")]
 public class DevTests : GameTests
 {
     static readonly string sLogs = Path.Combine(AppContext.BaseDirectory, "BattleLog");
@@ -206,3 +208,6 @@ public class DevTests : GameTests
         }
     }
 }
+
+[CollectionDefinition("DevTests", DisableParallelization = true)]
+public class DevTestsCollection { }

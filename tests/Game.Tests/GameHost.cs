@@ -87,7 +87,12 @@ public sealed class GameHost : IDisposable
         return o;
     }
 
-    public void Dispose() { mContext.Unload(); }
+    // The game ends (its objects and coroutines), but its load context is not unloaded: unloading them while other
+    // games ran beside them corrupted those games at random (lists the engine holds, casts, a crashed test host).
+    public void Dispose()
+    {
+        mTime.Assembly.GetType("UnityEngine.PlayerLoop").GetMethod("Reset").Invoke(null, null);
+    }
 }
 
 // A game server on a free loopback port and a data folder for the games a test starts, as the launcher does.
