@@ -25,7 +25,7 @@ public sealed partial class GameServer : IDisposable
     partial class User
     {
         public string userId, accountId, name, token, gameId = "";
-        public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state, glory;
+        public int gold = 1000, gem = 100, nameCard = 1, editNameCount, girlType = 1, state, glory, matchCount;
         public JsonArray cars = new JsonArray();
         public JsonObject story = new JsonObject { ["0"] = new JsonObject { ["star"] = 0, ["level"] = 0 } };
     }
@@ -75,11 +75,12 @@ public sealed partial class GameServer : IDisposable
     {
         var server = new GameServer(port, configDir ?? DefaultConfigDir());
         server.mListener.Start();
+        server.StartBattle();
         Task.Run(server.Loop);
         return server;
     }
 
-    public void Dispose() { mListener.Close(); }
+    public void Dispose() { mListener.Close(); mBattle.Dispose(); }
 
     public static void Main(string[] args)
     {
@@ -193,8 +194,6 @@ public sealed partial class GameServer : IDisposable
                 return Register(q);
             case "edit_userName":
                 return EditName(q);
-            case "Activity_WebList":
-                return new JsonObject { ["ret"] = 0, ["data"] = new JsonArray() };
             case "ingame_check":
                 var player = Player(q);
                 return player == null ? Ret(106) : new JsonObject { ["ret"] = 0, ["playerState"] = player.state, ["gameId"] = player.gameId };
@@ -222,7 +221,8 @@ public sealed partial class GameServer : IDisposable
 
     // A story race's stars: the checkpoint's unlockConditions {"1":a,"2":b,"3":c} against what its type counts, as the
     // client's UIStarCondition does (dead: obstacles, limit: distance, distance: seconds, gold: distance, BossBattle: hp);
-    // a star or more pays the checkpoint's award and unlocks the next story.
+    // a race counts when finished (a boss race by its hp alone: it ends when the boss dies); a star or more pays the
+    // checkpoint's award and unlocks the next story.
     JsonObject Adventure(JsonObject q)
     {
         var user = Player(q);
@@ -234,7 +234,7 @@ public sealed partial class GameServer : IDisposable
         var limits = JsonNode.Parse(Str(row.AsObject(), "unlockConditions") is var c && c.Length > 0 ? c : "{}").AsObject();
         double.TryParse(Str(q, new[] { "destroyNum", "distance", "time", "distance", "hp" }[type]), out var value);
         bool bigger = type == 1 || type == 4;
-        int star = Str(q, "isFinish") != "1" ? 0 : limits.Count(l => bigger ? value >= (double)l.Value : value <= (double)l.Value);
+        int star = Str(q, "isFinish") != "1" && type != 4 ? 0 : limits.Count(l => bigger ? value >= (double)l.Value : value <= (double)l.Value);
         var award = new JsonObject();
         var map = new JsonObject();
         if (star > 0)
@@ -304,7 +304,9 @@ public sealed partial class GameServer : IDisposable
     // The logged-in player that sent the request (its userId and token), or null.
     User Player(JsonObject q)
     {
-        return mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        var user = mUsers.Values.FirstOrDefault(u => u.userId == Str(q, "userId") && u.token == Str(q, "token"));
+        if (user != null) user.seen = DateTime.UtcNow;
+        return user;
     }
 
     IEnumerable<JsonNode> Rows(string table)
@@ -349,13 +351,13 @@ public sealed partial class GameServer : IDisposable
         return new JsonObject
         {
             ["ret"] = 0, ["userId"] = u.userId, ["accountId"] = u.accountId, ["userName"] = u.name, ["token"] = u.token,
-            ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = 0, ["glory"] = u.glory, ["editNameCount"] = u.editNameCount,
-            ["firstCharge"] = u.payFee > 0 ? 1 : 0, ["payFee"] = u.payFee, ["secretStoreState"] = 0, ["new_mail_state"] = 0, ["s"] = u.state,
+            ["gold"] = u.gold, ["gem"] = u.gem, ["weekGold"] = u.weekGold, ["glory"] = u.glory, ["editNameCount"] = u.editNameCount,
+            ["firstCharge"] = u.payFee > 0 ? 1 : 0, ["payFee"] = u.payFee, ["secretStoreState"] = 0, ["new_mail_state"] = GiveMails(u), ["s"] = u.state, ["playerState"] = u.state, ["gameId"] = u.gameId,
             ["girlType"] = u.girlType.ToString(), ["girls"] = GirlList(u), ["bag"] = new JsonObject { ["nameCard"] = u.nameCard },
             ["content"] = new JsonObject { ["cars"] = u.cars.DeepClone(), ["propLockState"] = PropLocks(u).DeepClone(),
                 ["buildData"] = BuildData(u) },
             ["story"] = u.story.DeepClone(), ["strightCount"] = 0, ["msgTime"] = u.msgTime, ["msgs"] = new JsonArray(),
-            ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = new JsonArray() },
+            ["seasonInfo"] = new JsonObject { ["id"] = 1, ["nmae"] = "S1", ["beginTime"] = now, ["overTime"] = now + 30L * 86400000, ["award"] = mData["seasonAward"].DeepClone() },
             ["battleIp"] = "127.0.0.1", ["battlePort"] = mPort + 1,
         };
     }

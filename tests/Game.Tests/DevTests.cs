@@ -124,13 +124,13 @@ public class DevTests : GameTests
     {
         using (var game = new GameHost(mData, mPort, "TestBattle"))
         {
-            game.RealTime();
+            game.captureFramerate = 0;
             game.WaitFor("TestBattle/readyBtn  Button");
             game.Run("click TestBattle/readyBtn");
             Assert.Contains("UIRoot/UIInGame/Rank/rankText", game.WaitFor("UIRoot/UIInGame/Rank/rankText"));
             string result = game.WaitFor("UIRoot/UIOverInfo/Button_Ok", 90);
             Assert.Matches("UIRoot/UIOverInfo/rank/value  Text \"[1-4]\"", result);
-            Assert.Matches("UIRoot/UIOverInfo/dis/value  Text \"\\d+\"", result);
+            Assert.Matches("UIRoot/UIOverInfo/distance/value  Text \"\\d+\"", result);
 
             game.Run("click UIRoot/UIOverInfo/Button_Ok");
             Assert.DoesNotContain("UIOverInfo", game.WaitFor("UIRoot/UIInGame/Rank/rankText"));
@@ -145,7 +145,7 @@ public class DevTests : GameTests
     {
         using (var game = new GameHost(mData, mPort, "TestBattle", true))
         {
-            game.RealTime();
+            game.captureFramerate = 0;
             game.WaitFor("TestBattle/readyBtn  Button");
             game.Run("click TestBattle/readyBtn");
             Until(game, s => Regex.IsMatch(s, "profiler/netTurnText  Text \"[3-9]\\d\""), 30);
@@ -157,7 +157,7 @@ public class DevTests : GameTests
         }
         using (var game = new GameHost(GameHost.NewDataPath(), mPort, "TestReplay"))
         {
-            game.RealTime();
+            game.captureFramerate = 0;
             game.WaitFor("UIRoot/UILogin", 30);
             Assert.False(Reported("check frame"));
         }
@@ -168,7 +168,7 @@ public class DevTests : GameTests
         File.WriteAllText(frames.FullName, log.ToJsonString());
         using (var game = new GameHost(GameHost.NewDataPath(), mPort, "TestReplay"))
         {
-            game.RealTime();
+            game.captureFramerate = 0;
             game.WaitFor("UIRoot/UILogin", 30);
             Assert.True(Reported("turn 20"));
         }

@@ -13,7 +13,7 @@ public sealed class GameHost : IDisposable
     static readonly string[] sOwn = { "Assembly-CSharp", "UnityEngine", "Plugins", "Launcher" };
     readonly Context mContext = new Context();
     readonly MethodInfo mExecute;
-    readonly Type mTime;
+    readonly Assembly mEngine;
 
     class Context : AssemblyLoadContext
     {
@@ -28,16 +28,18 @@ public sealed class GameHost : IDisposable
     // scene: a test scene's name (the launcher's --scene), or null for the login screen; debug: the launcher's --debug.
     public GameHost(string dataPath, int serverPort, string scene = null, bool debug = false)
     {
-        mTime = mContext.LoadFromAssemblyName(new AssemblyName("UnityEngine")).GetType("UnityEngine.Time");
-        mTime.GetProperty("captureFramerate").SetValue(null, 60);
-        var engine = mTime.Assembly;
-        mExecute = engine.GetType("UnityEngine.EngineConsole").GetMethod("Execute");
+        mEngine = mContext.LoadFromAssemblyName(new AssemblyName("UnityEngine"));
+        captureFramerate = 60;
+        mExecute = mEngine.GetType("UnityEngine.EngineConsole").GetMethod("Execute");
         mContext.LoadFromAssemblyName(new AssemblyName("Launcher")).GetType("Launcher").GetMethod("Boot")
             .Invoke(null, new object[] { dataPath, "http://127.0.0.1:" + serverPort + "/race_car", scene, debug });
     }
 
-    // Frames at the pace of real time, for the parts whose clocks mix game time and real time (PVPVirtualNetManager).
-    public void RealTime() { mTime.GetProperty("captureFramerate").SetValue(null, 0); }
+    // The engine's Time.captureFramerate: 0 runs frames at the pace of the wall clock, which online races keep.
+    public int captureFramerate
+    {
+        set { mEngine.GetType("UnityEngine.Time").GetProperty("captureFramerate").SetValue(null, value); }
+    }
 
     public static int FreePort()
     {
@@ -87,11 +89,12 @@ public sealed class GameHost : IDisposable
         return o;
     }
 
-    // The game ends (its objects and coroutines), but its load context is not unloaded: unloading them while other
-    // games ran beside them corrupted those games at random (lists the engine holds, casts, a crashed test host).
+    // The game ends (its objects and coroutines), but its load context is not unloaded: with unloading, games running
+    // beside it failed at random (lists of the engine found corrupt, casts failing, a crashed test host).
     public void Dispose()
     {
-        mTime.Assembly.GetType("UnityEngine.PlayerLoop").GetMethod("Reset").Invoke(null, null);
+        Run("quit");
+        mEngine.GetType("UnityEngine.PlayerLoop").GetMethod("Reset").Invoke(null, null);
     }
 }
 
@@ -112,9 +115,9 @@ public abstract class GameTests : IDisposable
         mServer.Dispose();
     }
 
-    protected GameHost Start()
+    protected GameHost Start(string dataPath = null)
     {
-        var game = new GameHost(mData, mPort);
+        var game = new GameHost(dataPath ?? mData, mPort);
         game.WaitFor("UIRoot/UILogin/Bundle");
         game.Run("wait 0.1");
         return game;

@@ -36,6 +36,7 @@ namespace UnityEngine
                 else
                     PlayerLoop.Step();
             }
+            Application.Quit();
         }
 
         public static void Execute(string line, TextWriter output)

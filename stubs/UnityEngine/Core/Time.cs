@@ -50,7 +50,7 @@ namespace UnityEngine
         // manifest's permissions; it has no microphone.
         public static bool HasUserAuthorization(UserAuthorization mode) { return mode == UserAuthorization.WebCam; }
 
-        public static void Quit() { PlayerLoop.sQuit = true; }
+        public static void Quit() { PlayerLoop.Quit(); }
 
         internal static void Report(string condition, string stackTrace, LogType type)
         {
