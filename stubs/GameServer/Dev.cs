@@ -1,10 +1,11 @@
 // The stand-in server's nodes for the makers' debug tools, a part of GameServer. set_cheat (UICheat) is refused as
 // a live server refuses it (404, a node it does not serve: gems are bought) unless a test's own call allowed cheats;
 // save_log (TestSaveLogger) keeps an uploaded replay or frame log as logDir/<userName>/<fileName>.json, where the
-// makers fetch it for TestReplay. The operator's testers (ServerData.json) have players from the start, for the
-// load test GameLogicTest, which logs their accounts in by ym_login.
+// makers fetch it for TestReplay. ym_login as GameServer answers it, but an account among the operator's testers
+// (ServerData.json; the load test GameLogicTest logs them in) has its player made at its first login.
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 public sealed partial class GameServer
@@ -19,8 +20,13 @@ public sealed partial class GameServer
 
     partial void AddDevNodes()
     {
-        foreach (var tester in mData["testers"]?.AsArray() ?? new JsonArray())
-            Register(new JsonObject { ["accountId"] = tester.ToString(), ["userName"] = tester.ToString() });
+        mNodes["ym_login"] = q =>
+        {
+            string id = Str(q, "accountId");
+            if (!mUsers.ContainsKey(id) && (mData["testers"]?.AsArray().Any(t => t.ToString() == id) ?? false))
+                Register(new JsonObject { ["accountId"] = id, ["userName"] = id });
+            return mUsers.TryGetValue(id, out var user) ? LoginAnswer(user) : Ret(101);
+        };
         mNodes["set_cheat"] = q =>
         {
             var user = Player(q);
