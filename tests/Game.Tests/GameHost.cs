@@ -89,12 +89,11 @@ public sealed class GameHost : IDisposable
         return o;
     }
 
-    // The game ends (its objects and coroutines), but its load context is not unloaded: with unloading, games running
-    // beside it failed at random (lists of the engine found corrupt, casts failing, a crashed test host).
+    // The game stops, but its load context is not unloaded: with unloading, games running beside it failed at random
+    // (lists of the engine found corrupt, casts failing, a crashed test host).
     public void Dispose()
     {
         Run("quit");
-        mEngine.GetType("UnityEngine.PlayerLoop").GetMethod("Reset").Invoke(null, null);
     }
 }
 
