@@ -49,11 +49,14 @@ public sealed partial class GameServer
     partial void AddOnlineNodes()
     {
         mNodes["match"] = Match;
+        AddFaceToFaceNodes();
+        AddTeamNodes();
         mNodes["ingame_polling"] = q =>
         {
             var user = Player(q);
             if (user == null) return Ret(106);
             MatchWaiting();
+            MatchGroups();
             return Polling(user);
         };
         mNodes["cancle_match"] = q =>
@@ -109,17 +112,15 @@ public sealed partial class GameServer
     // with the car and props of their buildData, then robots up to size), with the fields of rules (ruleType and any
     // other of the race's rules); the players are in the race (playerState 4) until it has a result, which finish
     // makes from the race's ranks. The race's id and its robots' robot_config rows may be given: by default the rows
-    // without a name (a named robot, the semifinal's, races under its name where a race asks for it).
+    // without a name (a named robot, the semifinal's, races under its name where a race asks for it). Each player's
+    // groupId is their own place, or in a race of two teams the team id that teams gives each user (robots join the
+    // team with fewer players).
     Race OpenRace(int map, List<User> users, int size, int gameType, JsonObject rules, Func<Race, JsonArray, JsonObject> finish,
-        string id = null, IEnumerable<JsonNode> robotRows = null)
+        string id = null, IEnumerable<JsonNode> robotRows = null, List<int> teams = null)
     {
         var race = new Race { id = id ?? "game" + mNextId++, map = map, gameType = gameType, users = users, players = new JsonArray() };
         foreach (var u in users)
-        {
-            var build = BuildData(u);
-            var car = u.cars.First(c => c["carId"]?.ToString() == build["carId"]?.ToString());
-            race.players.Add(Entry(u.userId, u.name, car, u.girlType, build["props"].DeepClone().AsArray(), true, race.players.Count));
-        }
+            race.players.Add(RaceEntry(u, teams?[race.players.Count] ?? race.players.Count));
         var robots = (robotRows ?? Rows("robot_config").Where(r => r["name"] == null)).OrderBy(r => mRandom.Next()).ToList();
         var names = Rows("name_config").SelectMany(a => Rows("name_config"), (a, b) => (string)a["surname"] + (string)b["name"]).OrderBy(n => mRandom.Next()).ToList();
         for (int i = 0; race.players.Count < size && robots.Count > 0; i++)
@@ -128,7 +129,8 @@ public sealed partial class GameServer
             var car = new JsonObject { ["carId"] = (int)row["carId"], ["carMaterial"] = 0, ["isEntity"] = 0, ["carLevel"] = new JsonObject() };
             foreach (var attribute in new[] { "hp", "sp", "re_sp", "g", "v", "a" })
                 car["carLevel"][attribute] = (int)row[attribute];
-            race.players.Add(Entry("robot" + row["id"] + "_" + i, (string)row["name"] ?? names[i % names.Count], car, (int)row["girlType"], JsonNode.Parse(Str(row, "props")).AsArray(), false, race.players.Count));
+            race.players.Add(Entry("robot" + row["id"] + "_" + i, (string)row["name"] ?? names[i % names.Count], car, (int)row["girlType"], JsonNode.Parse(Str(row, "props")).AsArray(), false,
+                teams == null ? race.players.Count : teams.Distinct().Append(teams.Max() + 1).Take(2).OrderBy(t => race.players.Count(p => (int)p["groupId"] == t)).First()));
         }
         var gameData = rules.DeepClone().AsObject();
         gameData["gameId"] = race.id;
@@ -156,14 +158,22 @@ public sealed partial class GameServer
         return race;
     }
 
+    // A real player with the car and props of their buildData.
+    JsonObject RaceEntry(User u, int groupId)
+    {
+        var build = BuildData(u);
+        var car = u.cars.First(c => c["carId"]?.ToString() == build["carId"]?.ToString());
+        return Entry(u.userId, u.name, car, u.girlType, build["props"].DeepClone().AsArray(), true, groupId);
+    }
+
     // A player of a race as gameData and the matching answers name it.
-    static JsonObject Entry(string userId, string name, JsonNode car, int girlType, JsonArray props, bool real, int index)
+    static JsonObject Entry(string userId, string name, JsonNode car, int girlType, JsonArray props, bool real, int groupId)
     {
         return new JsonObject
         {
             ["userId"] = userId, ["userName"] = name, ["carId"] = car["carId"]?.DeepClone(), ["carMaterial"] = car["carMaterial"]?.DeepClone(),
             ["isEntity"] = car["isEntity"]?.DeepClone(), ["carLevel"] = car["carLevel"]?.DeepClone(), ["skillId"] = girlType, ["propSkills"] = props,
-            ["real"] = real ? 1 : 0, ["robot"] = real ? 0 : 1, ["groupId"] = index, ["first"] = null,
+            ["real"] = real ? 1 : 0, ["robot"] = real ? 0 : 1, ["groupId"] = groupId, ["first"] = null,
         };
     }
 

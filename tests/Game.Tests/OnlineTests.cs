@@ -16,12 +16,10 @@ public class OnlineTests : GameTests
 {
     static void ToSoloMatch(GameHost game)
     {
-        game.Run("click UIRoot/UIMain/Button_Game_Team");
-        game.Run("wait 0.6");
-        game.Run("click UIRoot/UICompetition/Button_Game_Single");
-        game.Run("wait 0.6");
-        game.Run("click UIRoot/UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
-        game.Run("click UIRoot/UIBuildChoose/Button_Ok");
+        Tap(game, "UIMain/Button_Game_Team");
+        Tap(game, "UICompetition/Button_Game_Single");
+        Tap(game, "UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
+        Tap(game, "UIBuildChoose/Button_Ok");
     }
 
     // A new player in the lobby who starts a solo online race, the race's clock being the wall clock.
@@ -140,6 +138,190 @@ public class OnlineTests : GameTests
             game.Run("click UIRoot/UIBuildChoose/Button_Ok");
             game.Run("wait 0.5");
             Assert.Contains("UIRoot/UISoloBuilding/Button_OffBuild", game.Run("show"));
+        }
+    }
+
+    // From the lobby to the face-to-face screen, with the race's clock the wall clock.
+    static void ToFaceToFace(GameHost game)
+    {
+        game.captureFramerate = 0;
+        Tap(game, "UIMain/Button_Game_Team");
+        Tap(game, "UICompetition/Button_Game_FacToFace");
+        game.WaitFor("UIFTFRoom/SearchRoom/Button");
+    }
+
+    // Two new players: A makes a room (buying the ticket first); B, finding it by the id on A's screen, buys a ticket
+    // and joins it.
+    static void MakeAndJoinARoom(GameHost a, GameHost b, string accountA, string accountB)
+    {
+        ToLobby(a, accountA);
+        ToLobby(b, accountB);
+        ToFaceToFace(a);
+        a.Run("click UIRoot/UIFTFRoom/CreatRoom/Button");
+        Assert.DoesNotContain("UIFTFTicket/join", a.Run("show"));
+        a.Run("click UIRoot/UIFTFTicket/Button_Buy");
+        string id = "";
+        for (int i = 0; i < 50 && id.Length == 0; i++, a.Run("wait 0.1"))
+            id = Regex.Match(a.Run("show"), "RoomID/num  Text \"(\\d+)\"").Groups[1].Value;
+        ToFaceToFace(b);
+        b.Run("click UIRoot/UIFTFRoom/SearchRoom/Button");
+        b.Run("type UIRoot/UIFTFTicket/join/input_num " + id);
+        b.Run("click UIRoot/UIFTFTicket/Button_Buy");
+        Assert.Contains("UIRoot/UIFTFscan/RoomID/num  Text \"" + id + "\"", b.WaitFor("UIFTFscan/Others/player3/name", 5));
+    }
+
+    [Fact]
+    public void AFaceToFaceRoomIsJoinedByItsIdAndRacedToItsRanks()
+    {
+        using (var a = Start())
+        using (var b = Start(GameHost.NewDataPath()))
+        {
+            MakeAndJoinARoom(a, b, "racer25", "racer26");
+            string nameA = (string)a.Eval("GameData", "GetInstance", "userName"), nameB = (string)b.Eval("GameData", "GetInstance", "userName");
+            Assert.Contains("UIRoot/UIFTFscan/Others/player3/name  Text \"" + nameB + "\"", a.WaitFor("UIFTFscan/Others/player3/name", 5));
+            a.Run("click UIRoot/UIFTFscan/Button_Ready");
+            b.Run("click UIRoot/UIFTFscan/Button_Ready");
+            RunBoth(a, b, () => a.Run("show").Contains("UIModelRandom") && b.Run("show").Contains("UIModelRandom"), 10);
+            RunBoth(a, b, () => a.Run("show").Contains("UIFTFOver/rankNum") && b.Run("show").Contains("UIFTFOver/rankNum"), 90);
+
+            // Both see the same ranks, each their own place; the winner's streak is 1 of 3, the other's award is refused.
+            string screenA = a.Run("show"), screenB = b.Run("show");
+            string first = Text(screenA, "UIRoot/UIFTFOver/1/name");
+            Assert.Equal(new[] { first, Text(screenA, "UIRoot/UIFTFOver/2/name") }, new[] { Text(screenB, "UIRoot/UIFTFOver/1/name"), Text(screenB, "UIRoot/UIFTFOver/2/name") });
+            Assert.Equal(new[] { nameA, nameB }.OrderBy(n => n), new[] { first, Text(screenA, "UIRoot/UIFTFOver/2/name") }.OrderBy(n => n));
+            var (winner, loser) = first == nameA ? (a, b) : (b, a);
+            Assert.Equal("第1名", Text(winner.Run("show"), "UIRoot/UIFTFOver/rankNum"));
+            Assert.Equal("第2名", Text(loser.Run("show"), "UIRoot/UIFTFOver/rankNum"));
+            winner.Run("click UIRoot/UIFTFOver/Button_Ok");
+            loser.Run("click UIRoot/UIFTFOver/Button_Ok");
+            Assert.Equal("1/3", Text(winner.WaitFor("UIFTFRoom/Progress  Text \"1", 5), "UIRoot/UIFTFRoom/Progress"));
+            loser.Run("click UIRoot/UIFTFRoom/ButtonAward");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"连胜次数不足\"", loser.WaitFor("UIPopupWarn", 5));
+        }
+    }
+
+    [Fact]
+    public void TheOwnerLeavingClosesTheRoomAndItsPlayersKeepTheirTickets()
+    {
+        using (var a = Start())
+        using (var b = Start(GameHost.NewDataPath()))
+        {
+            MakeAndJoinARoom(a, b, "racer27", "racer28");
+            a.Run("click UIRoot/UIFTFscan/Button_Back");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"房间不存在\"", b.WaitFor("UIPopupWarn", 5));
+            for (int i = 0; i < 50 && a.Run("show").Contains("UIFTFscan"); i++)
+                a.Run("wait 0.1");
+            Assert.DoesNotContain("UIFTFscan", a.Run("show"));
+            Assert.DoesNotContain("UIFTFscan", b.Run("show"));
+            b.Run("click UIRoot/UIFTFRoom/SearchRoom/Button");
+            Assert.Contains("UIRoot/UIFTFTicket/Button_Use/cost  Text \"1\"", b.Run("show"));
+        }
+    }
+
+    [Fact]
+    public void AnInvitationToTheTournamentsRaceHoursOpensItsScreens()
+    {
+        using (var game = Start())
+        {
+            ToLobby(game, "racer29");
+            string screen = game.WaitFor("UIRoot/UIPVPInviteHint/name", 5);
+            Assert.Contains("UIRoot/UIPVPInviteHint/txtword  Text \"邀请你组队竞速\"", screen);
+            Assert.Contains("UIRoot/UIPVPInviteHint/name  Text \"八强决赛\"", screen);
+            game.Run("click UIRoot/UIPVPInviteHint/Button_OK");
+            screen = game.WaitFor("UIRoot/UIBuildChoose/Button_Ok", 5);
+            Assert.Contains("UIRoot/EightcraftMain/Button_go", screen);
+            Assert.DoesNotContain("UIPVPInviteHint", screen);
+        }
+    }
+
+    // Taps a button once the screen shows it (screens open after their animation or answer).
+    static void Tap(GameHost game, string path)
+    {
+        game.WaitFor(path);
+        game.Run("click UIRoot/" + path);
+    }
+
+    // Two new players who are friends (A asked, B accepted); A makes a team and invites B, who joins from the invitation.
+    static (string a, string b) TeamOfTwoFriends(GameHost a, GameHost b, string accountA, string accountB)
+    {
+        ToLobby(a, accountA);
+        ToLobby(b, accountB);
+        string nameA = (string)a.Eval("GameData", "GetInstance", "userName"), nameB = (string)b.Eval("GameData", "GetInstance", "userName");
+        Tap(a, "UIMain/Button_Friend");
+        Tap(a, "UIFriendInvite/addFriend");
+        a.WaitFor("UIAddFriend/input");
+        a.Run("type UIRoot/UIAddFriend/input " + nameB);
+        a.Run("click UIRoot/UIAddFriend/Button_OK");
+        Tap(a, "UIFriendSelect/ItemList/" + nameB + "/Button_Add");
+        a.WaitFor("UIPopupInfo/infoText  Text \"操作成功\"");
+        a.Run("click UIRoot/UIFriendInvite/return");
+        Tap(b, "UIMain/Button_Friend");
+        Tap(b, "UIani_FriendAdd/Button_OK");
+        b.WaitFor("UIFriendInvite/List/" + nameA);
+        b.Run("click UIRoot/UIFriendInvite/return");
+
+        Tap(a, "UIMain/Button_Game_Team");
+        Tap(a, "UICompetition/Button_Game_Group");
+        Tap(a, "UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
+        Tap(a, "UIBuildChoose/Button_Ok");
+        Tap(a, "UITeamBuild2v2/teamList/1invite");
+        Tap(a, "UIFriendInvite/List/" + nameB + "/Invite");
+        a.WaitFor("Invite/null/time");
+        Tap(b, "UIMain/Button_Friend");
+        Assert.Contains("UIRoot/UIFriendHint/name  Text \"" + nameA + "\"", b.WaitFor("UIFriendHint/name"));
+        b.Run("click UIRoot/UIFriendHint/Button_OK");
+        Assert.Contains("UIRoot/UITeamBuild2v2/teamList/userName  Text \"" + nameA + "\"", b.WaitFor("UITeamBuild2v2/teamList/userName  Text \"p"));
+        Assert.Contains("UIRoot/UITeamBuild2v2/teamList/userName  Text \"" + nameB + "\"", a.WaitFor("UITeamBuild2v2/teamList/userName  Text \"p"));
+        return (nameA, nameB);
+    }
+
+    [Fact]
+    public void TwoFriendsRaceAsATeamToTheTeamAccount()
+    {
+        using (var a = Start())
+        using (var b = Start(GameHost.NewDataPath()))
+        {
+            var (nameA, nameB) = TeamOfTwoFriends(a, b, "racer30", "racer31");
+            a.captureFramerate = b.captureFramerate = 0;
+            a.Run("click UIRoot/UITeamBuild2v2/Button_Start");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"等待队员准备\"", a.Run("show"));
+            a.Run("click UIRoot/UIPopupWarn/Button_OK");
+            b.Run("click UIRoot/UITeamBuild2v2/Button_Start");
+            a.WaitFor("UITeamBuild2v2/teamList/ready", 5);
+            a.Run("click UIRoot/UITeamBuild2v2/Button_Start");
+            RunBoth(a, b, () => a.Run("show").Contains("UITeamBuilding2v2") && b.Run("show").Contains("UITeamBuilding2v2"), 10);
+            RunBoth(a, b, () => a.Run("show").Contains("UIOverInfo/rank") && b.Run("show").Contains("UIOverInfo/rank"), 120);
+
+            // Both see the same ranks, then their team (the two friends) against the robots' team, then their glory.
+            var accounts = new List<string>();
+            foreach (var game in new[] { a, b })
+            {
+                int rank = int.Parse(Text(game.Run("show"), "UIRoot/UIOverInfo/rank/value"));
+                game.Run("click UIRoot/UIOverInfo/Button_Ok");
+                Assert.Equal("第" + rank + "名", Text(game.Run("show"), "UIRoot/UISoloOverRank/ranking/rankingword"));
+                game.Run("click UIRoot/UISoloOverRank/Button_Ok");
+                string screen = game.Run("show");
+                accounts.Add(string.Join(",", new[] { "self/0", "self/1", "other/0", "other/1" }.Select(i => Text(screen, "UIRoot/UITeamAccount2v2/" + i + "/name"))));
+                Assert.Equal(new[] { nameA, nameB }.OrderBy(n => n), new[] { "0", "1" }.Select(i => Text(screen, "UIRoot/UITeamAccount2v2/self/" + i + "/name")).OrderBy(n => n));
+                game.Run("click UIRoot/UITeamAccount2v2/Button_Ok");
+                Assert.Contains("UIRoot/UIOverAward/award/num (2)  Text \"" + new[] { 20, 10, 5, 0 }[rank - 1] + "\"", game.Run("show"));
+            }
+            Assert.Equal(accounts[0], accounts[1]);
+        }
+    }
+
+    [Fact]
+    public void AKickedTeammateIsToldAndTheLeaderMayInviteAgain()
+    {
+        using (var a = Start())
+        using (var b = Start(GameHost.NewDataPath()))
+        {
+            TeamOfTwoFriends(a, b, "racer32", "racer33");
+            a.Run("click UIRoot/UITeamBuild2v2/kick");
+            Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"你被移出了队伍\"", b.WaitFor("UIPopupWarn/warnText", 5));
+            Assert.DoesNotContain("UITeamBuild2v2", b.Run("show"));
+            string screen = a.WaitFor("UITeamBuild2v2/teamList/1invite", 5);
+            Assert.DoesNotContain("UITeamBuild2v2/kick", screen);
         }
     }
 
