@@ -13,14 +13,21 @@ public class DevTests : GameTests
 {
     static readonly string sLogs = Path.Combine(AppContext.BaseDirectory, "BattleLog");
 
-    // Runs the game until done holds for the screen (`show`), for at most so many seconds of real time; the last screen.
-    static string Until(GameHost game, Func<string, bool> done, double seconds = 20)
+    // Runs the game until done holds for the screen (`show`, every step seconds of game time), for at most so many
+    // seconds of real time; the last screen.
+    static string Until(GameHost game, Func<string, bool> done, double seconds = 20, double step = 0.1)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
         string screen;
         while (!done(screen = game.Run("show")) && clock.Elapsed.TotalSeconds < seconds)
-            game.Run("wait 0.1");
+            game.Run("wait " + step.ToString(System.Globalization.CultureInfo.InvariantCulture));
         return screen;
+    }
+
+    // The same for a game in real time, looking at its screen once a second.
+    static string UntilShown(GameHost game, string text, double seconds)
+    {
+        return Until(game, s => s.Contains(text), seconds, 1);
     }
 
     bool Reported(string text)
@@ -125,16 +132,16 @@ public class DevTests : GameTests
         using (var game = new GameHost(mData, mPort, "TestBattle"))
         {
             game.captureFramerate = 0;
-            game.WaitFor("TestBattle/readyBtn  Button");
+            UntilShown(game, "TestBattle/readyBtn  Button", 20);
             game.Run("click TestBattle/readyBtn");
-            Assert.Contains("UIRoot/UIInGame/Rank/rankText", game.WaitFor("UIRoot/UIInGame/Rank/rankText"));
-            string result = game.WaitFor("UIRoot/UIOverInfo/Button_Ok", 90);
+            Assert.Contains("UIRoot/UIInGame/Rank/rankText", UntilShown(game, "UIRoot/UIInGame/Rank/rankText", 20));
+            string result = UntilShown(game, "UIRoot/UIOverInfo/Button_Ok", 90);
             Assert.Matches("UIRoot/UIOverInfo/rank/value  Text \"[1-4]\"", result);
             Assert.Matches("UIRoot/UIOverInfo/distance/value  Text \"\\d+\"", result);
 
             game.Run("click UIRoot/UIOverInfo/Button_Ok");
-            Assert.DoesNotContain("UIOverInfo", game.WaitFor("UIRoot/UIInGame/Rank/rankText"));
-            string replay = game.WaitFor("UIRoot/UIOverInfo/Button_Ok", 90);
+            Assert.DoesNotContain("UIOverInfo", UntilShown(game, "UIRoot/UIInGame/Rank/rankText", 20));
+            string replay = UntilShown(game, "UIRoot/UIOverInfo/Button_Ok", 90);
             Assert.Contains(result.Split('\n').First(l => l.Contains("rank/value")), replay);
             Assert.False(Reported("check frame"));
         }
@@ -146,19 +153,19 @@ public class DevTests : GameTests
         using (var game = new GameHost(mData, mPort, "TestBattle", true))
         {
             game.captureFramerate = 0;
-            game.WaitFor("TestBattle/readyBtn  Button");
+            UntilShown(game, "TestBattle/readyBtn  Button", 20);
             game.Run("click TestBattle/readyBtn");
-            Until(game, s => Regex.IsMatch(s, "profiler/netTurnText  Text \"[3-9]\\d\""), 30);
+            Until(game, s => Regex.IsMatch(s, "profiler/netTurnText  Text \"[3-9]\\d\""), 30, 0.5);
             var start = DateTime.UtcNow;
             for (int i = 0; i < 3; i++)
                 game.Run("click UIRoot/UIInGame/profiler/UISaveLogger/Button_Replay_upload");
             Until(game, _ => Directory.Exists(Path.Combine(sLogs, "1"))
-                && new DirectoryInfo(Path.Combine(sLogs, "1")).GetFiles().Count(f => f.LastWriteTimeUtc >= start.AddSeconds(-1)) == 2);
+                && new DirectoryInfo(Path.Combine(sLogs, "1")).GetFiles().Count(f => f.LastWriteTimeUtc >= start.AddSeconds(-1)) == 2, 20, 0.5);
         }
         using (var game = new GameHost(GameHost.NewDataPath(), mPort, "TestReplay"))
         {
             game.captureFramerate = 0;
-            game.WaitFor("UIRoot/UILogin", 30);
+            UntilShown(game, "UIRoot/UILogin", 30);
             Assert.False(Reported("check frame"));
         }
 
@@ -169,7 +176,7 @@ public class DevTests : GameTests
         using (var game = new GameHost(GameHost.NewDataPath(), mPort, "TestReplay"))
         {
             game.captureFramerate = 0;
-            game.WaitFor("UIRoot/UILogin", 30);
+            UntilShown(game, "UIRoot/UILogin", 30);
             Assert.True(Reported("turn 20"));
         }
     }
