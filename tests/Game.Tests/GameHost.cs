@@ -25,13 +25,14 @@ public sealed class GameHost : IDisposable
         }
     }
 
-    public GameHost(string dataPath, int serverPort)
+    // scene: a test scene's name (the launcher's --scene), or null for the login screen; debug: the launcher's --debug.
+    public GameHost(string dataPath, int serverPort, string scene = null, bool debug = false)
     {
         mEngine = mContext.LoadFromAssemblyName(new AssemblyName("UnityEngine"));
         captureFramerate = 60;
         mExecute = mEngine.GetType("UnityEngine.EngineConsole").GetMethod("Execute");
         mContext.LoadFromAssemblyName(new AssemblyName("Launcher")).GetType("Launcher").GetMethod("Boot")
-            .Invoke(null, new object[] { dataPath, "http://127.0.0.1:" + serverPort + "/race_car" });
+            .Invoke(null, new object[] { dataPath, "http://127.0.0.1:" + serverPort + "/race_car", scene, debug });
     }
 
     // The engine's Time.captureFramerate: 0 runs frames at the pace of the wall clock, which online races keep.
@@ -88,10 +89,11 @@ public sealed class GameHost : IDisposable
         return o;
     }
 
+    // The game stops, but its load context is not unloaded: with unloading, games running beside it failed at random
+    // (lists of the engine found corrupt, casts failing, a crashed test host).
     public void Dispose()
     {
         Run("quit");
-        mContext.Unload();
     }
 }
 
