@@ -84,7 +84,7 @@ public sealed class GameHost : IDisposable
             var m = t.GetMethod(name, all, null, Type.EmptyTypes, null);
             var p = t.GetProperty(name, all);
             o = m != null ? m.Invoke(o, null) : p != null ? p.GetValue(o) : t.GetField(name, all).GetValue(o);
-            t = o.GetType();
+            t = o?.GetType();
         }
         return o;
     }

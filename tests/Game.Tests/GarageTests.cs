@@ -234,8 +234,7 @@ public class GarageTests : GameTests
             Assert.Contains("UIRoot/UIPayMenu/com_num  Text \"60\"", screen);
             Assert.Contains("UIRoot/UIPayMenu/fee_num  Text \"6元\"", screen);
             game.Run("click UIRoot/UIPayMenu/Button_WX");
-            game.Run("wait 2");
-            order = (string)game.Eval("Purchase", "GetInstance", "GetOrderId");
+            order = OrderId(game);
             Assert.Matches("^pay\\d+$", order);
             screen = game.Run("show");
             Assert.Contains("UIRoot/UIMain/UIDataInfo/gem/textGem  Text \"100\"", screen);
@@ -277,8 +276,7 @@ public class GarageTests : GameTests
             game.Run("click UIRoot/UIPopupWarn/Button_OK");
             Assert.Contains("UIRoot/UIPayMenu/fee_num  Text \"30元\"", game.Run("show"));
             game.Run("click UIRoot/UIPayMenu/Button_Ali");
-            game.Run("wait 2");
-            order = (string)game.Eval("Purchase", "GetInstance", "GetOrderId");
+            order = OrderId(game);
             Assert.Equal(1, (int)game.Eval("CarManager", "GetInstance", "GetCarCount"));
         }
         Assert.True(mServer.MarkPaid(order));
@@ -351,5 +349,15 @@ public class GarageTests : GameTests
         game.Run("click UIRoot/UIPopupWarn/Button_OK");
         game.WaitFor("textGold  Text \"" + (int.Parse(gold) + 1000) + "\"");
         game.Run("wait 2");
+    }
+
+    // The order the pay server made for the tapped payment, once its answer has come (real time, not game time).
+    static string OrderId(GameHost game)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        string order;
+        while ((order = (string)game.Eval("Purchase", "GetInstance", "GetOrderId")) == null && clock.Elapsed.TotalSeconds < 20)
+            game.Run("wait 0.1");
+        return order;
     }
 }

@@ -160,7 +160,8 @@ public class ScanTests : GameTests
                 Assert.Contains("UIRoot/UIBuildSoloActivity/teamList/1/info/name  Text \"player", second.WaitFor("teamList/1/info/name  Text \"player"));
             }
             first.Run("click UIRoot/UIBuildSoloActivity/Button_Back");
-            for (int i = 0; i < 100 && first.Run("show").Contains("UIBuildSoloActivity"); i++)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (first.Run("show").Contains("UIBuildSoloActivity") && clock.Elapsed.TotalSeconds < 20)
                 first.Run("wait 0.1");
             Assert.DoesNotContain("UIBuildSoloActivity", first.Run("show"));
         }
@@ -204,7 +205,8 @@ public class ScanTests : GameTests
     // Holds the code up to the camera once a scan screen films it (the screen opens a frame or more after its button).
     static void Scan(GameHost game, string code)
     {
-        for (int i = 0; i < 100 && game.Run("scan " + code).Contains("no camera is filming"); i++)
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (game.Run("scan " + code).Contains("no camera is filming") && clock.Elapsed.TotalSeconds < 20)
             game.Run("wait 0.1");
     }
 
