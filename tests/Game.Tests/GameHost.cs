@@ -73,6 +73,16 @@ public sealed class GameHost : IDisposable
         return screen;
     }
 
+    // Runs frames until `show` no longer prints the text (a screen closed on the server's answer); the last `show`.
+    public string WaitForGone(string text, double seconds = 20)
+    {
+        var clock = Stopwatch.StartNew();
+        string screen;
+        while ((screen = Run("show")).Contains(text) && clock.Elapsed.TotalSeconds < seconds)
+            Run("wait 0.1");
+        return screen;
+    }
+
     // A value of the running game: a static method or property of a game type, then a chain of members.
     public object Eval(string type, params string[] chain)
     {

@@ -184,8 +184,7 @@ public class GarageTests : GameTests
             Assert.DoesNotContain(item + "/mask", screen);
             game.Run("click UIRoot/UIPopupWarn/Button_OK");
             game.Run("click UIRoot/UIPropChoose/Button_Back");
-            game.Run("wait 0.5");
-            Assert.DoesNotContain("UIPropChoose", game.Run("show"));
+            Assert.DoesNotContain("UIPropChoose", game.WaitForGone("UIPropChoose"));
         }
         using (var game = Start())
         {

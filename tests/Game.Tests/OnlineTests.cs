@@ -129,15 +129,12 @@ public class OnlineTests : GameTests
             NewPlayerMatches(game, "racer24");
             game.Run("wait 2.5");
             game.Run("click UIRoot/UISoloBuilding/Button_OffBuild");
-            for (int i = 0; i < 50 && game.Run("show").Contains("UISoloBuilding"); i++)
-                game.Run("wait 0.1");
-            Assert.DoesNotContain("UISoloBuilding", game.Run("show"));
+            Assert.DoesNotContain("UISoloBuilding", game.WaitForGone("UISoloBuilding", 5));
             game.Run("wait 10");
             Assert.DoesNotContain("UIInGame", game.Run("show"));
             game.Run("click UIRoot/UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
             game.Run("click UIRoot/UIBuildChoose/Button_Ok");
-            game.Run("wait 0.5");
-            Assert.Contains("UIRoot/UISoloBuilding/Button_OffBuild", game.Run("show"));
+            Assert.Contains("UIRoot/UISoloBuilding/Button_OffBuild", game.WaitFor("UIRoot/UISoloBuilding/Button_OffBuild", 5));
         }
     }
 
@@ -209,9 +206,7 @@ public class OnlineTests : GameTests
             MakeAndJoinARoom(a, b, "racer27", "racer28");
             a.Run("click UIRoot/UIFTFscan/Button_Back");
             Assert.Contains("UIRoot/UIPopupWarn/warnText  Text \"房间不存在\"", b.WaitFor("UIPopupWarn", 5));
-            for (int i = 0; i < 50 && a.Run("show").Contains("UIFTFscan"); i++)
-                a.Run("wait 0.1");
-            Assert.DoesNotContain("UIFTFscan", a.Run("show"));
+            Assert.DoesNotContain("UIFTFscan", a.WaitForGone("UIFTFscan", 5));
             Assert.DoesNotContain("UIFTFscan", b.Run("show"));
             b.Run("click UIRoot/UIFTFRoom/SearchRoom/Button");
             Assert.Contains("UIRoot/UIFTFTicket/Button_Use/cost  Text \"1\"", b.Run("show"));

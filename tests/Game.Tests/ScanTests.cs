@@ -131,8 +131,7 @@ public class ScanTests : GameTests
             Assert.Contains("UIRoot/UIPopupIf/ifText  Text \"游戏中\"", screen);
             Assert.Matches("\"carId\" *: *\"1002\"", game.Eval("GameData", "GetInstance", "jsonBuildData").ToString());
             game.Run("click UIRoot/UIPopupIf/Button_OK");
-            game.Run("wait 0.1");
-            Assert.DoesNotContain("UIScanCarNew", game.Run("show"));
+            Assert.DoesNotContain("UIScanCarNew", game.WaitForGone("UIScanCarNew"));
         }
     }
 
@@ -160,10 +159,7 @@ public class ScanTests : GameTests
                 Assert.Contains("UIRoot/UIBuildSoloActivity/teamList/1/info/name  Text \"player", second.WaitFor("teamList/1/info/name  Text \"player"));
             }
             first.Run("click UIRoot/UIBuildSoloActivity/Button_Back");
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (first.Run("show").Contains("UIBuildSoloActivity") && clock.Elapsed.TotalSeconds < 20)
-                first.Run("wait 0.1");
-            Assert.DoesNotContain("UIBuildSoloActivity", first.Run("show"));
+            Assert.DoesNotContain("UIBuildSoloActivity", first.WaitForGone("UIBuildSoloActivity"));
         }
     }
 

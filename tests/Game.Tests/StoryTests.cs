@@ -75,10 +75,7 @@ public class StoryTests : GameTests
             Assert.Contains(Star1 + "btn_Receive/Text  Text \"领取\"", game.Run("show"));
             game.Run("click " + Star1 + "btn_Receive");
             game.Run("click " + Star1 + "btn_Receive");
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (game.Run("show").Contains(Star1 + "btn_Receive") && clock.Elapsed.TotalSeconds < 20)
-                game.Run("wait 0.1");
-            Assert.DoesNotContain(Star1 + "btn_Receive", game.Run("show"));
+            Assert.DoesNotContain(Star1 + "btn_Receive", game.WaitForGone(Star1 + "btn_Receive"));
         }
         using (var game = Start())
         {
