@@ -36,7 +36,7 @@ public static class Scenes
                 Test();
                 break;
             case "GameLogicTest":
-                new GameObject("GameLogicTest", typeof(GameLogicTest));
+                GameLogicTest();
                 break;
             default:
                 throw new ArgumentException("no scene " + name + " (TestBattle, TestReplay, TestBattleWithNet, PVPStressTesting, Test, GameLogicTest, SkillEditor, SkillEffect)");
@@ -75,13 +75,21 @@ public static class Scenes
         go.SetActive(true);
     }
 
-    // A race against the battle server (TestBattleWithNet's 127.0.0.1:9901), with so many more connections of the
-    // stress test racing beside it.
+    // This machine's battle server: the stand-in game server's, on its HTTP port + 1 (its login answer's battlePort).
+    static int BattlePort()
+    {
+        return new Uri(PlatformMetaData.Instance.url).Port + 1;
+    }
+
+    // A race against the battle server (TestBattleWithNet's mPort, wired to this machine's), with so many more
+    // connections of the stress test beside it: PVPStressTesting's Init, which nothing calls, is called when the delay
+    // check closes its connection, so that its connections open with the race's (checking their delay) and close with it.
     static void TestBattleWithNet(int stressCount)
     {
         UIManager.GetInstance().CreateUI("UI/CarFrame");
         var go = new GameObject("TestBattleWithNet");
         var test = go.AddComponent<TestBattleWithNet>();
+        typeof(TestBattleWithNet).GetField("mPort", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(test, BattlePort());
         test.readyBtn = Button(go, "readyBtn", test.OnBtnReady);
         test.readyBtn.SetActive(false);
         test.禁止倒计时结束游戏 = true;
@@ -89,12 +97,17 @@ public static class Scenes
         {
             test.stressTesting = go.AddComponent<PVPStressTesting>();
             test.stressTesting.connectCount = stressCount;
+            UnityEngine.Object.FindObjectOfType<PVPNetWorkManager>().disConnectSocketDel = test.stressTesting.Init;
         }
     }
 
-    // The battle socket's smoke test: its buttons send platform.guest and room.enter, its texts show the answers.
+    // The battle socket's smoke test, connected to this machine's battle server at the start: its buttons send
+    // platform.guest and room.enter, its texts show the answers.
     static void Test()
     {
+        var net = UnityEngine.Object.FindObjectOfType<PVPNetWorkManager>();
+        net.port = BattlePort();
+        net.StartCoroutine(net.Connect());
         var go = new GameObject("Test");
         go.SetActive(false);
         var test = go.AddComponent<Test>();
@@ -103,6 +116,13 @@ public static class Scenes
         Button(go, "Button_Login", test.OnClicklogin);
         Button(go, "Button_Enter", test.OnclickEnterRoom);
         go.SetActive(true);
+    }
+
+    // The load test: the operator's testers of users.json (2 to 10) log in and match for the online activity (id 2,
+    // ServerData.json), then each connects to its race on the battle server and says it is ready.
+    static void GameLogicTest()
+    {
+        new GameObject("GameLogicTest", typeof(GameLogicTest)).GetComponent<GameLogicTest>().actId = 2;
     }
 
     // A skill of the skill table (its id typed in skillId) played by my car on the cars ahead (isMe on) or by one

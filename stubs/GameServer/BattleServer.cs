@@ -4,7 +4,8 @@
 // clock "t" (unix ms, the clock the client's GetRealTick reads).
 // A room is a race that the HTTP side opened (Open: its gameData, as PVP.GetGameData hands it out). It relays the
 // race the way the client's PVPVirtualNetManager does it locally:
-//   PVP.checkDelay {cst}      → {cst, t}, on any connection (the client's clock check before matching);
+//   PVP.checkDelay {cst}      → {cst, t}, on any connection (the client's clock check before matching; a userId
+//                               names the connection's player);
 //   PVP.init / any message    → the connection is the sender's, in the open room where it races;
 //   PVP.GetGameData           → {state: 0 no room | 1 prepare | 2 started | 3 finished, gameData};
 //   PVP.BattleReady           → when every real player is ready (or 5 s after the first), PVP.countdown {cd,
@@ -16,6 +17,7 @@
 //                               nothing, so their cars run by the race's own rules (straight on, props fired by
 //                               themselves); lost:1 → the turns after its netTurn are sent again;
 //   PVP.ReportResult {ranks}  → the first real player's ranks are the room's result (onResult); → PVP.result {force:0}.
+// The makers' test scenes' messages (PVP.testLogin, PVP.testReady, platform.guest, room.enter) are in BattleTests.cs.
 // Turns go on until each real player connected has reported; then, or when no real player has been connected for a
 // minute, the room closes (onClose).
 using System;
@@ -28,9 +30,9 @@ using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 
-public sealed class BattleServer : IDisposable
+public sealed partial class BattleServer : IDisposable
 {
-    const int sReadyWait = 5000, sAbandonTime = 60000, sTurnsPerMessage = 50;
+    const int sReadyWait = 5000, sAbandonTime = 60000, sTurnsPerMessage = 50, sSendTimeout = 1000;
 
     public sealed class Room
     {
@@ -98,6 +100,18 @@ public sealed class BattleServer : IDisposable
         }
     }
 
+    // The players of its open connections (each connection's userId, once a message named it).
+    public string[] players
+    {
+        get { lock (mLock) return mConnections.Select(c => c.userId).Where(u => u != null).ToArray(); }
+    }
+
+    // The players that said they were ready (PVP.BattleReady) in each of its open rooms, by the room's gameId.
+    public Dictionary<string, string[]> ready
+    {
+        get { lock (mLock) return mRooms.ToDictionary(r => r.gameData["gameId"].ToString(), r => r.ready.ToArray()); }
+    }
+
     public void Dispose()
     {
         mRunning = false;
@@ -114,6 +128,7 @@ public sealed class BattleServer : IDisposable
             TcpClient client;
             try { client = mListener.AcceptTcpClient(); }
             catch (Exception) { return; }
+            client.SendTimeout = sSendTimeout; // a client that stops reading is dropped rather than holding the rooms up
             var c = new Connection { client = client, stream = client.GetStream() };
             lock (mLock)
                 mConnections.Add(c);
@@ -155,6 +170,7 @@ public sealed class BattleServer : IDisposable
         string userId = msg["userId"]?.ToString();
         if (cmd == "PVP.checkDelay")
         {
+            c.userId = c.userId ?? userId;
             Send(c, new JsonObject { ["cmd"] = cmd, ["cst"] = msg["cst"]?.DeepClone() });
             return;
         }
@@ -200,6 +216,9 @@ public sealed class BattleServer : IDisposable
                     room.onResult?.Invoke(room);
                 }
                 Send(c, new JsonObject { ["cmd"] = "PVP.result", ["force"] = 0 });
+                break;
+            default:
+                HandleTest(c, cmd, msg);
                 break;
         }
     }

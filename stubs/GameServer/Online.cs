@@ -6,6 +6,8 @@
 // A result's ranks are the race's own (the first ReportResult); each real player gets match.glory[rank - 1]
 // glory (kept within game_config_values' gloryMin..gloryMax) and the race's gold as weekGold (up to weekGoldLimit),
 // which is added to their gold; a battle_result message tells them their bag.
+// ingame_polling also matches the players waiting for an online activity (Story.cs), as activity_ingame_polling
+// does: the load test GameLogicTest polls its activity matches with it.
 // A player's state (playerState in ingame_check and the login answer, "s" in the answers here): 2 waiting for a
 // match, 4 in a race until its result, else 0.
 // Codes: 1201 in a race already (reconnect instead), 1202 the race has begun (no cancel), 1203 no result yet.
@@ -57,6 +59,7 @@ public sealed partial class GameServer
             if (user == null) return Ret(106);
             MatchWaiting();
             MatchGroups();
+            MatchEvents();
             return Polling(user);
         };
         mNodes["cancle_match"] = q =>

@@ -182,6 +182,63 @@ public class DevTests : GameTests
     }
 
     [Fact]
+    public void TestBattleWithNetRacesOnTheBattleServerToItsResult()
+    {
+        using (var game = new GameHost(mData, mPort, "TestBattleWithNet"))
+        {
+            game.captureFramerate = 0;
+            UntilShown(game, "TestBattleWithNet/readyBtn  Button", 20);
+            Assert.Equal("test1", game.Eval("GameData", "GetInstance", "userId"));
+            game.Run("click TestBattleWithNet/readyBtn");
+            Assert.Contains("UIDisProgress/path/rank/car3", UntilShown(game, "UIRoot/UIInGame/Rank/rankText", 20));
+            Until(game, _ => (bool)game.Eval("PVPCtrlManager", "GetInstance", "mIsFinish"), 90, 1);
+            Assert.True((bool)game.Eval("PVPCtrlManager", "GetInstance", "mIsFinish"));
+            Assert.DoesNotContain("Rank/rankText", game.Run("show"));
+        }
+    }
+
+    [Fact]
+    public void PVPStressTestingOpensItsConnectionsWithTheRaceAndClosesThemWithIt()
+    {
+        using (var game = new GameHost(mData, mPort, "PVPStressTesting"))
+        {
+            game.captureFramerate = 0;
+            UntilShown(game, "TestBattleWithNet/readyBtn  Button", 20);
+            Until(game, _ => mServer.battle.players.Length == 4, 10);
+            Assert.Equal(new[] { "stress0", "stress1", "stress2", "test1" }, mServer.battle.players.OrderBy(p => p));
+            game.Run("click TestBattleWithNet/readyBtn");
+            UntilShown(game, "UIRoot/UIInGame/Rank/rankText", 20);
+            Until(game, _ => (bool)game.Eval("PVPCtrlManager", "GetInstance", "mIsFinish"), 90, 1);
+            Until(game, _ => mServer.battle.players.Length == 0, 10);
+            Assert.Empty(mServer.battle.players);
+        }
+    }
+
+    [Fact]
+    public void TestLogsInAGuestAndEntersARoomOnTheBattleServer()
+    {
+        using (var game = new GameHost(mData, mPort, "Test"))
+        {
+            game.Run("wait 0.2");
+            game.Run("click Test/Button_Login");
+            Assert.Matches("Test/mUsrID  Text \"\"guest\\d+\"\"", game.WaitFor("guest", 5));
+            game.Run("click Test/Button_Enter");
+            Assert.Contains("Test/mRoomID  Text \"Enter Room!!!\"", game.WaitFor("Enter Room", 5));
+        }
+    }
+
+    [Fact]
+    public void GameLogicTestLogsInTheTestersAndTakesThemThroughMatchingToTheirRaces()
+    {
+        using (var game = new GameHost(mData, mPort, "GameLogicTest"))
+        {
+            game.captureFramerate = 0;
+            Until(game, _ => mServer.battle.ready.Values.Sum(r => r.Length) == 9, 40, 1);
+            Assert.Equal(new[] { 4, 5 }, mServer.battle.ready.Values.Select(r => r.Length).OrderBy(n => n));
+        }
+    }
+
+    [Fact]
     public void SkillEditorPlaysATableSkillFromMyCarOnACarAheadOrTheOtherWay()
     {
         using (var game = new GameHost(mData, mPort, "SkillEditor"))

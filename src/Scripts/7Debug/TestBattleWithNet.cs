@@ -7,7 +7,7 @@ public class TestBattleWithNet:MonoBehaviour
     public static readonly string sTestLogin = "PVP.testLogin";
     private const string prePvpPath = "InGame/PVPGameTest";
     private const string mUrl = "127.0.0.1";
-    private const int mPort = 9901;
+    private int mPort = 9901;
 
 
     public GameObject readyBtn;
