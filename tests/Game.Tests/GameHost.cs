@@ -41,13 +41,29 @@ public sealed class GameHost : IDisposable
         set { mEngine.GetType("UnityEngine.Time").GetProperty("captureFramerate").SetValue(null, value); }
     }
 
+    // A free loopback port whose next port, the battle server's, is free too.
     public static int FreePort()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
+        while (true)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            try
+            {
+                var next = new TcpListener(IPAddress.Loopback, port + 1);
+                next.Start();
+                next.Stop();
+                return port;
+            }
+            catch (SocketException)
+            {
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 
     public static string NewDataPath()
