@@ -32,7 +32,7 @@ using System.Threading;
 
 public sealed partial class BattleServer : IDisposable
 {
-    const int sReadyWait = 5000, sAbandonTime = 60000, sTurnsPerMessage = 50, sSendTimeout = 1000;
+    const int sReadyWait = 5000, sAbandonTime = 60000, sTurnsPerMessage = 50;
 
     public sealed class Room
     {
@@ -128,7 +128,6 @@ public sealed partial class BattleServer : IDisposable
             TcpClient client;
             try { client = mListener.AcceptTcpClient(); }
             catch (Exception) { return; }
-            client.SendTimeout = sSendTimeout; // a client that stops reading is dropped rather than holding the rooms up
             var c = new Connection { client = client, stream = client.GetStream() };
             lock (mLock)
                 mConnections.Add(c);

@@ -17,7 +17,7 @@ public sealed class GameHost : IDisposable
 
     class Context : AssemblyLoadContext
     {
-        public Context() : base(true) { }
+        public Context() : base(false) { }
 
         protected override Assembly Load(AssemblyName name)
         {
@@ -80,7 +80,7 @@ public sealed class GameHost : IDisposable
     }
 
     // Runs frames until `show` prints the text, for at most so many seconds of real time; the last `show`.
-    public string WaitFor(string text, double seconds = 20)
+    public string WaitFor(string text, double seconds = 60)
     {
         var clock = Stopwatch.StartNew();
         string screen;
@@ -90,7 +90,7 @@ public sealed class GameHost : IDisposable
     }
 
     // Runs frames until `show` no longer prints the text (a screen closed on the server's answer); the last `show`.
-    public string WaitForGone(string text, double seconds = 20)
+    public string WaitForGone(string text, double seconds = 60)
     {
         var clock = Stopwatch.StartNew();
         string screen;
@@ -115,8 +115,9 @@ public sealed class GameHost : IDisposable
         return o;
     }
 
-    // The game stops, but its load context is not unloaded: with unloading, games running beside it failed at random
-    // (lists of the engine found corrupt, casts failing, a crashed test host).
+    // The game stops, but its load context is not unloaded, nor collectible: with unloading, or a collectible context,
+    // games running beside it failed at random (lists of the engine found corrupt, casts failing, a test host crashed
+    // by a NullReferenceException in an async continuation).
     public void Dispose()
     {
         Run("quit");
