@@ -1,7 +1,7 @@
 // The stand-in server's messages (msgs), a part of GameServer: what a player is told is queued for that player by
 // what causes it (another player's request, a result, the operator's notices and mails in ServerData.json) and
-// handed out in every answer to that player until the client confirms it, as its MsgManager does: each request
-// carries "mt", the newest message time it has read.
+// handed out once a login in an answer to that player until the client confirms it, as its MsgManager does: each
+// request carries "mt", the newest message time it has read (requests sent together must not both add a battle_result).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +13,7 @@ public sealed partial class GameServer
     {
         public List<JsonObject> msgs = new List<JsonObject>();
         public long msgTime; // the newest message time the client has confirmed
+        public HashSet<int> handed = new HashSet<int>(); // the messages handed out since the login
     }
 
     // The operator's data: notices (and mails) that every player is given.
@@ -35,9 +36,11 @@ public sealed partial class GameServer
         to.msgs.Add(msg);
     }
 
-    // At each login, the operator's running notices, timed from now (t) for the marquee, in place of any not read yet.
+    // At each login, the operator's running notices, timed from now (t) for the marquee, in place of any not read yet;
+    // what was not confirmed is handed out again.
     void GiveNotices(User u)
     {
+        u.handed.Clear();
         u.msgs.RemoveAll(m => (string)m["type"] == "notice");
         foreach (var notice in mData["notices"].AsArray())
         {
@@ -58,7 +61,8 @@ public sealed partial class GameServer
         user.msgs.RemoveAll(m => (long)m["mt"] <= user.msgTime);
         var msgs = answer["msgs"] as JsonArray ?? new JsonArray();
         foreach (var m in user.msgs)
-            msgs.Add(m.DeepClone());
+            if (user.handed.Add((int)m["id"]))
+                msgs.Add(m.DeepClone());
         answer["msgs"] = msgs;
         answer["r"] = SurplusMatches(user);
         answer["s"] = user.state;

@@ -5,7 +5,7 @@
 // or when the first of them has waited match.seconds; robots from robot_config fill the room's empty places.
 // A result's ranks are the race's own (the first ReportResult); each real player gets match.glory[rank - 1]
 // glory (kept within game_config_values' gloryMin..gloryMax) and the race's gold as weekGold (up to weekGoldLimit),
-// which is added to their gold; a battle_result message tells them their bag.
+// which is added to their gold; a battle_result message's setBag adds it as weekGold, as the client reads it.
 // ingame_polling also matches the players waiting for an online activity (Story.cs), as activity_ingame_polling
 // does: the load test GameLogicTest polls its activity matches with it.
 // A player's state (playerState in ingame_check and the login answer, "s" in the answers here): 2 waiting for a
@@ -216,7 +216,7 @@ public sealed partial class GameServer
             user.weekGold += weekGold;
             user.gold += weekGold;
             gloryResult[user.userId] = new JsonObject { ["rank"] = rank, ["award"] = new JsonObject { ["glory"] = glory, ["weekGold"] = weekGold } };
-            Queue(user, "battle_result", new JsonObject { ["setBag"] = new JsonObject { ["gold"] = user.gold }, ["rank"] = rank, ["gameType"] = race.gameType, ["isUnShow"] = 0 });
+            Queue(user, "battle_result", new JsonObject { ["setBag"] = new JsonObject { ["weekGold"] = weekGold }, ["rank"] = rank, ["gameType"] = race.gameType, ["isUnShow"] = 0 });
         }
         return new JsonObject { ["ranks"] = ranks.DeepClone(), ["gloryResult"] = gloryResult, ["gameType"] = race.gameType };
     }

@@ -91,7 +91,7 @@ public sealed partial class GameServer
         var award = JsonNode.Parse(Str(row.AsObject(), "starAward"))[star.ToString()];
         user.gold += (int?)award?["gold"] ?? 0;
         user.gem += (int?)award?["gem"] ?? 0;
-        return new JsonObject { ["ret"] = 0, ["story"] = user.story.DeepClone(), ["gold"] = user.gold, ["gem"] = user.gem };
+        return new JsonObject { ["ret"] = 0, ["story"] = user.story.DeepClone(), ["award"] = award?.DeepClone() ?? new JsonObject(), ["gold"] = user.gold, ["gem"] = user.gem };
     }
 
     // ---- activities ----
@@ -179,7 +179,7 @@ public sealed partial class GameServer
         for (int i = 0; i < ranking.Count; i++)
         {
             var play = ranking[i].acts[id];
-            rank.Add(new JsonObject { ["rank"] = i + 1, ["userName"] = ranking[i].name, ["grade"] = play.best, ["carId"] = play.carId, ["material"] = play.carMaterial });
+            rank.Add(new JsonObject { ["rank"] = i + 1, ["userName"] = ranking[i].name, ["name"] = ranking[i].name, ["grade"] = play.best, ["carId"] = play.carId, ["material"] = play.carMaterial });
         }
         return new JsonObject { ["ret"] = 0, ["rank"] = rank, ["info"] = "",
             ["user"] = new JsonObject { ["rank"] = ranking.IndexOf(user) + 1, ["point"] = Play(user, a).best } };

@@ -115,6 +115,15 @@ public sealed class GameHost : IDisposable
         return o;
     }
 
+    // A field or property of the component of that type on the active object at the path; null when there is none.
+    public object Member(string path, string component, string member)
+    {
+        var go = mEngine.GetType("UnityEngine.GameObject").GetMethod("Find", new[] { typeof(string) }).Invoke(null, new object[] { path });
+        var c = go?.GetType().GetMethod("GetComponent", new[] { typeof(string) }).Invoke(go, new object[] { component });
+        const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+        return c == null ? null : c.GetType().GetProperty(member, all)?.GetValue(c) ?? c.GetType().GetField(member, all)?.GetValue(c);
+    }
+
     // The game stops, but its load context is not unloaded, nor collectible: with unloading, or a collectible context,
     // games running beside it failed at random (lists of the engine found corrupt, casts failing, a test host crashed
     // by a NullReferenceException in an async continuation).

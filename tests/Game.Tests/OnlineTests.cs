@@ -67,10 +67,19 @@ public class OnlineTests : GameTests
             ToLobby(a, "racer21");
             ToLobby(b, "racer22");
             string idA = (string)a.Eval("GameData", "GetInstance", "userId"), idB = (string)b.Eval("GameData", "GetInstance", "userId");
+            var gold = new Dictionary<GameHost, int> { [a] = (int)a.Eval("GameData", "GetInstance", "gold"), [b] = (int)b.Eval("GameData", "GetInstance", "gold") };
             a.captureFramerate = b.captureFramerate = 0;
             ToSoloMatch(a);
             ToSoloMatch(b);
             Assert.Contains("UIRoot/UISoloBuilding/info/self/name  Text \"player" + idB + "\"", b.WaitFor("UISoloBuilding/info/self/name", 5));
+            // Once matched, B's waiting screen has A, the first rival, in the slot after its own.
+            Func<object> rival = () =>
+            {
+                var items = (IList)b.Member("UIRoot/UISoloBuilding", "UISoloBuilding", "items");
+                return items?[1].GetType().GetProperty("Json").GetValue(items[1]);
+            };
+            RunBoth(a, b, () => rival() != null, 30);
+            Assert.Contains("\"" + idA + "\"", rival().ToString());
             RunBoth(a, b, () => a.Run("show").Contains("UIInGame/Rank") && b.Run("show").Contains("UIInGame/Rank"), 40);
             RunBoth(a, b, () => Car(b, idA).y > 300, 20);
 
@@ -94,7 +103,11 @@ public class OnlineTests : GameTests
                 rankings.Add(string.Join(",", Enumerable.Range(1, 4).Select(i => Text(screen, "UIRoot/UISoloOverRank/ranks/item" + i + "/name"))));
                 game.Run("click UIRoot/UISoloOverRank/Button_Ok");
                 int glory = new[] { 20, 10, 5, 0 }[rank - 1];
-                Assert.Contains("UIRoot/UIOverAward/award/num (2)  Text \"" + glory + "\"", game.Run("show"));
+                screen = game.Run("show");
+                Assert.Contains("UIRoot/UIOverAward/award/num (2)  Text \"" + glory + "\"", screen);
+                int won = int.Parse(Text(screen, "UIRoot/UIOverAward/gold/num").TrimStart('+'));
+                Assert.Equal(won + "/5000", Text(screen, "UIRoot/UIOverAward/ui (2)/num"));
+                Assert.Equal(gold[game] + won, (int)game.Eval("GameData", "GetInstance", "gold"));
                 game.Run("click UIRoot/UIOverAward/Button_Ok");
                 Assert.Contains("UIRoot/UIMain/pvpinfo/gloryNum  Text \"" + glory + "\"", game.Run("show"));
             }

@@ -122,4 +122,18 @@ public class RaceRulesTests
         Assert.Equal(heard, ranks.Select(c => "PVP_effect_finish_line " + c.GetPlayerId()));
         Assert.True(ranks[0].finishTime < ranks[2].finishTime);
     }
+
+    // An online race's frames are copies (rollback to the server's turn): the copy's ranking still has each car once.
+    [Fact]
+    public void AFinishedCarIsRankedOnceInACopyOfTheRace()
+    {
+        var heard = Listen("PVP_effect_finish_line");
+        for (int i = 0; i < 400 && heard.Count == 0; i++)
+            Run(100);
+        var copy = mMgr.GetFrameHandler().CloneFrame();
+        copy.BuildNewWorld();
+        copy.DoFrame(copy.GetOpTime() + 100);
+
+        Assert.Equal(new[] { "p1", "p2", "p3" }, copy.GetRankPlayers().Select(c => c.GetPlayerId()).OrderBy(id => id));
+    }
 }

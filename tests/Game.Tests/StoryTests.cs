@@ -75,7 +75,9 @@ public class StoryTests : GameTests
             Assert.Contains(Star1 + "btn_Receive/Text  Text \"领取\"", game.Run("show"));
             game.Run("click " + Star1 + "btn_Receive");
             game.Run("click " + Star1 + "btn_Receive");
-            Assert.DoesNotContain(Star1 + "btn_Receive", game.WaitForGone(Star1 + "btn_Receive"));
+            screen = game.WaitForGone(Star1 + "btn_Receive");
+            Assert.DoesNotContain(Star1 + "btn_Receive", screen);
+            Assert.Contains("UIRoot/UIMain/UIDataInfo/textGold  Text \"" + (gold + 50) + "\"", screen);
         }
         using (var game = Start())
         {
@@ -146,13 +148,20 @@ public class ActivityTests : GameTests
             game.WaitFor("UIRoot/UIBuildChoose/Button_Ok");
             game.Run("click UIRoot/UIBuildChoose/Button_Ok");
             game.WaitFor("UIRoot/UIInGame/Rank/rankText", 30);
-            game.WaitFor("UIRoot/UIOverInfo/Button_Ok", 90);
+            screen = game.WaitFor("UIRoot/UIOverInfo/Button_Ok", 90);
+            Assert.Matches("UIRoot/UIOverInfo/rank/value  Text \"[1-4]\"", screen);
+            string time = Regex.Match(screen, "UIRoot/UIOverInfo/time/value  Text \"(00:\\d\\d\\.\\d\\d)\"").Groups[1].Value;
             game.Run("click UIRoot/UIOverInfo/Button_Ok");
             game.Run("click UIRoot/UIActivityInfo/Button_Rank");
             screen = game.WaitFor("rankList/other_rank_item0/grade");
             Assert.Matches("rankList/other_rank_item0/name  Text \"player\\d+\"", screen);
-            Assert.Matches("rankList/other_rank_item0/grade  Text \"00:\\d\\d\\.\\d\\d\"", screen);
+            Assert.Contains("rankList/other_rank_item0/grade  Text \"" + time + "\"", screen);
             Assert.Contains("UIRoot/UIActivityInfo/rankUI/self/1  Image", screen);
+            game.Run("click UIRoot/UIActivityInfo/Button_back");
+            game.Run("click UIRoot/UIMain/Button_Rank");
+            game.WaitFor("UIRoot/UIRanking/ButtonAct/name");
+            game.Run("click UIRoot/UIRanking/ButtonAct");
+            Assert.Matches("arc_other_rank_item0/name  Text \"player\\d+\"", game.WaitFor("arc_other_rank_item0/grade"));
         }
         using (var game = Start())
         {

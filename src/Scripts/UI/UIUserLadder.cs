@@ -168,6 +168,7 @@ public class UIUserLadder : MonoBehaviour
     void SetReward(JSONNode data)
     {
         int index = 0;
+        for (int i = 0; i < 2; i++) new Gow(mPrizeObj).Find(i.ToString()).SetActive(false); // gold, gem
         if (data != null)
         {
             if (data["gold"].AsInt != 0 && data["gold"] != null)

@@ -866,7 +866,7 @@ public class FrameHandler
         List<CarInfo> unFinishedRankCar = new List<CarInfo>();
         foreach (CarInfo carInfo in mCarInfoMap.Values)
         {
-            if (!rankPlayers.Contains(carInfo))
+            if (!rankPlayers.Exists(c => c.GetPlayerId() == carInfo.GetPlayerId()))
             {
                 unFinishedRankCar.Add(carInfo);
             }

@@ -103,12 +103,15 @@ public class UIOverInfo:MonoBehaviour
         else
         {
             //pve结算数据
-            rankText.text = mjson["rank"].Value;
-            disText.text = mjson["distance"].AsInt.ToString();
-            timeText.text = GetTime(mjson["time"].AsInt, mjson["isFinish"].AsInt);
-            gradeText.text = (string)mjson["gold"];
-            mgold = mjson["allPoint"].AsInt;
-            barrierText.text = GetBarrier(mjson["destroyObstacle"].AsObject);
+            JSONNode own = mjson;
+            foreach (JSONNode row in mjson["ranks"].Childs)
+                if (row["userId"].Value == PVPViewManager.GetInstance().GetMyCarController().GetPlayerId()) own = row;
+            rankText.text = own["rank"].Value;
+            disText.text = own["distance"].AsInt.ToString();
+            timeText.text = GetTime(own["time"].AsInt, own["isFinish"].AsInt);
+            gradeText.text = (string)own["gold"];
+            mgold = own["allPoint"].AsInt;
+            barrierText.text = GetBarrier(own["destroyObstacle"].AsObject);
 
 
             // pve结算请求

@@ -180,7 +180,7 @@ public class UISoloBuilding : MonoBehaviour
 	private void RefreshItemInfo(JSONNode result)
 	{
 		var players = result.AsArray;
-		int index = 0;
+		int index = 1;
 
 		for (int i = 0; i < players.Count; i++) {
 			var json = players [i];
