@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -94,11 +95,12 @@ public class StoryTests : GameTests
 }
 
 // The last level of chapter 1, reached by playing each level after the other: a boss that attacks, and the
-// player's missiles, picked up on the road, that hit it until it dies; its stars count the player's hp.
+// player's missiles, picked up on the road, that hit it until it dies; its death ends the race (the level's road
+// has no finish line), and its stars count the player's hp.
 public class BossRaceTests : GameTests
 {
     [Fact]
-    public void EveryLevelLeadsToTheNextAndTheBossIsHitByThePlayersMissiles()
+    public void EveryLevelLeadsToTheNextAndTheBossRaceEndsWhenThePlayersMissilesKillTheBoss()
     {
         using (var game = Start())
         {
@@ -112,9 +114,13 @@ public class BossRaceTests : GameTests
                 game.Run("click UIRoot/UIOverLevelInfo/Button_NextMap");
                 game.WaitFor("UIRoot/UIInGame/Rank/rankText", 30);
                 if (level == 5)
-                    Assert.Contains("UIRoot/Boss_Hp/Hp/hp  Image fill", game.WaitFor("Boss_Hp/Hp/hp  Image fill", 60));
+                    Assert.Contains("UIRoot/Boss_Hp/Hp/hp  Image fill 0.00", game.WaitFor("Boss_Hp/Hp/hp  Image fill 0.00", 60));
                 screen = game.WaitFor("UIRoot/UIOverLevelInfo/All", 90);
             }
+            // The boss's death ended the race (BossController.DeadAni), not a finish line that a car passed.
+            Assert.Equal(true, game.Eval("PVPMgrProvider", "Get", "GetMgr", "GetFrameHandler", "GetBossInfo", "isDead"));
+            foreach (var car in (IEnumerable)game.Eval("PVPMgrProvider", "Get", "GetMgr", "GetFrameHandler", "GetCarInfos"))
+                Assert.False((bool)car.GetType().GetProperty("isFinishLine").GetValue(car));
             Assert.Contains("UIOverLevelInfo/info/target/title  Text \"Boss挑战\"", screen);
             Assert.Matches("selfCondiiton/value  Text \"\\d+%\"", screen);
             Assert.Contains("UIRoot/UIOverLevelInfo/All/adventure/1  Image", screen);
