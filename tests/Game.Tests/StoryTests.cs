@@ -217,7 +217,7 @@ public class ActivityTests : GameTests
             game.Run("click UIRoot/UIActivityList/Content/item_activity(Clone)");
             game.WaitFor("activity_info  Text \"与其他玩家同场比赛");
             game.Run("click UIRoot/UIActivityInfo/Button_ready");
-            Assert.Contains("UIRoot/UIActivityOver/5/name", RaceToActivityOver(game, name, out string grade));
+            Assert.Contains("UIRoot/UIActivityOver/4/name", RaceToActivityOver(game, name, out string grade));
 
             game.Run("click UIRoot/UIActivityInfo/Button_Rank");
             string screen = game.WaitFor("rankList/other_rank_item0/grade");

@@ -861,12 +861,12 @@ public class FrameHandler
         List<CarInfo> finishRankCar = mgr.GetPVPResult().GetCarRanks();
         foreach (CarInfo carInfo in finishRankCar)
         {
-            rankPlayers.Add(carInfo);
+            rankPlayers.Add(GetCarInfo(carInfo.GetPlayerId()));
         }
         List<CarInfo> unFinishedRankCar = new List<CarInfo>();
         foreach (CarInfo carInfo in mCarInfoMap.Values)
         {
-            if (!rankPlayers.Exists(c => c.GetPlayerId() == carInfo.GetPlayerId()))
+            if (!rankPlayers.Contains(carInfo))
             {
                 unFinishedRankCar.Add(carInfo);
             }
