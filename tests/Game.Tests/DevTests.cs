@@ -234,7 +234,7 @@ public class DevTests : GameTests
         {
             game.captureFramerate = 0;
             Until(game, _ => mServer.battle.ready.Values.Sum(r => r.Length) == 9, 40, 1);
-            Assert.Equal(new[] { 4, 5 }, mServer.battle.ready.Values.Select(r => r.Length).OrderBy(n => n));
+            Assert.Equal(new[] { 1, 4, 4 }, mServer.battle.ready.Values.Select(r => r.Length).OrderBy(n => n));
         }
     }
 
