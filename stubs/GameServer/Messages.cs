@@ -1,7 +1,8 @@
 // The stand-in server's messages (msgs), a part of GameServer: what a player is told is queued for that player by
 // what causes it (another player's request, a result, the operator's notices and mails in ServerData.json) and
-// handed out once a login in an answer to that player until the client confirms it, as its MsgManager does: each
-// request carries "mt", the newest message time it has read (requests sent together must not both add a battle_result).
+// handed out in one answer to that player (and again after a new login) until the client confirms it, as its
+// MsgManager does: each request carries "mt", the newest message time it has read. Two requests sent together would
+// otherwise both carry a message, and the client skips a repeat by its id only for some types.
 using System;
 using System.Collections.Generic;
 using System.IO;
