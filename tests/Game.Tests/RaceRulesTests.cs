@@ -29,6 +29,7 @@ public class RaceRulesTests
         for (int i = 0; i < 3; i++)
             message["players"].Add(builder.BuildNewCar(1, "p" + (i + 1), 1001, i, levels[i], 1, 1, 1, 1, levels[i], "car" + i, new JSONArray()));
         mMgr.OnStartGame(message, "p1");
+        mMgr.OnCD(JSON.Parse("{\"cd\":0,\"gameStartTime\":" + net.GetCurTick() + "}"));
         mMgr.OnRun(JSON.Parse("{\"events\":[],\"netTurn\":0}"));
         Time.captureFramerate = 10;
     }
@@ -106,6 +107,44 @@ public class RaceRulesTests
         Assert.Contains("PVP_effect_buff_end p3", heard);
         Run(3000);
         Assert.True(slowed < 0.6f * Car("p2").SpeedY);
+    }
+
+    // Runs a console race's turns (as the solo race's net manager serves them) for so many milliseconds of race
+    // time, the first turn with the given event.
+    void RunTurns(long ms, string firstEvent = "")
+    {
+        mMgr.SetConsoleGame(true);
+        var frames = mMgr.GetFrameHandler();
+        for (long end = frames.GetOpTime() + ms; frames.GetOpTime() < end; firstEvent = "")
+        {
+            mMgr.OnRun(JSON.Parse("{\"events\":[{\"turn\":" + (frames.GetLsTurn() + 1) + ",\"events\":[" + firstEvent + "]}]}"));
+            PlayerLoop.Step();
+            frames.DoFrame(frames.GetOpTime() + 100);
+        }
+    }
+
+    // A car that dies comes back after the rule's dead time with its revival skill: invincible for the skill's time.
+    [Fact]
+    public void ACarThatDiesComesBackInvincibleForAWhile()
+    {
+        var heard = Listen("PVP_effect_dead", "PVP_effect_revival", "PVP_effect_buff_Cast");
+        Car("p2").SetConfig(JSON.Parse("{\"伤害\":1000}"));
+        RunTurns(mMgr.GetPvpRule().GetDeadTime() + 500);
+
+        Assert.Equal(new[] { "PVP_effect_dead p2", "PVP_effect_revival p2", "PVP_effect_buff_Cast p2" }, heard);
+        Assert.True(!Car("p2").isDead && Car("p2").IsImmunity());
+    }
+
+    // The start dash (a tap in the countdown's dash window) counts in the race's first second only.
+    [Fact]
+    public void TheStartDashCountsInTheRacesFirstSecondOnly()
+    {
+        var heard = Listen("PVP_effect_buff_Cast");
+        RunTurns(200, "[\"skill\",\"p1\",12300]");
+        Assert.Equal(new[] { "PVP_effect_buff_Cast p1" }, heard);
+        RunTurns(1000);
+        RunTurns(200, "[\"skill\",\"p2\",12300]");
+        Assert.Single(heard);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 // The race as a player runs it from the launcher's console.
@@ -49,6 +50,27 @@ public class RaceTests : GameTests
             Assert.Matches("UIRoot/UINGReward/ranks  Text \"1\\. .+\\\\n2\\. .+\\\\n3\\. .+\\\\n\"", screen);
             Assert.Contains("player", screen);
         }
+    }
+
+    [Fact]
+    public void TiltingThePhoneForwardMountsTheBoostThatSpendsTheTiltEnergy()
+    {
+        using (var game = Start())
+        {
+            Register(game, "racer08");
+            game.WaitFor("UIRoot/UIInGame/Rank/rankText");
+            game.Run("wait 4");
+            float speed = Car(game, "SpeedY"), energy = Car(game, "SpeedSp");
+            game.Run("key up");
+            game.Run("wait 1");
+            Assert.Equal(true, game.Eval("PVPMgrProvider", "Get", "GetMgr", "GetMyCarInfo", "isHaveSpeedSpBuff"));
+            Assert.True(Car(game, "SpeedY") > speed && Car(game, "SpeedSp") < energy, speed + " " + energy);
+        }
+    }
+
+    static float Car(GameHost game, string member)
+    {
+        return Convert.ToSingle(game.Eval("PVPMgrProvider", "Get", "GetMgr", "GetMyCarInfo", member));
     }
 
     static float X(GameHost game)
