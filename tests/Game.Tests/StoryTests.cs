@@ -165,7 +165,7 @@ public class ActivityTests : GameTests
             Assert.Contains("UIRoot/UIActivityInfo/rankUI/self/1  Image", screen);
             game.Run("click UIRoot/UIActivityInfo/Button_back");
             game.Run("click UIRoot/UIMain/Button_Rank");
-            game.WaitFor("UIRoot/UIRanking/ButtonAct/name");
+            game.WaitFor("UIRoot/UIRanking/ButtonAct/name  Text \"城市计时赛\"");
             game.Run("click UIRoot/UIRanking/ButtonAct");
             Assert.Matches("arc_other_rank_item0/name  Text \"player\\d+\"", game.WaitFor("arc_other_rank_item0/grade"));
         }
