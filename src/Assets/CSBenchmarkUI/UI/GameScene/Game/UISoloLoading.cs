@@ -55,6 +55,7 @@ public class UISoloLoading : MonoBehaviour
 	}
 
 	private void OnDestroy(){
+		EventNotificationCenter.GetInstance().RemoveListener<JSONNode>("PVP.countdown", OnLoadingOver);
 		CarFrame.GetInstance ().Show (true);
 	}
 
