@@ -206,11 +206,15 @@ public class CreateMap
         }
         else
         {
+            if (prop1.GetOriginPos().z < prop2.GetOriginPos().z)
+            {
+                return -1;
+            }
             if (prop1.GetOriginPos().y < prop2.GetOriginPos().y)
             {
                 return -1;
             }
-            return 0;
+            return prop1.GetOriginPos().y > prop2.GetOriginPos().y ? 1 : 0;
         }
     }
 
