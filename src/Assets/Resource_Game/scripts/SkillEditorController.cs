@@ -60,6 +60,7 @@ public class SkillEditorController : MonoBehaviour
 			float deltaZ = this.shotSpeed * Time.deltaTime;
 			while (this.mSkillPlayer.transform.position.z < this.markObj.transform.position.z) {
 				yield return 1;
+				deltaZ = this.shotSpeed * Time.deltaTime;
 				this.mSkillPlayer.transform.LookAt (this.markObj.transform);
 				Vector3 targetPos = this.markObj.transform.position;
 				targetPos.y = this.mSkillPlayer.transform.position.y;
