@@ -70,7 +70,10 @@ public class UIScanCar : MonoBehaviour {
 
     #region 监听
     public void CallBack(string text){
-        carId = int.Parse(text);
+        if (!int.TryParse(text, out carId)) {
+            OpenScan();
+            return;
+        }
         CarControl ();
     }
     #endregion

@@ -66,8 +66,7 @@ public class UIScan : MonoBehaviour
     //二维码扫描回调结果
     public void CallBack(string text){
         Debug.LogError("过来了！～" + text);
-		if (text.Length<10) {
-			Car_ID = int.Parse(text);
+		if (text.Length<10 && int.TryParse(text, out Car_ID)) {
 			CarControl ();
 		} else {
 			KEY = text;
