@@ -25,6 +25,7 @@ public class PVPSocket
     private const int mReTryMaxCount = 10;
     private int mReTryCount;
     byte[] mBufferToRead = new byte[4096];
+    StringBuilder recvTextBuilder = new StringBuilder();
 
     public void SetSendDel(SystemDelegate.DoubleStrDelegate sendDel)
     {
@@ -128,6 +129,8 @@ public class PVPSocket
                     mClient = null;
                     continue;
                 }
+                mClient.Close();
+                mClient = null;
             }
         }
         if (CheckConnected())
@@ -162,7 +165,6 @@ public class PVPSocket
     {
         NetworkStream stream = mClient.GetStream();
         stream.ReadTimeout = mTimeOut;
-        StringBuilder recvTextBuilder = new StringBuilder();
         while (stream.DataAvailable)
         {
             int bytes_count = stream.Read(mBufferToRead, 0, mBufferToRead.Length);
@@ -221,6 +223,7 @@ public class PVPSocket
         }
         Debug.LogWarning("start to connect the net " + mUrl + " port is " + mPort);
         mClient = new TcpClient();
+        recvTextBuilder.Length = 0;
         mClient.SendTimeout = mTimeOut;
         mClient.ReceiveTimeout = mTimeOut;
         mClient.NoDelay = false;
