@@ -30,6 +30,11 @@ public class Gradient : BaseMeshEffect
     //Gradient
     void ApplyGradient(List<UIVertex> vertexList, int start, int end)
     {
+        if (start >= end)
+        {
+            return;
+        }
+
         float bottomY = vertexList[0].position.y;
         float topY = vertexList[0].position.y;
 
