@@ -45,11 +45,11 @@ public class UIFriendHint : MonoBehaviour {
         Canvas cascas = gameObject.GetComponent<Canvas>();
         GraphicRaycaster gr = gameObject.GetComponent<GraphicRaycaster>();
 
-        if (isUp)
+        if (isUp && content == null)
         {
             Gow.c(gameObject).Find<Text>("txtword").text = ConfigManager.GetInstance().GetText("tip_add_friend");
         }
-        else
+        else if (content == null)
         {
             Gow.c(gameObject).Find<Text>("txtword").text = ConfigManager.GetInstance().GetText("invite_game");
         }
