@@ -58,6 +58,9 @@ public class CarInfo
         singleCircleTime = carInfo.singleCircleTime;
         mLimitFinishLine = carInfo.mLimitFinishLine;
         mNowTriggerProp = carInfo.mNowTriggerProp;
+        mDestroyObstacleRecord = (JSONClass)carInfo.mDestroyObstacleRecord.Clone();
+        mSpeedSpExpendTime = carInfo.mSpeedSpExpendTime;
+        mSpeedSpExpendTimeRecord = carInfo.mSpeedSpExpendTimeRecord;
     }
 
     public CarInfo(JSONNode json)
@@ -319,20 +322,21 @@ public class CarInfo
         }
         mHp = hp;
 
-        int lastSpeed = playerJson["configSpeedLast"].AsInt;
+        float lastSpeed = playerJson["configSpeedLast"].AsFloat;
         if (lastSpeed != mSpeedConfigAddtionLast)
         {
             seLogger.Log("configSpeedLast " + mSpeedConfigAddtionLast + " is change " + lastSpeed + " turn " + PVPMgrProvider.Get().GetMgr().GetFrameHandler().GetLsTurn());
         }
         mSpeedConfigAddtionLast = lastSpeed;
 
-        int lastSkillSpeed = playerJson["skillSpeedLast"].AsInt;
+        float lastSkillSpeed = playerJson["skillSpeedLast"].AsFloat;
         if (lastSkillSpeed != mSpeedSkillAddtionLast)
         {
             seLogger.Log("skillSpeedLast " + mSpeedSkillAddtionLast + " is change " + lastSkillSpeed + " turn " + PVPMgrProvider.Get().GetMgr().GetFrameHandler().GetLsTurn());
         }
+        mSpeedSkillAddtionLast = lastSkillSpeed;
 
-        int speed = playerJson["configSpeed"].AsInt;
+        float speed = playerJson["configSpeed"].AsFloat;
         if (speed != mSpeedConfigAddtion)
         {
             seLogger.Log("configSpeed " + mSpeedConfigAddtion + " is change " + speed + " turn " + PVPMgrProvider.Get().GetMgr().GetFrameHandler().GetLsTurn());
@@ -980,7 +984,7 @@ public class CarInfo
         var skillJson = new JSONClass();
         foreach (var j in skillCountInfo.Keys)
         {
-            skillJson[j] = skillCountInfo[j];
+            skillJson[j.ToString()] = skillCountInfo[j];
         }
         json["skillCount"] = skillJson;
 
