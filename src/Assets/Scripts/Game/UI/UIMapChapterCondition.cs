@@ -101,6 +101,7 @@ public class UIMapChapterCondition : MonoBehaviour
                 Gow.c(condition).Find("btn_Receive").SetActive(true);
                 Button btn_receive = Gow.c(condition).Find<Button>("btn_Receive");
                 int star = i;
+                btn_receive.onClick.RemoveAllListeners();
                 btn_receive.onClick.AddListener(delegate () { Receive(star); });
             }
 
@@ -117,7 +118,7 @@ public class UIMapChapterCondition : MonoBehaviour
     }
     private void AdventureResult(JSONNode data)
     {
-        if (data["ret"] != 1802 && data["ret"] != 1803)
+        if (data["ret"].AsInt != 1802 && data["ret"].AsInt != 1803)
         {
             if (mStoryData == null)
             {
