@@ -53,7 +53,7 @@ public class UIMapChoose : MonoBehaviour
         Gow _gow = Gow.c(gameObject);
         _gow.Find<Button>("Button_Back").onClick.AddListener(Return);
         mMapList = Gow.c(gameObject).Find("MapList");
-        mListY = mMapList.transform.position.y;
+        mListY = mMapList.transform.localPosition.y;
         mMapItem = Gow.c(gameObject).Find("mapItem");
         mMapItem.SetActive(false);
         InitMapList(gameType);
@@ -83,9 +83,9 @@ public class UIMapChoose : MonoBehaviour
     /// <param name="num"></param>
     public void SetMapListY(int num)
     {
-        mMapList.transform.localPosition = new Vector3(mMapList.transform.position.x, mListY + (mItemY) * (num), mMapList.transform.position.z);
+        mMapList.transform.localPosition = new Vector3(mMapList.transform.localPosition.x, mListY + (mItemY) * (num), mMapList.transform.localPosition.z);
 
-        mListY = mMapList.transform.position.y;
+        mListY = mMapList.transform.localPosition.y;
     }
 
 }
