@@ -322,9 +322,7 @@ public class ConfigManager
         for (int i = 0; i < localLangConfig1.Count; i++)
         {
             JsonData langConfig = localLangConfig1[i];
-			if (mLangConfig.ContainsKey((string)langConfig ["key"])) {
-				mLangConfig [(string)langConfig ["key"]] = langConfig[LanguageTransform];
-			}
+			mLangConfig [(string)langConfig ["key"]] = langConfig[LanguageTransform];
 
             List<string> lst = null;
             string type = langConfig["type"].ToString();
