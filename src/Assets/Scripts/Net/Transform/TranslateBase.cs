@@ -136,7 +136,7 @@ public class ValueArray : TransfromBase
             if (IsSplitSign(context[index]) || index == context.Length - 1)
             {
                 subIndex++;
-                if (!IsEmtySign(sub[0]))
+                if (sub.Length == 0 || !IsEmtySign(sub[0]))
                 {
                     subArr.Add(sub.ToString());
                 }
