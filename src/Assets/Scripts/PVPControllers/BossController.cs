@@ -128,6 +128,8 @@ public class BossController : MonoBehaviour {
     {
         isStart = false;
         mNowTime = 0;
+        mIsDie = true;
+        mStage = 0;
         mBossInfo.ReLive();
         mNeedChangeUI.fillAmount = Mathf.Lerp(mNeedChangeUI.fillAmount, mBossInfo.hp, 0.1f);
         for (int i = objectSwitch.Length - 1; i > -1; i--)
