@@ -67,6 +67,7 @@ public class UIComponent : MonoBehaviour
             }
 
             canvas.overrideSorting = true;
+            int orderDelta = value - canvas.sortingOrder;
             canvas.sortingOrder = value;
 
             Canvas[] canvases = gameObject.GetComponentsInChildren<Canvas>(true);
@@ -74,7 +75,7 @@ public class UIComponent : MonoBehaviour
             {
                 if (childCanvas.gameObject == gameObject)
                     continue;
-                childCanvas.sortingOrder += canvas.sortingOrder;
+                childCanvas.sortingOrder += orderDelta;
             }
         }
         get
