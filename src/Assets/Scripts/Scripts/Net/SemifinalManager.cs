@@ -20,7 +20,7 @@ public class SemifinalInfo {
         ruleType = info["ruleType"].AsInt;
         startTime = info["startTime"];
         overTime = info["overTime"];
-        voteStart = info["covoteStartde"];
+        voteStart = info["voteStart"];
         voteEnd = info["voteEnd"];
         voteNum = info["voteNum"].AsInt;
         voteAward = SimpleJSON.JSONNode.Parse(JsonUtility.UnEscapeJavascriptString(info["voteAward"])).AsObject;
