@@ -109,7 +109,7 @@ public class UIMapChapterList : MonoBehaviour
         {
             if (StoryManager.GetInstance().CheckStoryIsUnlock(i))
             {
-                maxChapterList = (i + 1)/mChapterNum;
+                maxChapterList = i / mChapterNum;
                 mNowChapterId = maxChapterList;
                 if (mNowChapterId > maxMaplist.Count - 1)
                 {
