@@ -120,6 +120,7 @@ public class PVPManager
         mState = PVPState.cd;
         mPlayerId = myUserId;
 
+        Int32.TryParse((string) data["map"], out mMapId);
         var mapConfig = ConfigManager.GetInstance().GetMapInfo(mMapId);
 
         mIsElimination = mRule.IsArcadeModel() || mRule.LimitLifeCount() > 0;
@@ -219,7 +220,7 @@ public class PVPManager
     {
         get
         {
-            if (mCurFrameHandler != null)
+            if (mCurFrameHandler != null && mCurCarInfo != null)
             {
                 return mCurFrameHandler.GetCarInfo(mCurCarInfo.GetPlayerId()).position.y;
             }
