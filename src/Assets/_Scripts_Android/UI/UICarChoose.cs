@@ -102,14 +102,16 @@ public class UICarChoose : MonoBehaviour
             {
                 if(mCarIds[i]==recommendCar)
                 {
+                    mSelectIndex = i;
                     SetCarInfo(i);
                     ImageResource.LoadCarSprite(Gow.c(gameObject).Find<Image>("ImageCar"), recommendCar, true, mMaterialId);
                     break;
                 }
                 else
                 {
+                    mSelectIndex = 0;
                     SetCarInfo(0);
-                    ImageResource.LoadCarSprite(Gow.c(gameObject).Find<Image>("ImageCar"), 0, true, mMaterialId);
+                    ImageResource.LoadCarSprite(Gow.c(gameObject).Find<Image>("ImageCar"), mCarIds[0], true, mMaterialId);
                 }
             }
 
