@@ -31,7 +31,7 @@ public class InGameProfiler : MonoBehaviour
         TestSaveLogger.Create(false,gameObject);
     }
 
-    void Destory()
+    void OnDestroy()
     {
         EventNotificationCenter.GetInstance().RemoveListener<JSONNode>(PVPGameEventType.on_pvp_monitor, OnPVPMonitor);
     }
