@@ -20,6 +20,10 @@ public class CarFrameView : MonoBehaviour {
         }
     }
 
+    void OnDestroy() {
+        EventNotificationCenter.GetInstance().RemoveListener("touch_2_target", MakeASound);
+    }
+
     // Update is called once per frame
     void Update () {
         Transform parentTr = gameObject.transform.parent;
