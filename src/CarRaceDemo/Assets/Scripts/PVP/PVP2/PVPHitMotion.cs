@@ -95,6 +95,7 @@ public class PVETargetBossMotion : PVPMotion
         mId = lastLineMotion.mId;
         mNowTime = lastLineMotion.mNowTime;
         mMotherId = lastLineMotion.mMotherId;
+        mWaitTime = lastLineMotion.mWaitTime;
     }
 
     public PVETargetBossMotion(string id, Vector3 pos, IPVPLogicHandler collideHandler, float speed, string castCarId, float limitDistance, bool isLoop,float waitTime)
@@ -122,7 +123,7 @@ public class PVETargetBossMotion : PVPMotion
         if (mNowTime < mWaitTime)
         {
             mPos = motherInfo.position;
-            mNowTime += Time.deltaTime;
+            mNowTime += GetSeconds(deltaTime);
         }
         else
         {
