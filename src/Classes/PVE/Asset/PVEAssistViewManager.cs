@@ -51,6 +51,9 @@ public class PVEAssistViewManager
 		}
 		Debug.LogWarning (mStoryConfig);
 		if (mStoryConfig == null) {
+			if (PVPViewManager.GetInstance ().GetInGame () == null) {
+				return;
+			}
 			mInGameUI = PVPViewManager.GetInstance().GetInGame().gameObject;
 			UIPause.Create (mInGameUI);
 			mStop = true;
@@ -64,6 +67,9 @@ public class PVEAssistViewManager
 			CheckIngameView (mStoryConfig);
 			mStop = true;
 		}else{
+			if (PVPViewManager.GetInstance ().GetInGame () == null) {
+				return;
+			}
 			mInGameUI = PVPViewManager.GetInstance().GetInGame().gameObject;
 			UIPause.Create (mInGameUI);
 			mStop = true;
