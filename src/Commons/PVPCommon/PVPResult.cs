@@ -67,8 +67,10 @@ public class PVPResult {
 					}else {
 						if(x.runningDistance > y.runningDistance) {
 							return -1;
-						} else {
+						} else if(x.runningDistance < y.runningDistance) {
 							return 1;
+						} else {
+							return 0;
 						}
 					}
 				}
