@@ -180,12 +180,11 @@ public class MapView
             SetActiveSelf(goMap.gameObject, true, true);
             activeGos.Add(goMap.gameObject);
             Transform goProp = prop.transform.Find((index + i).ToString());
-            if(goProp == null)
+            if(goProp != null)
             {
-                continue;
+                SetActiveSelf(goProp.gameObject, true, true);
+                activeGos.Add(goProp.gameObject);
             }
-            SetActiveSelf(goProp.gameObject, true, true);
-            activeGos.Add(goProp.gameObject);
             Transform exrProp = mExrNode.transform.Find((index + i).ToString());
             if(exrProp == null)
             {
