@@ -187,6 +187,10 @@ public class SkillEditorDemoPlayer:MonoBehaviour
             List<GameObject> carList = SkillEditorManager.GetInstance().GetAllCars(mIsMe);
             foreach (var go in carList)
             {
+                if (go == mCastGo)
+                {
+                    continue;
+                }
                 float dis = Vector3.Distance(go.transform.position, mSkillPlayer.transform.position);
                 if (dis < 10)
                 {
@@ -235,6 +239,10 @@ public class SkillEditorDemoPlayer:MonoBehaviour
 
         foreach (var go in carList)
         {
+            if (go == mCastGo)
+            {
+                continue;
+            }
             float dis = Vector3.Distance(boomPos, go.transform.position);
             if (dis < range)
             {
