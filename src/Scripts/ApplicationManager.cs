@@ -49,7 +49,7 @@ public class ApplicationManager : MonoBehaviour {
 	}
 
     public void Save() {
-        BJUtility.WriteJsonToFile(new JSONNode{["uniqueId"] = uniqueId_}, CONFIG_PATH);
+        BJUtility.WriteJsonToFile(new JSONClass{["uniqueId"] = uniqueId_}, CONFIG_PATH);
     }
 		
 	public void DevelopLog(string logString, string stackTrace, LogType type) {
