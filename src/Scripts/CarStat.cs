@@ -31,8 +31,8 @@ public class CarStat {
 		deadTime = statJson ["deadTime"].AsLong;
 		collideObstacleCount = statJson ["collideObstacle"].AsInt;
 		circleCount = statJson ["circle"].AsInt;
-		singleCircleTime = statJson ["singleCircleTime"].AsInt;
-		singleCircleLast = statJson ["singleCircleLast"].AsInt;
+		singleCircleTime = statJson ["singleCircleTime"].AsLong;
+		singleCircleLast = statJson ["singleCircleLast"].AsLong;
 	}
 
 	public void ToJson(JSONNode json) {
