@@ -52,7 +52,7 @@ public class GameLightCtr : MonoBehaviour
     private void SetLightAnimSpeed(EntityCarEffectType effectType, GameObject obj)
     {
         Animation animCarSwitch = obj.GetComponent<Animation>();
-        string effectName = System.Enum.GetName(typeof(EntityCarEffectType), EntityCarEffectType.lightSwitch);
+        string effectName = System.Enum.GetName(typeof(EntityCarEffectType), effectType);
         animCarSwitch["car_light_ani"].speed = ConfigManager.GetInstance().GetValueFloat("light_anim_" + effectName, 5f);
     }
 
