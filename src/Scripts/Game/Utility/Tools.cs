@@ -108,7 +108,7 @@ public class Tools
     // 去掉 "(Clone)"、" (1)" 这样的后缀，得到预制体名
     public static string NameReset(string name)
     {
-        return Regex.Replace(name, @"\([^)]*\)", string.Empty);
+        return Regex.Replace(name, @"\s*\([^)]*\)", string.Empty);
     }
 
     // 当前时间，毫秒
