@@ -67,6 +67,8 @@ public class GroupInviteManager : MonoBehaviour
             mPoll = null;
         }
 
+        isInGroup = false;
+
         mInviteFriendPlayer.Clear();
     }
 
