@@ -16,6 +16,7 @@ public class PVPCarState {
         this.isUnControl = state.isUnControl;
         this.isStunState = state.isStunState;
         this.isForbidJump = state.isForbidJump;
+        this.isShock = state.isShock;
         this.isDead = state.isDead;
     }
 
@@ -24,6 +25,7 @@ public class PVPCarState {
         this.isUnControl = stateJson["isUnControl"].AsInt > 0;
         this.isStunState = stateJson["isStunState"].AsInt > 0;
         this.isForbidJump = stateJson["isForbidJump"].AsInt > 0;
+        this.isShock = stateJson["isShock"].AsInt > 0;
         this.isDead = stateJson["isDead"].AsInt > 0;
     }
 
