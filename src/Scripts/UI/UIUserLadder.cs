@@ -127,6 +127,9 @@ public class UIUserLadder : MonoBehaviour
         if (mSelectIndex < 0)
         {
             mSelectIndex = index - 1;
+            mSelfIndex = index - 1;
+            min = (mGloryDic[index - 1]["score"]).AsFloat;
+            max = Mathf.Max((mGloryDic[index]["score"]).AsFloat, mGlory);
         }
 
         mScrollPage.SetPageIndex(mSelectIndex);
