@@ -19,7 +19,12 @@ public class PlatformUtility  {
     /// </summary>
     /// <returns></returns>
     private static string GetIMeiForAndroid() {
-        AndroidJavaObject jo = new AndroidJavaObject("android.telephony.TelephonyManager");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        if (activity == null) {
+            return null;
+        }
+        AndroidJavaObject jo = activity.Call<AndroidJavaObject>("getSystemService", "phone");
         string deviceId = jo.Call<string>("getDeviceId");
         return deviceId;
     }
