@@ -30,6 +30,8 @@ public class CarEngineAudioCtr : MonoBehaviour
 
     private string mEngineAudioId;
 
+    private Coroutine mDelayCoroutine;
+
     public AudioClip jumpStartAudio;
     public AudioClip jumpEndAudio;
 
@@ -66,6 +68,11 @@ public class CarEngineAudioCtr : MonoBehaviour
     {
         bool isUp = mEngineAudioType < engineAudioType;
         mEngineAudioType = engineAudioType;
+        if (mDelayCoroutine != null)
+        {
+            StopCoroutine(mDelayCoroutine);
+            mDelayCoroutine = null;
+        }
         if (mEngineAudioType == EngineAudioType.none)
         {
             AudioManager.GetInstance().DestroyLoopAudio(mEngineAudioId);
@@ -93,7 +100,7 @@ public class CarEngineAudioCtr : MonoBehaviour
         {
             if (transitionClip != null)
             {
-                StartCoroutine(DelayPlayAudio(transitionClip, formalClip));
+                mDelayCoroutine = StartCoroutine(DelayPlayAudio(transitionClip, formalClip));
             }
             else
             {
