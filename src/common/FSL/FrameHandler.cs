@@ -185,6 +185,7 @@ public class FrameHandler
                 //推进到点
                 mLsNetTurn = mLsTurn;
                 OnConfirmNet(mLsNetTurn);
+                mEvents = null;
                 seLogger.Log(" net turn is " + mLsNetTurn + " build new world body after confirm"+GetPlayersJson().ToString());
             }
         }
@@ -364,7 +365,7 @@ public class FrameHandler
             propsGo.AddRange(PVPMgrProvider.Get().GetMgr().GetMapManager().GetMoveProps(dpEvent.center.z));
             foreach (PropLogicModel propLogic in propsGo)
             {
-                if (Vector3.Distance(propLogic.GetCurrentPos(), dpEvent.center) <= dpEvent.arenaRate)
+                if (propLogic != null && Vector3.Distance(propLogic.GetCurrentPos(), dpEvent.center) <= dpEvent.arenaRate)
                 {
                     if (propLogic == null)
                     {
@@ -915,9 +916,13 @@ public class FrameHandler
         {
             return -1;
         }
-        else
+        else if (car1.runningDistance < car2.runningDistance)
         {
             return 1;
+        }
+        else
+        {
+            return 0;
         }
     }
 
