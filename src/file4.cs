@@ -22,6 +22,9 @@ public class UIShowCamera : MonoBehaviour
 	{
 		//判断是否是手机，手机平台是Android与IOS
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer){
+			if (Input.touchCount == 0){
+				mLastTouchPos = Vector3.zero;
+			}
 			for (int i = 0; i < Input.touchCount; ++i)
 			{
 				Touch touch = Input.GetTouch(i);
@@ -36,6 +39,10 @@ public class UIShowCamera : MonoBehaviour
 		else if(Input.GetMouseButton(0) && IsInBoxCollider2D(Input.mousePosition, boxCollider))
 		{
 			Run(Input.mousePosition);
+		}
+		else if(!Input.GetMouseButton(0))
+		{
+			mLastTouchPos = Vector3.zero;
 		}
 	}
 
