@@ -65,6 +65,10 @@ public class UIGuideOver : MonoBehaviour
     void ButtonOK()
     {
         UIPopupInfo.Create(ConfigManager.GetInstance().GetText("tip_car_try"));
+        if (confirmDel != null)
+        {
+            confirmDel();
+        }
         UnityEngine.Object.Destroy(gameObject);
     }
 }
