@@ -56,7 +56,7 @@ public class ConsumableManager
     public void SetRewardInfo(JSONClass rewardJson, GameObject holder, int positive = 1)
     {
         string key = rewardJson.GetKey(0);
-        int num = (int)rewardJson[rewardJson.GetKey(0)].AsInt;
+        int num = rewardJson[rewardJson.GetKey(0)].AsInt;
         SetRewardInfo(key, num, holder, false, positive);
 
     }

@@ -5,16 +5,14 @@
         {
             float g = dis * disUnitPoint + gamePoint;
             g *= rankRate;
-            int point = (int)g;
-            return point;
+            return (int)g;
         }
 
         /// <summary>计算游戏转换的金币数</summary>
         public static int CalGameGold(int gameGoldNum, float carGoldRate, int point, int pointToGoldDivisor)
         {
             float n = gameGoldNum * carGoldRate + point / pointToGoldDivisor;
-            int num2 = (int)n;
-            return num2;
+            return (int)n;
         }
 
         /// <summary>胜率预期(-1到1)</summary>
@@ -36,8 +34,7 @@
         public static int CalGameAddGlory(int baseCoef, int carNum, int rank, int rankCoef, float winrateExpect, int correctCoef)
         {
             float n = baseCoef + (carNum / 2 + 1 - rank) * rankCoef - winrateExpect * correctCoef;
-            int result = (int)n;
-            return result;
+            return (int)n;
         }
 
         /// <summary>判断是否为实体车</summary>
