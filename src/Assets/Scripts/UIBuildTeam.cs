@@ -95,8 +95,8 @@ public class UIBuildTeam : MonoBehaviour
     }
     void BuildBack(JSONNode json)
     {
-        int ret = (int)json["ret"].AsInt;
-        if (ret == 1221)
+        int ret = json["ret"].AsInt;
+        if (ret == YMRetCode.gm_user_not_online)
         {
             UIPopupWarn.Create(ConfigManager.GetInstance().GetText("net_" + ret), null, null);
             Destroy(gameObject);
@@ -124,7 +124,7 @@ public class UIBuildTeam : MonoBehaviour
     void GameDataRefresh()
     {
         JSONNode gamedata = GameData.GetInstance().jsonBuildData ;
-        Car car = CarManager.GetInstance().GetCarInfo((int)gamedata["carId"].AsInt);
+        Car car = CarManager.GetInstance().GetCarInfo(gamedata["carId"].AsInt);
         PlayerDataRefresh(mUserData, car.carId, car.materialId, GirlManager.GetInstance().girlType);
     }
 
@@ -367,8 +367,8 @@ public class UIBuildTeam : MonoBehaviour
     }
     void TurnBack(JSONNode json)
     {
-        int ret = (int)json["ret"].AsInt;
-        if (ret == 0 || ret == 1205)
+        int ret = json["ret"].AsInt;
+        if (ret == 0 || ret == YMRetCode.gm_user_not_in_group)
         {
             DestroyTeam();
         }

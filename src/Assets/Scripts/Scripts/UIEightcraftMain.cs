@@ -70,7 +70,7 @@ public class UIEightcraftMain : MonoBehaviour {
             UIEightcraftInfo.Create(data);
             SemifinalManager.GetInstance().RefreshRankAndSurplusMatchCount(data);
         }
-        else if (ret == 1551)
+        else if (ret == YMRetCode.semi_final_not_candidate)
         {
             UIPopupInfo.Create(ConfigManager.GetInstance().GetText("net_" + (ret).ToString()));
             ButtonVote();

@@ -150,7 +150,7 @@ public class PVPNetWorkManager : BaseNetWorkManager
             yield return 1;
             if (Tools.GetRealTick() - startTick > 3000)
             {
-                retCode = -10;
+                retCode = YMRetCode.g_not_connect;
                 break;
             }
         }

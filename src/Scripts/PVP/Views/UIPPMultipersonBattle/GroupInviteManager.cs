@@ -92,7 +92,7 @@ public class GroupInviteManager : MonoBehaviour
             }
 
             int ret = result["ret"].AsInt;
-            if (result["ret"].AsInt == 1205)
+            if (ret == YMRetCode.gm_user_not_in_group)
             {
                 OnError();
                 if (result["group"]["leaderId"].AsInt == int.Parse(GameData.GetInstance().userId))
