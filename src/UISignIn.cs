@@ -43,7 +43,7 @@ public class UISignIn : MonoBehaviour {
 		_node["password"] = Gow.c(this.gameObject).Find<InputField>("input_num").text;
 
 		NetCommand netCmd = new NetCommand();
-		netCmd.serverType = 1;
+		netCmd.serverType = NetCommand.sServerGate;
 	    netCmd.node = "account_login";
 	    netCmd.data = _node;
 	    netCmd.finishCallback = LoginResult;

@@ -98,7 +98,7 @@ public class ApplicationManager : MonoBehaviour {
 		postData["content"] = jsonData.ToString();
 		postData["device"] = SystemInfo.deviceModel;
 		NetCommand netCmd = new NetCommand();
-		netCmd.serverType = 1;
+		netCmd.serverType = NetCommand.sServerGate;
 		netCmd.node = "error_add";
 		netCmd.data = postData;
 		netCmd.errorGlobalHandle = false;

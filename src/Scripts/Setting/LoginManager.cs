@@ -47,7 +47,7 @@ public class LoginManager : MonoBehaviour
                              api,
                              data,
                              GetServetList);
-        cmd.serverType = 1;
+        cmd.serverType = NetCommand.sServerGate;
         NetManager.GetInstance().Send(cmd);
     }
 

@@ -98,7 +98,7 @@ public class UIregister : MonoBehaviour {
                 jsonClass["accountName"] = accountName;
                 jsonClass["password"] = password1;
                 NetCommand netCommand = new NetCommand();
-                netCommand.serverType = 1;
+                netCommand.serverType = NetCommand.sServerGate;
                 netCommand.node = node;
                 netCommand.data = jsonClass;
                 netCommand.finishCallback = Result;
@@ -111,7 +111,7 @@ public class UIregister : MonoBehaviour {
                 jsonClass["accountName"] = accountName;
                 jsonClass["password"] = password1;
                 NetCommand netCommand = new NetCommand();
-                netCommand.serverType = 1;
+                netCommand.serverType = NetCommand.sServerGate;
                 netCommand.node = node;
                 netCommand.data = jsonClass;
                 netCommand.finishCallback = CompleteResult;

@@ -133,7 +133,7 @@ public partial class UILogin : MonoBehaviour
 
         data["platform"] = BJUtility.GetPlatformID();
 		NetCommand cmd = new NetCommand ();
-		cmd.serverType = 1;
+		cmd.serverType = NetCommand.sServerGate;
 		cmd.node = node;
 		cmd.data = data;
 		cmd.isWaitShow = false;
@@ -233,7 +233,7 @@ public partial class UILogin : MonoBehaviour
             
             SimpleJSON.JSONNode data = new SimpleJSON.JSONClass();
             NetCommand cmd = new NetCommand();
-            cmd.serverType = 1;
+            cmd.serverType = NetCommand.sServerGate;
             cmd.node = node;
             cmd.data = data;
             cmd.finishCallback = this.Result;
@@ -246,7 +246,7 @@ public partial class UILogin : MonoBehaviour
             data["accountId"] = SessionManager.GetInstance().GetGuestAccount().GetAccountId();
 
             NetCommand cmd = new NetCommand();
-            cmd.serverType = 1;
+            cmd.serverType = NetCommand.sServerGate;
             cmd.node = "check_guest_login";
             cmd.data = data;
             cmd.finishCallback = this.CheckGuestResult;
@@ -310,7 +310,7 @@ public partial class UILogin : MonoBehaviour
             login["password"] = mPassword;
 
 			NetCommand cmd = new NetCommand ();
-			cmd.serverType = 1;
+			cmd.serverType = NetCommand.sServerGate;
 			cmd.node = "account_login";
 			cmd.data = login;
 			cmd.finishCallback = this.LoginResult;
