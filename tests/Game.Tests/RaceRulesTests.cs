@@ -147,6 +147,56 @@ public class RaceRulesTests
         Assert.Single(heard);
     }
 
+    // A lagging online race rebuilds its world from the server's turn, then predicts the next turn alone: the server's
+    // events of the rebuilt turn are not run a second time.
+    [Fact]
+    public void ALaggingRaceRunsTheServersEventsOnce()
+    {
+        var heard = Listen("PVP_effect_buff_Cast");
+        mMgr.SetConsoleGame(true);
+        var frames = mMgr.GetFrameHandler();
+        frames.DoFrame(frames.GetOpTime() + 100);
+        mMgr.OnRun(JSON.Parse("{\"events\":[{\"turn\":" + (frames.GetNetTurn() + 1) + ",\"events\":[[\"skill\",\"p2\",12300]]}]}"));
+        frames = mMgr.GetFrameHandler();
+        PlayerLoop.Step();
+        frames.DoFrame(frames.GetOpTime() + 100);
+
+        Assert.Equal(new[] { "PVP_effect_buff_Cast p2" }, heard);
+    }
+
+    // The copy a lagging race keeps carries the car's destroyed obstacles and spends its tilt energy in step.
+    [Fact]
+    public void ACopyOfTheRaceKeepsTheCarsObstaclesAndTiltSpending()
+    {
+        Run(1000);
+        var frames = mMgr.GetFrameHandler();
+        Car("p1").SetDestroyObstacle(JSON.Parse("{\"isObstacle\":1,\"id\":5}"), false);
+        Car("p1").MountBuff("tilt", JSON.Parse("{\"id\":12313}"));
+        for (int i = 0; i < 3; i++)
+            Car("p1").Run(20);
+        var copy = frames.CloneFrame();
+        for (int i = 0; i < 3; i++)
+        {
+            copy.GetCarInfo("p1").Run(20);
+            Car("p1").Run(20);
+        }
+
+        Assert.Equal(Car("p1").GetDestroyRecord().ToString(), copy.GetCarInfo("p1").GetDestroyRecord().ToString());
+        Assert.Equal(Car("p1").SpeedSp, copy.GetCarInfo("p1").SpeedSp);
+    }
+
+    // Cars that cross the line in the same turn finish at the same time: they are ranked in the order they crossed.
+    [Fact]
+    public void CarsFinishingInOneTurnAreRankedInTheOrderTheyCrossed()
+    {
+        Car("p2").position = new Vector3(0, 20000, 0);
+        Car("p3").position = new Vector3(80, 20000, 0);
+        mMgr.GetPVPResult().AddFinishCar(Car("p2"));
+        mMgr.GetPVPResult().AddFinishCar(Car("p3"));
+
+        Assert.Equal(new[] { "p2", "p3" }, mMgr.GetPVPResult().GetCarRanks().Select(c => c.GetPlayerId()));
+    }
+
     [Fact]
     public void CarsAreRankedByDistanceAndByTheirArrival()
     {

@@ -121,6 +121,7 @@ public class ScanTests : GameTests
             game.Run("click UIRoot/UIMain/Button_Single");
             game.Run("click UIRoot/UIMapChoose/scroll/MapList/mapItem(Clone)/ButtonSelect");
             game.Run("click UIRoot/UIBuildChoose/Button_Scan");
+            Scan(game, "ab");
             Scan(game, "1003");
             Assert.Contains("UIRoot/UIPopupIf/ifText  Text \"序列号无效\"", game.WaitFor("UIPopupIf"));
             game.Run("click UIRoot/UIPopupIf/Button_OK");

@@ -212,6 +212,16 @@ public class RankTests : SocialTests
             game.Run("wait 0.1");
             Assert.DoesNotContain("UITiantixinxi", game.Run("show"));
         }
+        // Past the last tier's bound, the top tier's bar runs from its bound to the player's glory.
+        SetGlory(name, 4500);
+        using (var game = LoggedIn(data, out name))
+        {
+            game.Run("click UIRoot/UIMain/pvpinfo");
+            game.Run("wait 0.5");
+            string screen = game.WaitFor("UIRoot/UITiantixinxi/jindu/num2");
+            Assert.Contains("UIRoot/UITiantixinxi/jindu/num1  Text \"3000\"", screen);
+            Assert.Contains("UIRoot/UITiantixinxi/jindu/num2  Text \"4500\"", screen);
+        }
     }
 }
 
