@@ -47,9 +47,9 @@ public class UIRanking : MonoBehaviour {
     public static UIRanking Create(RankType type = RankType.glory,int actId = -1)
     {
         GameObject go = UIManager.GetInstance().CreateUI("UI/UIRank/UIRanking");
-        UIRanking uIMain = go.GetComponent<UIRanking>();
-        uIMain.Init(type,actId);
-        return uIMain;
+        UIRanking ui = go.GetComponent<UIRanking>();
+        ui.Init(type,actId);
+        return ui;
     }
     void  Init(RankType type, int actId)
     {

@@ -27,9 +27,9 @@ public class UIregister : MonoBehaviour {
     public static UIregister Create(bool isRegister = false,bool isLock = false)
     {
         GameObject go = UIManager.GetInstance().CreateUI("UI/UI/UIregister");
-        UIregister uIMain = go.GetComponent<UIregister>();
-        uIMain.Init(isRegister, isLock);
-        return uIMain;
+        UIregister ui = go.GetComponent<UIregister>();
+        ui.Init(isRegister, isLock);
+        return ui;
     }
     public void Return()
     {

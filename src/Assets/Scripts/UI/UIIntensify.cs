@@ -55,8 +55,8 @@ public class UIIntensify : MonoBehaviour
 
 	public static UIIntensify Create(int carId)
 	{
-		GameObject uI = UIManager.GetInstance().CreateUI("UI/UI/UIIntensify");
-		UIIntensify component = uI.GetComponent<UIIntensify>();
+		GameObject ui = UIManager.GetInstance().CreateUI("UI/UI/UIIntensify");
+		UIIntensify component = ui.GetComponent<UIIntensify>();
 		component.InitUI(carId);
 		return component;
 	}
@@ -64,7 +64,7 @@ public class UIIntensify : MonoBehaviour
 	private void InitUI(int carId)
 	{
 		mCarAttribute = Gow.c(base.gameObject).Find<CarAttribute>("car_attr");
-		GameObject gameObject = Gow.c(base.gameObject).Find("progress");
+		GameObject progress = Gow.c(base.gameObject).Find("progress");
 
 		mCarId = carId;
 		InitData();
@@ -76,9 +76,9 @@ public class UIIntensify : MonoBehaviour
 			text = (string)mCarJson[PlatformMetaData.Instance.language + "Name"];
 		}
 
-		GameObject gameObject2 = Gow.c(base.gameObject).Find("car").gameObject;
-		Tools.GetUGUI_Text(gameObject2, "name").text = text;
-		Image image = Gow.c(gameObject2).Find<Image>("icon");
+		GameObject car = Gow.c(base.gameObject).Find("car");
+		Tools.GetUGUI_Text(car, "name").text = text;
+		Image image = Gow.c(car).Find<Image>("icon");
 		ImageResource.LoadCarSprite(image, carId, false, mCarJson["carMaterial"].AsInt);
 
 		mSendData["carId"] = mCarId.ToString();
@@ -160,22 +160,22 @@ public class UIIntensify : MonoBehaviour
 		mCarAttribute.RefreshAttrs(mCarJson, mCarSkinProp);
 
 		mCarData = ConfigManager.GetInstance().GetCarProp(mCarJson);
-		JSONNode jSONNode = new JSONClass();
-		jSONNode["carType"] = num.ToString();
-		jSONNode["carLevel"] = (mCarJson["carLevel"].Clone() as JSONClass);
+		JSONNode carLevelJson = new JSONClass();
+		carLevelJson["carType"] = num.ToString();
+		carLevelJson["carLevel"] = (mCarJson["carLevel"].Clone() as JSONClass);
 
-		foreach (JSONNode item in jSONNode["carLevel"].Childs)
+		foreach (JSONNode item in carLevelJson["carLevel"].Childs)
 		{
-			int num3 = int.Parse(item.Value);
+			int level = int.Parse(item.Value);
 
-			if (num3 < CAR_LEVEL)
+			if (level < CAR_LEVEL)
 			{
-				item.Value = (num3 + 1).ToString();
+				item.Value = (level + 1).ToString();
 			}
 			UnityEngine.Debug.Log(item.Key + " " + item.Value);
 		}
 
-		mCarCostData = ConfigManager.GetInstance().GetCarCostProp(jSONNode);
+		mCarCostData = ConfigManager.GetInstance().GetCarCostProp(carLevelJson);
 		mCarMaxData = ConfigManager.GetInstance().GetCarPropConfig(CarConfig.CARID(num, CAR_LEVEL));
 	}
 
@@ -425,17 +425,17 @@ public class AttriShowClass
 		float x = progress.GetComponent<RectTransform>().sizeDelta.x;
 
 
-		GameObject gameObject = Gow.c(progress.gameObject).Find("pointer");
-		gameObject.transform.localPosition = new Vector2(x * fillAmount, gameObject.transform.localPosition.y);
+		GameObject pointer = Gow.c(progress.gameObject).Find("pointer");
+		pointer.transform.localPosition = new Vector2(x * fillAmount, pointer.transform.localPosition.y);
 
 
 		if (flSkin != 0f) {
 			mFloat += flSkin;
-			Gow.c(gameObject).Find<Text>("num").text = "<color=#13ec42ff>" + mFloat + "</color>";
+			Gow.c(pointer).Find<Text>("num").text = "<color=#13ec42ff>" + mFloat + "</color>";
 		}
 		else
 		{
-			Gow.c(gameObject).Find<Text>("num").text = mFloat.ToString();
+			Gow.c(pointer).Find<Text>("num").text = mFloat.ToString();
 		}
 	}
 }

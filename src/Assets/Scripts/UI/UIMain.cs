@@ -193,15 +193,15 @@ public class UIMain : MonoBehaviour
         mLoginData = loginData;
         if (mLoginData != null && mLoginData["playerState"] != null)
         {
-            int aSInt = mLoginData["playerState"].AsInt;
-            if (aSInt == 4)
+            int playerState = mLoginData["playerState"].AsInt;
+            if (playerState == 4)
             {
-                string aString = mLoginData["gameId"];
-                JSONNode jSONNode = new JSONClass();
-                jSONNode["gameId"] = aString;
+                string gameId = mLoginData["gameId"];
+                JSONNode param = new JSONClass();
+                param["gameId"] = gameId;
                 InGameLinker inGameLinker = InGameLinker.CreateGame(UIManager.GetInstance().gameObject);
                 UILoadingView uILoadingView = UILoadingView.Create();
-                inGameLinker.StartConnectWithCheckTime(jSONNode, (JSONNode json) => (!(uILoadingView != null)) ? null : uILoadingView.gameObject);
+                inGameLinker.StartConnectWithCheckTime(param, (JSONNode json) => (!(uILoadingView != null)) ? null : uILoadingView.gameObject);
             }
             else if (isCanCreateAd)
             {
@@ -258,15 +258,15 @@ public class UIMain : MonoBehaviour
     private void RefreshActBtn()
     {
         int finalCode = ConfigManager.GetInstance().finalCode;
-        GameObject gameObject = base.gameObject.Find("ActivityNew");
-        GameObject gameObject2 = base.gameObject.Find("ActivityNew2");
+        GameObject activityNew = base.gameObject.Find("ActivityNew");
+        GameObject activityNew2 = base.gameObject.Find("ActivityNew2");
         if (finalCode == -1)
         {
-            gameObject2.SetActive(value: false);
+            activityNew2.SetActive(value: false);
         }
         else
         {
-            gameObject2.SetActive(value: true);
+            activityNew2.SetActive(value: true);
             if (finalCode == 1)
             {
                 base.gameObject.Find("activitySemi").SetActive(value: true);
@@ -296,8 +296,8 @@ public class UIMain : MonoBehaviour
     public void RefreshUserName()
     {
         int gloryLadder = ConfigManager.GetInstance().GetGloryLadder(GameData.GetInstance().glory);
-        GameObject gameObject = base.gameObject.Find("pvpinfo");
-        gameObject.Find<Image>("icon").sprite = ImageResource.LoadUIGlory(gloryLadder);
+        GameObject pvpInfo = base.gameObject.Find("pvpinfo");
+        pvpInfo.Find<Image>("icon").sprite = ImageResource.LoadUIGlory(gloryLadder);
 
         base.gameObject.Find<Text>("gloryNum").text = GameData.GetInstance().glory.ToString();
         base.gameObject.Find<Text>("userName").text = GameData.GetInstance().userName;
@@ -354,9 +354,9 @@ public class UIMain : MonoBehaviour
     private void ChangeName()
     {
         string cmd = "edit_userName";
-        JSONNode jSONNode = new JSONClass();
-        jSONNode["userName"] = mChangeName.mNewName;
-        NetManager.GetInstance().Send(cmd, jSONNode, mChangeName.EditUserNameBack);
+        JSONNode param = new JSONClass();
+        param["userName"] = mChangeName.mNewName;
+        NetManager.GetInstance().Send(cmd, param, mChangeName.EditUserNameBack);
     }
 
     private void SendName()
@@ -369,9 +369,9 @@ public class UIMain : MonoBehaviour
         {
             nameTemp = UIName.transform.Find("input").GetComponent<InputField>().text;
             string cmd = string.Empty;
-            JSONNode jSONNode = new JSONClass();
-            jSONNode["name"] = nameTemp;
-            NetManager.GetInstance().Send(cmd, jSONNode, GetName);
+            JSONNode param = new JSONClass();
+            param["name"] = nameTemp;
+            NetManager.GetInstance().Send(cmd, param, GetName);
         }
     }
 
@@ -608,15 +608,15 @@ public class UIMain : MonoBehaviour
     public void ButtonTest()
     {
         string cmd = "save_log";
-        JSONNode jSONNode = new JSONClass();
-        JSONNode jSONNode2 = new JSONClass();
-        jSONNode2["小明"] = "小明";
-        JSONNode jSONNode3 = new JSONClass();
-        jSONNode3["红色"] = jSONNode2;
-        jSONNode["userName"] = GameData.GetInstance().userId;
-        jSONNode["fileName"] = "123";
-        jSONNode["data"] = jSONNode3;
-        NetManager.GetInstance().Send(cmd, jSONNode, GetName);
+        JSONNode param = new JSONClass();
+        JSONNode name = new JSONClass();
+        name["小明"] = "小明";
+        JSONNode data = new JSONClass();
+        data["红色"] = name;
+        param["userName"] = GameData.GetInstance().userId;
+        param["fileName"] = "123";
+        param["data"] = data;
+        NetManager.GetInstance().Send(cmd, param, GetName);
     }
 
     public void Button_NewGuide()
@@ -653,26 +653,26 @@ public class UIMain : MonoBehaviour
     private void RefreshVipActInfo()
     {
         MsgInfo vipMsg = MsgManager.GetInstance().vipMsg;
-        GameObject gameObject = base.gameObject.Find("Button_Show");
+        GameObject showButton = base.gameObject.Find("Button_Show");
         if (vipMsg == null || vipMsg.GetMsgData()["actId"].AsInt == -1)
         {
-            gameObject.SetActive(value: false);
+            showButton.SetActive(value: false);
         }
         else
         {
-            JSONNode jSONObject = vipMsg.GetMsgData().AsObject;
-            if ((string)jSONObject["arcName"] != "null" && (string)jSONObject["userName"] != "null")
+            JSONNode msgData = vipMsg.GetMsgData().AsObject;
+            if ((string)msgData["arcName"] != "null" && (string)msgData["userName"] != "null")
             {
-                gameObject.SetActive(value: true);
-                mShowActId = jSONObject["actId"].AsInt;
-                Image component = gameObject.Find<Image>("carImg");
-                ImageResource.LoadCarSprite(component, jSONObject["carId"].AsInt, _isreal: true, jSONObject["carMaterial"].AsInt);
-                gameObject.Find<Text>("userName").text = (string)jSONObject["userName"];
-                gameObject.Find<Text>("actName").text = (string)jSONObject["arcName"];
+                showButton.SetActive(value: true);
+                mShowActId = msgData["actId"].AsInt;
+                Image component = showButton.Find<Image>("carImg");
+                ImageResource.LoadCarSprite(component, msgData["carId"].AsInt, _isreal: true, msgData["carMaterial"].AsInt);
+                showButton.Find<Text>("userName").text = (string)msgData["userName"];
+                showButton.Find<Text>("actName").text = (string)msgData["arcName"];
             }
             else
             {
-                gameObject.SetActive(value: false);
+                showButton.SetActive(value: false);
             }
         }
     }
