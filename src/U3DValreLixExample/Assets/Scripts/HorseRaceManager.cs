@@ -59,7 +59,7 @@ public class HorseRaceManager : MonoBehaviour
     {
         var msgInfo = new HRMsgInfo(data);
 
-        if (msgInfo.GetSizeType() == 1)
+        if (msgInfo.GetSizeType() == MsgBoardShowType.Middle)
         {
             mHorseUpRaceQueue.Enqueue(msgInfo);
         }
