@@ -183,9 +183,7 @@ public class RankTests : SocialTests
         SetGlory(name, 1500);
         using (var game = LoggedIn(data, out name))
         {
-            game.Run("click UIRoot/UIMain/pvpinfo");
-            game.Run("wait 0.5");
-            string screen = game.WaitFor("UIRoot/UITiantixinxi/jindu/num2");
+            string screen = OpenLadder(game);
             Assert.Contains("UIRoot/UITiantixinxi/jindu/num1  Text \"1000\"", screen);
             Assert.Contains("UIRoot/UITiantixinxi/jindu/num2  Text \"2000\"", screen);
             Assert.Contains("UIRoot/UITiantixinxi/jindu/zhizhen/num  Text \"1500\"", screen);
@@ -216,12 +214,17 @@ public class RankTests : SocialTests
         SetGlory(name, 4500);
         using (var game = LoggedIn(data, out name))
         {
-            game.Run("click UIRoot/UIMain/pvpinfo");
-            game.Run("wait 0.5");
-            string screen = game.WaitFor("UIRoot/UITiantixinxi/jindu/num2");
+            string screen = OpenLadder(game);
             Assert.Contains("UIRoot/UITiantixinxi/jindu/num1  Text \"3000\"", screen);
             Assert.Contains("UIRoot/UITiantixinxi/jindu/num2  Text \"4500\"", screen);
         }
+    }
+
+    static string OpenLadder(GameHost game)
+    {
+        game.Run("click UIRoot/UIMain/pvpinfo");
+        game.Run("wait 0.5");
+        return game.WaitFor("UIRoot/UITiantixinxi/jindu/num2");
     }
 }
 
