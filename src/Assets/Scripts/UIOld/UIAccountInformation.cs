@@ -52,6 +52,7 @@ public class UIAccountInformation : MonoBehaviour
 		netCmd.finishCallback = FinishPoll;
 		netCmd.errorGlobalHandle = false;
 		netCmd.isWaitShow = false;
+		NetManager.GetInstance().Send(netCmd);
 	}
 
 	private void FinishPoll(JSONNode pollJson)
