@@ -6,8 +6,8 @@ using EasyAR;
 
 public class UI3DCar : MonoBehaviour
 {
-    Transform camera3D;
-    Transform car3D;
+    public Transform camera3D;
+    public Transform car3D;
 
     float x;//屏幕坐标x方向偏移量
     float y;//屏幕坐标y方向偏移量
