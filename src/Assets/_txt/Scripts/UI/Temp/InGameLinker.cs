@@ -159,7 +159,7 @@ public class InGameLinker : MonoBehaviour
             {
                 yield return StartCoroutine(PVPNetWorkManager.GetInstance().SendImpl(cmdData));
                 retCode = cmdData.result["ret"].AsInt;
-            } while (retCode != (int)PVPCode.Success);
+            } while (retCode != (int)PVPCode.Success && PVPNetWorkManager.GetInstance().IsConnect());
 
             var gameState = cmdData.result["state"].AsInt;
             Debug.LogWarning("state is " + gameState + " delay time is " + PVPNetWorkManager.GetInstance().delayTime);
