@@ -329,7 +329,7 @@ public class PVPViewManager : MonoBehaviour {
     /// 添加名字
     /// </summary>
     public void CreatePlayerName(string carName, GameObject targetObj) {
-        UIFllowObject.Create(targetObj, mGameCamera, carName);
+        UIFollowObject.Create(targetObj, mGameCamera, carName);
     }
 
     /// <summary>

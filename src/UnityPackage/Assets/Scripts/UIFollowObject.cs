@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class UIFllowObject : MonoBehaviour
+public class UIFollowObject : MonoBehaviour
 {
     public float minScale = 0.3f;
     public float maxScale = 1f;
@@ -16,7 +16,7 @@ public class UIFllowObject : MonoBehaviour
         TextMesh textMesh = obj.GetComponent<TextMesh>();
         textMesh.text = text;
 
-        UIFllowObject ui = obj.GetComponent<UIFllowObject>();
+        UIFollowObject ui = obj.GetComponent<UIFollowObject>();
         ui.Init(camera);
 
         return obj;
